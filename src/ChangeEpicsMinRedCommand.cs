@@ -1,0 +1,59 @@
+using System;
+
+namespace DRAVOLIA.Vision.Vissig
+{
+    /// <summary>
+    /// Command in order to change the EPICS minimum red time of a signal group in a stage program.
+    /// Do and Undo have the same call for getting the new state.
+    /// </summary>
+    class ChangeEpicsMinRedCommand : ICommand
+    {
+        private StageProgram signalProgram_ = null;
+        private int id_;
+        private int newEpicsMinRed_;
+        private string description_;
+
+        public ChangeEpicsMinRedCommand(StageProgram signalProgram
+            , int signalGroupId
+            , int epicsMinRed)
+        {
+            signalProgram_ = signalProgram;
+            id_ = signalGroupId;
+            newEpicsMinRed_ = epicsMinRed;
+            description_
+                = String.Format(Translator.DoBalanceTranslation(@"Change minimum red time of signal group {0} in signal program {1}.")
+                              , signalGroupId
+                              , signalProgram_.Id);
+        }
+
+        #region ICommand Members
+
+        public string Description
+        {
+            get { return description_; }
+        }
+
+        public void Do(object sender)
+        {
+            EpicsSignalGroupParameter parameter
+                = signalProgram_.GetEpicsSignalGroupParameter(id_);
+
+            int valueI = parameter.EpicsMinRed;
+            parameter.EpicsMinRed = newEpicsMinRed_;
+            newEpicsMinRed_ = valueI;
+        }
+
+        public void Undo(object sender)
+        {
+            // The same as Do.
+            Do(sender);
+        }
+
+        public bool Check(object sender)
+        {
+            return true;
+        }
+
+        #endregion
+    }
+}

@@ -1,0 +1,10 @@
+namespace DRAVOLIA.Vision.Vissig
+{
+	public enum EmilCursorType
+	{
+		Cut = 0,
+		Move,
+		MoveState,
+		ChangeSize
+	}
+}

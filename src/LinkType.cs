@@ -1,0 +1,9 @@
+namespace DRAVOLIA.Vision.Vissig
+{
+	public enum LinkType
+	{
+		OnePart = 0,
+		TwoPart,
+		ThreePart
+	}
+}

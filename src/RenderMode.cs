@@ -1,0 +1,8 @@
+namespace DRAVOLIA.Vision.Vissig
+{
+	public enum RenderMode
+	{
+		FixedWidth = 1,
+		FixedPixelPerSecond
+	}
+}

@@ -1,0 +1,5 @@
+namespace DRAVOLIA.Vision.Vissig
+{
+	public delegate void SignalProgramChangeEventHandler(object sender, SignalProgramChangeEventArgs e);
+
+}

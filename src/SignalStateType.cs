@@ -1,0 +1,16 @@
+namespace DRAVOLIA.Vision.Vissig
+{
+	public enum SignalStateType
+	{
+		Unknown = 0,
+		Red,
+		Green,
+		Amber,
+		RedAmber,
+		FlashingGreen,
+		FlashingRed,
+		FlashingAmber,
+		Off,
+		AllRed
+	}
+}

@@ -1,0 +1,9 @@
+namespace DRAVOLIA.Vision.Vissig
+{
+	public enum StageActivation
+	{
+		On = 0,
+		Off,
+		Unknown
+	}
+}

@@ -1,0 +1,4 @@
+namespace DRAVOLIA.Vision.Vissig
+{
+	internal delegate void StageActivationChangedEventHandler(object sender, StageActivationChangedEventArgs activation);
+}

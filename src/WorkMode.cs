@@ -1,0 +1,8 @@
+namespace DRAVOLIA.Vision.Vissig
+{
+	public enum WorkMode
+	{
+		Professional = 0,
+		Simple,
+	}
+}
