@@ -131,7 +131,7 @@ namespace DRAVOLIA.Vision.Vissig
         /// <param name="e">This parameter is not used.</param>
         private void txtName_Validated(object sender, EventArgs e)
         {
-            if ((isInitializing_) || (txtName_.Text == currentItem_.Name))
+            if ((isInitializing_) || (currentItem_ == null) || (txtName_.Text == currentItem_.Name))
             {
                 return;
             }
@@ -148,7 +148,7 @@ namespace DRAVOLIA.Vision.Vissig
         /// <param name="e">This parameter is not used.</param>
         private void txtNotes_Validated(object sender, EventArgs e)
         {
-            if ((isInitializing_) || (txtNotes_.Text == currentItem_.Notes))
+            if ((isInitializing_) || (currentItem_ == null) || (txtNotes_.Text == currentItem_.Notes))
             {
                 return;
             }

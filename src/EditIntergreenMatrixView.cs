@@ -349,7 +349,7 @@ namespace DRAVOLIA.Vision.Vissig
 		/// </summary>
 		private void txtName_Validated(object sender, EventArgs e)
 		{
-			if (isInitializing_ || txtName_.Text == currentIntergreenMatrix_.Name)
+			if (isInitializing_ || currentIntergreenMatrix_ == null || txtName_.Text == currentIntergreenMatrix_.Name)
 				return;
 
 			var command = new ChangeIntergreenMatrixCommand(SignalControl, currentIntergreenMatrix_.Id, currentIntergreenMatrix_.Id, txtName_.Text);

@@ -180,6 +180,40 @@ namespace DRAVOLIA.Vision.Vissig
 			return items;
 		}
 
+		/// <summary>
+		/// Adds an EPICS demand of the given type (EpicsITDemand, EpicsPTDemand or EpicsPedDemand) under an
+		/// unused demand id to the signal group and shows it.
+		/// </summary>
+		/// <param name="demandType">The type of the demand.</param>
+		internal void AddDemand(Type demandType)
+		{
+			if (currentSignalGroup_ == null)
+			{
+				return;
+			}
+
+			int id = this.SignalControl.GetUnusedDemandNumber();
+			EpicsBaseDemand demand;
+			if (demandType == typeof(EpicsPTDemand))
+			{
+				demand = new EpicsPTDemand(id);
+			}
+			else if (demandType == typeof(EpicsPedDemand))
+			{
+				demand = new EpicsPedDemand(id);
+			}
+			else
+			{
+				demand = new EpicsITDemand(id);
+			}
+
+			if (this.CommandProcessor.AddCommand(this, new AddEpicsDemandCommand(demand, currentSignalGroup_)))
+			{
+				OnItemAdded(new ItemEventArgs(demand));
+				SelectItem(demand.GetType(), demand.Id);
+			}
+		}
+
 		#endregion
 
 
@@ -239,7 +273,8 @@ namespace DRAVOLIA.Vision.Vissig
 			int sig = ((SignalStateColumn)dataDefaultDurations_.Columns[e.ColumnIndex]).HeaderValue.Id;
 			DataGridViewRow row = dataDefaultDurations_.Rows[e.RowIndex];
 
-			int newValue = (int)(((float)e.FormattedValue) * 1000);
+			// Mono passes the parsed value (milliseconds) as the formatted value
+			int newValue = e.FormattedValue is int ? (int)e.FormattedValue : (int)(((float)e.FormattedValue) * 1000);
 
 			SignalStateSequence signalSequence = this.Configuration.GetSignalStateSequence(currentSignalGroup_.DefaultSignalSequence);
 

@@ -100,6 +100,16 @@ namespace DRAVOLIA.Vision.Vissig
 				+ ":";
 		}
 
+		/// <see cref="CommonView.GetAdditionalToolbarItems"/>
+		public override ICollection<ToolStripItem> GetAdditionalToolbarItems()
+		{
+			List<ToolStripItem> items = new List<ToolStripItem>();
+			ToolStripButton button = new ToolStripButton(this.Translate("New stage"), EmilIcons.GetIcon(EmilIconType.Add), new EventHandler(this.AddStage_Click));
+			button.DisplayStyle = ToolStripItemDisplayStyle.Image;
+			items.Add(button);
+			return items;
+		}
+
 		#endregion CommonView methods
 
 		#region Private methods
@@ -311,6 +321,29 @@ namespace DRAVOLIA.Vision.Vissig
 			this.dataAssignments_.Invalidate();
 			this.SetValidityOfItem(typeof(Stage), 0, dataAssignments_.ValidateStageActivationGrid(this.Configuration));
 			OnItemChanged(new ItemEventArgs(this.dataAssignments_.IntergreenMatrix));
+		}
+
+		/// <summary>
+		/// Creates a new stage in which every signal group is deactivated.
+		/// </summary>
+		/// <param name="sender">Ignored.</param>
+		/// <param name="e">Ignored.</param>
+		private void AddStage_Click(object sender, EventArgs e)
+		{
+			int id = this.SignalControl.GetUnusedNumber(new List<BaseObject>(this.SignalControl.Stages), 1);
+			Dictionary<int, StageActivation> activations = new Dictionary<int, StageActivation>();
+			foreach (SignalGroup signalGroup in this.SignalControl.SignalGroups)
+			{
+				activations.Add(signalGroup.Id, StageActivation.Off);
+			}
+
+			ICommand command = new AddStageCommand(this.SignalControl, this.Configuration, this.UserConfiguration, id, string.Empty, activations);
+			if (this.CommandProcessor.AddCommand(this, command))
+			{
+				this.LeaveView(false);
+				this.EnterView(0);
+				OnItemAdded(new ItemEventArgs(this.SignalControl.GetStage(id)));
+			}
 		}
 		#endregion Private methods
 	}

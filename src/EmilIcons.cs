@@ -76,8 +76,8 @@ namespace DRAVOLIA.Vision.Vissig
 				default:
 					return null;
 			}
-			ResourceManager rm = new ResourceManager("DRAVOLIA.Vision.Vissig.Properties.Resources", typeof(Resources).Assembly);
-			return (Bitmap)rm.GetObject(name);
+			ResourceManager rm = new ResourceManager("DRAVOLIA.Vision.Vissig.Properties.Resources", typeof(Properties.Resources).Assembly);
+			return (System.Drawing.Bitmap)rm.GetObject(name);
 		}
 	}
 

@@ -365,6 +365,17 @@ namespace DRAVOLIA.Vision.Vissig
 			isInitializing_ = false;
 		}
 
+		// Mono raises CellValidated before it stores the edited value (.NET after): store it first
+		protected override void OnCellValidated(DataGridViewCellEventArgs e)
+		{
+			DataGridViewCell cell = CurrentCell;
+			if (cell != null && cell.IsInEditMode && cell.RowIndex == e.RowIndex && cell.ColumnIndex == e.ColumnIndex)
+			{
+				cell.Value = cell.ParseFormattedValue(cell.EditedFormattedValue, cell.InheritedStyle, null, null);
+			}
+			base.OnCellValidated(e);
+		}
+
 		protected override void OnCellMouseEnter(DataGridViewCellEventArgs e)
 		{
 			base.OnCellMouseEnter(e);

@@ -5,21 +5,6 @@ using System.Drawing;
 using System.Windows.Forms;
 using System.Collections.Generic;
 
-using DRAVOLIA.Framework;
-using DRAVOLIA.HaCon.Communication.DataAccess.ConfigurationData;
-using DRAVOLIA.HaCon.Communication.DataAccess.ConfigurationData.ItemsContainer;
-using DRAVOLIA.HaCon.Communication.DataAccess.ConfigurationData.Plan;
-using DRAVOLIA.HaCon.Communication.DataAccess.ConfigurationData.ItemsContainer.SignalGroupParameters.Prioritization.Epics;
-using DRAVOLIA.HaCon.Communication.DataAccess;
-using DRAVOLIA.ITraffic.Commands;
-using DRAVOLIA.ITraffic.Framework;
-using DRAVOLIA.ITraffic.Helpers;
-using DRAVOLIA.ITraffic.Helpers.MessageTrace;
-using DRAVOLIA.ITraffic.Helpers.StringHelper;
-using DRAVOLIA.ITraffic.Plugins;
-using DRAVOLIA.ParameterTool.Vissig;
-using DRAVOLIA.ParameterTool.Vissig.Commands;
-using DRAVOLIA.ParameterTool.Vissig.UserInterfaceControl;
 
 namespace DRAVOLIA.Vision.Vissig
 {

@@ -5,6 +5,8 @@ namespace DRAVOLIA.Vision.Vissig
 	[Flags]
 	public enum ExcelCellBorders
 	{
+		None = 0,
+		Default = None,
 		Bottom = 1,
 		Left = 2,
 		Right = 4,

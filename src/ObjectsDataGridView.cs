@@ -669,6 +669,16 @@ namespace DRAVOLIA.Vision.Vissig
             base.OnCellValidating(e);
         }
 
+        // Mono parses an edited id before CellValidating and reports a non-number as a data error: give the validation's message
+        protected override void OnDataError(bool displayErrorDialogIfNoHandler, DataGridViewDataErrorEventArgs e)
+        {
+            if (e.ColumnIndex == 1 && e.RowIndex >= 0 && (e.Context & DataGridViewDataErrorContexts.Commit) != 0)
+            {
+                Rows[e.RowIndex].ErrorText = Translator.Translate("The id should be a number.");
+            }
+            base.OnDataError(displayErrorDialogIfNoHandler, e);
+        }
+
         protected override void OnCellValidated(DataGridViewCellEventArgs e)
         {
             base.OnCellValidated(e);

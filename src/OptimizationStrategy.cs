@@ -1,4 +1,3 @@
-using DRAVOLIA.Vision.Balance;
 
 namespace DRAVOLIA.Vision.Vissig
 {

@@ -67,6 +67,12 @@ namespace DRAVOLIA.Vision.Vissig
         {
             epicsStageParameters_ = new List<EpicsStageParameter>();
 
+            // Remember all old parameters (before the minimum lengths are set to 0).
+            foreach (EpicsStageParameter epicsStageParameter in signalProgram_.EpicsStageParameters)
+            {
+                epicsStageParameters_.Add((EpicsStageParameter) epicsStageParameter.Clone());
+            }
+
             // Special case minimum lengths: Otherwise the epics stage parameters might not
             // be reset correctly.
             if (columnIndex_ < 0
@@ -82,11 +88,8 @@ namespace DRAVOLIA.Vision.Vissig
                 }
             }
          
-            // Remember all old parameters.
             foreach (EpicsStageParameter epicsStageParameter in signalProgram_.EpicsStageParameters)
             {
-                epicsStageParameters_.Add((EpicsStageParameter) epicsStageParameter.Clone());
-
                 // Now set the new parameters.
                 epicsStageParameter.SetDefaultParameters(true
                                                        , columnIndex_);

@@ -63,6 +63,8 @@ namespace DRAVOLIA.Vision.Vissig
 			writer_ = XmlWriter.Create(fileName, settings);
 			writer_.WriteStartDocument();
 			writer_.WriteStartElement("svg", SVGNS);
+			writer_.WriteAttributeString("width", width_.ToString(numberFormat_));
+			writer_.WriteAttributeString("height", height_.ToString(numberFormat_));
 			bitmap_ = new System.Drawing.Bitmap(width_, height_);
 		}
 

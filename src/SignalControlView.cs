@@ -61,6 +61,7 @@ namespace DRAVOLIA.Vision.Vissig
             lblFrequency_.Text = Translate("Controller Frequency") + ":";
             lblEpicsTimeHorizon_.Text = DoBalanceTranslation("EPICS Time Horizon [s]") + ":";
             lblEpicsLogLevel_.Text = DoBalanceTranslation("EPICS Log Level") + ":";
+            cmbEpicsLogLevel_.Items.Clear();
             cmbEpicsLogLevel_.Items.Add(new DescriptorItem<int>(DoBalanceTranslation("0 - no logs"), 0));
             cmbEpicsLogLevel_.Items.Add(new DescriptorItem<int>(DoBalanceTranslation("1 - main logs (for Web-GUI)"), 1));
             cmbEpicsLogLevel_.Items.Add(new DescriptorItem<int>(DoBalanceTranslation("2 - base-result logs"), 2));

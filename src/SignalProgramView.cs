@@ -1,9 +1,6 @@
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Windows.Forms;
-using DRAVOLIA.Utils;
-using DRAVOLIA.Vissig;
-using DRAVOLIA.Vissig.Exporters.SignalGroupBasedSignalPrograms;
 
 namespace DRAVOLIA.Vision.Vissig
 {
@@ -299,7 +296,7 @@ namespace DRAVOLIA.Vision.Vissig
 		/// </summary>
 		private void InitializeComponent()
 		{
-		    this.dataSignalPrograms_ = new DRAVOLIA.Vision.Vissig.ObjectsDataGridView<DRAVOLIA.Vissig.SignalGroupBasedSignalProgram>();
+		    this.dataSignalPrograms_ = new DRAVOLIA.Vision.Vissig.ObjectsDataGridView<DRAVOLIA.Vision.Vissig.SignalGroupBasedSignalProgram>();
 		    ((System.ComponentModel.ISupportInitialize)(this.dataSignalPrograms_)).BeginInit();
 		    this.SuspendLayout();
 		    // 

@@ -128,7 +128,8 @@ namespace DRAVOLIA.Vision.Vissig
 		{
 			base.InitializeEditingControl(rowIndex, initialFormattedValue, dataGridViewCellStyle);
 			SignalProgramStyle style = ((SignalProgramStyleDataGridView) DataGridView).Style;
-			((NumericTextBoxDataGridViewEditingControl) DataGridView.EditingControl).Value = (decimal) (float) FormattedValue;
+			// Mono's text box cell puts its own text box in (not EditType): set the text the editing control's Value sets
+			DataGridView.EditingControl.Text = ((decimal) (float) FormattedValue).ToString();
 		}
 
 		protected override object GetFormattedValue(object value, int rowIndex, ref DataGridViewCellStyle cellStyle, TypeConverter valueTypeConverter, TypeConverter formattedValueTypeConverter, DataGridViewDataErrorContexts context)

@@ -5,11 +5,7 @@ using System.Drawing.Design;
 using System.Drawing.Printing;
 using System.Windows.Forms.VisualStyles;
 using System.Xml.Serialization;
-using DRAVOLIA.Rex;
 using DRAVOLIA.Vision.Vissig;
-using DRAVOLIA.Vision.Vissig.Report;
-using ViaHelperFunctions.UnmanagedCodeInterface;
-using DRAVOLIA.Vision.TMS;
 
 namespace DRAVOLIA.Vision.Vissig
 {

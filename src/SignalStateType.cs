@@ -11,6 +11,12 @@ namespace DRAVOLIA.Vision.Vissig
 		FlashingRed,
 		FlashingAmber,
 		Off,
-		AllRed
+		AllRed,
+		Yellow = Amber,
+		RedYellow = RedAmber,
+		PedWalk = 10,
+		PedInterGreen,
+		PedXYellow,
+		PedInterYellow
 	}
 }

@@ -1032,11 +1032,12 @@ namespace DRAVOLIA.Vision.Vissig {
             sp.Name = Name;
 
             foreach (BaseSignalGroupProgram sgp in SignalGroupPrograms) {
-                new SignalGroupSignalProgram(sp, id) {
+                SignalGroupSignalProgram signalGroupProgram = new SignalGroupSignalProgram(sp, sgp.Id) {
                     SignalSequence = sgp.SignalSequence,
                     SignalStates = (SignalStateList)sgp.SignalStates.Clone()
-                }.ComputeCommandsFromStates(configuration.GetSignalStateSequence(sgp.SignalSequence));
-                sp.AddSignalGroupProgram(sgp);
+                };
+                signalGroupProgram.ComputeCommandsFromStates(configuration.GetSignalStateSequence(sgp.SignalSequence));
+                sp.AddSignalGroupProgram(signalGroupProgram);
             }
             return sp;
         }

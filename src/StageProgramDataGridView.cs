@@ -27,6 +27,12 @@ namespace DRAVOLIA.Vision.Vissig
 			// separators, new menu items
 			menu.Items.Add(new ToolStripSeparator());
 
+			// create a signal program from the stage program
+			ToolStripMenuItem createSignalProgramMenu = new ToolStripMenuItem(Translator.Translate("Create signal program"),
+				null, new EventHandler(ContextMenuItem_Clicked), "createSignalProgramMenu");
+			createSignalProgramMenu.Tag = new MenuItemTag("Create signal program", false,
+				new ObjectIndexEventHandler(CreateSignalProgramMenuItem_Click));
+			menu.Items.Add(createSignalProgramMenu);
 
 			// consider the offset on global time axis
 			ToolStripMenuItem considerOffsetOnXAxisLabels = new ToolStripMenuItem(Translator.Translate("Time axis global (with offset)"),

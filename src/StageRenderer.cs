@@ -4,6 +4,7 @@ using System.Drawing;
 using System.Drawing.Drawing2D;
 using DRAVOLIA.Vision.Vissig.Utils;
 using Line=DRAVOLIA.Vision.Vissig.Utils.Line;
+using Matrix=System.Drawing.Drawing2D.Matrix;
 
 namespace DRAVOLIA.Vision.Vissig
 {

@@ -262,7 +262,7 @@ namespace DRAVOLIA.Vision.Vissig
     {
       // call the Location instead of CodeBase because the dll should be in the same directory than the vissig.dll:
       string path = Assembly.GetExecutingAssembly().Location;
-      path = path.Substring( 0, path.LastIndexOf( "\\" ) + 1 );
+      path = path.Substring( 0, path.LastIndexOf( Path.DirectorySeparatorChar ) + 1 );
 
       string filename = path + @"vissig_literals.txt";
       StreamReader r = null;

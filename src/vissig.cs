@@ -23,13 +23,13 @@ namespace DRAVOLIA.Vision.Vissig
 
         public ExcelWorkbook()
         {
-            tempLocation_ = Environment.GetEnvironmentVariable("TEMP") + @"\" + Guid.NewGuid().ToString();
-            Directory.CreateDirectory(tempLocation_ + @"\_rels");
-            Directory.CreateDirectory(tempLocation_ + @"\docProps");
-            Directory.CreateDirectory(tempLocation_ + @"\xl");
-            Directory.CreateDirectory(tempLocation_ + @"\xl\_rels");
-            Directory.CreateDirectory(tempLocation_ + @"\xl\theme");
-            Directory.CreateDirectory(tempLocation_ + @"\xl\worksheets");
+            tempLocation_ = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
+            Directory.CreateDirectory(Path.Combine(tempLocation_, "_rels"));
+            Directory.CreateDirectory(Path.Combine(tempLocation_, "docProps"));
+            Directory.CreateDirectory(Path.Combine(tempLocation_, "xl"));
+            Directory.CreateDirectory(Path.Combine(tempLocation_, "xl", "_rels"));
+            Directory.CreateDirectory(Path.Combine(tempLocation_, "xl", "theme"));
+            Directory.CreateDirectory(Path.Combine(tempLocation_, "xl", "worksheets"));
 
             xmlSettings_ = new XmlWriterSettings();
             xmlSettings_.Indent = true;
@@ -81,7 +81,7 @@ namespace DRAVOLIA.Vision.Vissig
 
         private void CreateContentType()
         {
-            using (XmlWriter writer = XmlWriter.Create(tempLocation_ + @"\[Content_Types].xml", xmlSettings_))
+            using (XmlWriter writer = XmlWriter.Create(Path.Combine(tempLocation_, "[Content_Types].xml"), xmlSettings_))
             {
                 writer.WriteStartDocument();
                 writer.WriteStartElement("Types", "http://schemas.openxmlformats.org/package/2006/content-types");
@@ -133,7 +133,7 @@ namespace DRAVOLIA.Vision.Vissig
         private void CreateWorkbook()
         {
             //create the file that links the parts together
-            using (XmlWriter writer = XmlWriter.Create(tempLocation_ + @"\_rels\.rels", xmlSettings_))
+            using (XmlWriter writer = XmlWriter.Create(Path.Combine(tempLocation_, "_rels", ".rels"), xmlSettings_))
             {
                 writer.WriteStartDocument();
                 writer.WriteStartElement("Relationships", "http://schemas.openxmlformats.org/package/2006/relationships");
@@ -156,7 +156,7 @@ namespace DRAVOLIA.Vision.Vissig
             }
 
             //create the workbook.xml file
-            using (XmlWriter writer = XmlWriter.Create(tempLocation_ + @"\xl\workbook.xml", xmlSettings_))
+            using (XmlWriter writer = XmlWriter.Create(Path.Combine(tempLocation_, "xl", "workbook.xml"), xmlSettings_))
             {
                 writer.WriteStartDocument();
                 writer.WriteStartElement("workbook", "http://schemas.openxmlformats.org/spreadsheetml/2006/main");
@@ -194,7 +194,7 @@ namespace DRAVOLIA.Vision.Vissig
             }
 
             //create the workbook.xml.rels file
-            using (XmlWriter writer = XmlWriter.Create(tempLocation_ + @"\xl\_rels\workbook.xml.rels", xmlSettings_))
+            using (XmlWriter writer = XmlWriter.Create(Path.Combine(tempLocation_, "xl", "_rels", "workbook.xml.rels"), xmlSettings_))
             {
                 writer.WriteStartDocument();
                 writer.WriteStartElement("Relationships", "http://schemas.openxmlformats.org/package/2006/relationships");
@@ -233,7 +233,7 @@ namespace DRAVOLIA.Vision.Vissig
 
         private void CreateSharedStrings()
         {
-            using (XmlWriter writer = XmlWriter.Create(tempLocation_ + @"\xl\sharedStrings.xml", xmlSettings_))
+            using (XmlWriter writer = XmlWriter.Create(Path.Combine(tempLocation_, "xl", "sharedStrings.xml"), xmlSettings_))
             {
                 writer.WriteStartDocument();
 
@@ -285,7 +285,7 @@ namespace DRAVOLIA.Vision.Vissig
 
         private void CreateStyles()
         {
-            using (XmlWriter writer = XmlWriter.Create(tempLocation_ + @"\xl\styles.xml", xmlSettings_))
+            using (XmlWriter writer = XmlWriter.Create(Path.Combine(tempLocation_, "xl", "styles.xml"), xmlSettings_))
             {
                 writer.WriteStartDocument();
                 writer.WriteStartElement("styleSheet", "http://schemas.openxmlformats.org/spreadsheetml/2006/main");
@@ -503,7 +503,7 @@ namespace DRAVOLIA.Vision.Vissig
 
         private void CreateDocumentProperties()
         {
-            using (XmlWriter writer = XmlWriter.Create(tempLocation_ + @"\docProps\app.xml", xmlSettings_))
+            using (XmlWriter writer = XmlWriter.Create(Path.Combine(tempLocation_, "docProps", "app.xml"), xmlSettings_))
             {
                 writer.WriteStartDocument();
                 writer.WriteStartElement("Properties", "http://schemas.openxmlformats.org/officeDocument/2006/extended-properties");
@@ -749,7 +749,7 @@ namespace DRAVOLIA.Vision.Vissig
                 return false;
             }
 
-            writer_ = XmlWriter.Create(workbook_.TempLocation + @"\xl\worksheets\" + FileName, workbook_.XmlSettings);
+            writer_ = XmlWriter.Create(Path.Combine(workbook_.TempLocation, "xl", "worksheets", FileName), workbook_.XmlSettings);
 
             writer_.WriteStartDocument();
             writer_.WriteStartElement("worksheet", "http://schemas.openxmlformats.org/spreadsheetml/2006/main");

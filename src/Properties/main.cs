@@ -17,6 +17,7 @@ using ICSharpCode.SharpZipLib.Zip;
 
 namespace DRAVOLIA.Vision.Vissig.Properties
 {
+    using Bitmap = System.Drawing.Bitmap;
     [DebuggerNonUserCode]
     [GeneratedCode("System.Resources.Tools.StronglyTypedResourceBuilder", "15.0.0.0")]
     internal class Resources
@@ -347,15 +348,9 @@ namespace DRAVOLIA.Vision.Vissig
         All = 255
     }
 
-    public delegate void CopyObjectEventHandler<T>(object sender, CopyObjectRowEventArgs<T> args);
-
     public delegate void CreateDailySignalProgramItemEventHandler(object sender, CreateDailySignalProgramItemEventArgs args);
 
     internal delegate void CreateInterstageEventHandler(object sender, CreateInterstageEventArgs e);
-
-    public delegate void CreateObjectEventHandler<T>(object sender, CreateObjectEventArgs<T> args, int id);
-
-    public delegate void CreatingOrCopyingObjectEventHandler(object sender, GetIdEventArgs args);
 
     public delegate void DailySignalProgramItemEventHandler(object sender, DailySignalProgramItemRowEventArgs args);
 

@@ -1,4 +1,3 @@
-using DRAVOLIA.Internal;
 
 namespace DRAVOLIA.Vision
 {

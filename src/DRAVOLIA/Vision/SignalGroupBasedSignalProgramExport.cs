@@ -2,8 +2,6 @@ using System;
 using System.IO;
 using System.Drawing;
 using System.Windows.Forms;
-using Vector = DRAVOLIA.Framework.Vector;
-using DRAVOLIA.Internal;
 
 namespace DRAVOLIA.Vision
 {
@@ -114,7 +112,9 @@ namespace DRAVOLIA.Vision
 						Rectangle timeRectangle = new Rectangle(maxBarWidth + mainGap, yLineIndex, cycleWidth, timeFooterHeight);
 						renderer_.PaintXAxis(style_, graphics, timeRectangle, timeRectangle, mainFont, false, Color.White);
 						
-						CloseGraphicContext(graphics);
+						if (!CloseGraphicContext(graphics)) {
+							WriteLogMessage(MessagePriority.Error, Translator.Translate("An error occurred while exporting the signal program: ") + FileName);
+						}
 					} catch (System.Exception ex) {
 						WriteLogMessage(MessagePriority.Error, Translator.Translate("An error occurred while exporting the signal program: ") + ex.Message);
 					}

@@ -1,0 +1,4 @@
+namespace DRAVOLIA.Vision.Vissig
+{
+	public delegate void InformationEventHandler(object sender, InformationEventArgs e);
+}

@@ -1,0 +1,200 @@
+using System;
+using System.Collections.Generic;
+
+namespace DRAVOLIA.Vision.Vissig {
+    /// <summary>
+    /// The program of one signal group in a signal group based signal program (<see cref="SignalProgram"/>):
+    /// switching commands (the begin of each variable state) and fixed duration states, repeating every cycle.
+    /// </summary>
+    [Serializable]
+    public class SignalGroupSignalProgram : BaseSignalGroupProgram {
+        /// <summary>
+        /// Initializes a new instance of the <see cref="SignalGroupSignalProgram"/> class.
+        /// </summary>
+        /// <param name="parent">The signal program the signal group program belongs to.</param>
+        /// <param name="id">The id of the signal group.</param>
+        public SignalGroupSignalProgram(BaseSignalProgram parent, int id)
+            : base(parent, id) {
+        }
+
+        /// <summary>
+        /// Initializes the program with the default durations: the open states of the sequence begin at second 0 and last
+        /// their default durations, the fixed states follow, the red state fills the rest of the cycle.
+        /// A permanent sequence shows its state the whole cycle.
+        /// </summary>
+        /// <param name="sequence">The signal state sequence; null for the sequence of the program.</param>
+        public override void InitializeDefault(SignalControl signalControl, Configuration configuration, SignalStateSequence sequence) {
+            if (sequence == null) {
+                sequence = configuration.GetSignalStateSequence(signalSequence_);
+            }
+            SignalGroup signalGroup = signalControl.GetSignalGroup(id_);
+            SignalState greenState = sequence.GetGreenState();
+            SignalState redState = sequence.GetRedState();
+            if (sequence.IsPermanentSequence() || greenState == null || redState == null) {
+                InitializePermanent(sequence, signalGroup);
+                return;
+            }
+
+            int openDuration = 0;
+            foreach (SignalState state in sequence.SignalStates) {
+                if (!state.IsClosed) {
+                    openDuration += GetDefaultDuration(state, sequence, signalGroup);
+                }
+            }
+            openDuration = Math.Max(0, Math.Min(openDuration, GetMaximalOpenDuration(sequence, signalGroup)));
+            SetOpenInterval(sequence, signalGroup, 0, openDuration);
+        }
+
+        /// <summary>
+        /// Initializes the program so that the signal group is open during the longest of the reserves (the times free of
+        /// intergreen conflicts, see <see cref="SignalGroupBasedSignalProgram.GetReserveTimes"/>), leaving room for the closed
+        /// fixed states and the minimal red time. Without reserves the default program is set.
+        /// </summary>
+        /// <param name="sequence">The signal state sequence; null for the sequence of the program.</param>
+        /// <param name="reserves">The reserve intervals within the cycle.</param>
+        public override void InitializeOptimal(SignalControl signalControl, Configuration configuration, SignalStateSequence sequence, IntervalList reserves) {
+            if (sequence == null) {
+                sequence = configuration.GetSignalStateSequence(signalSequence_);
+            }
+            SignalGroup signalGroup = signalControl.GetSignalGroup(id_);
+            SignalState greenState = sequence.GetGreenState();
+            SignalState redState = sequence.GetRedState();
+            if (sequence.IsPermanentSequence() || greenState == null || redState == null) {
+                InitializePermanent(sequence, signalGroup);
+                return;
+            }
+
+            int cycleTime = parent_.CycleTime;
+            List<IntervalItem> items = new List<IntervalItem>();
+            if (reserves != null) {
+                foreach (IntervalItem item in reserves) {
+                    int begin = Math.Max(0, item.Begin);
+                    int end = Math.Min(cycleTime, item.End);
+                    if (end > begin) {
+                        items.Add(new IntervalItem(begin, end));
+                    }
+                }
+            }
+            items.Sort(delegate(IntervalItem lhs, IntervalItem rhs) { return lhs.Begin.CompareTo(rhs.Begin); });
+
+            int bestBegin = 0;
+            int bestLength = 0;
+            for (int i = 0; i < items.Count; i++) {
+                int length = items[i].End - items[i].Begin;
+                // A reserve at the end of the cycle continues with the one at its begin.
+                if (parent_.IsCycle && i > 0 && i == items.Count - 1 && items[i].End == cycleTime && items[0].Begin == 0) {
+                    length += items[0].End - items[0].Begin;
+                }
+                if (length > bestLength) {
+                    bestBegin = items[i].Begin;
+                    bestLength = length;
+                }
+            }
+            if (bestLength <= 0) {
+                InitializeDefault(signalControl, configuration, sequence);
+                return;
+            }
+
+            int openAfterGreen, closedAfterGreen, openAfterRed, closedAfterRed;
+            SumFixedStatesAfter(sequence, greenState, signalGroup, out openAfterGreen, out closedAfterGreen);
+            SumFixedStatesAfter(sequence, redState, signalGroup, out openAfterRed, out closedAfterRed);
+            int openDuration = Math.Max(Math.Min(bestLength, GetMaximalOpenDuration(sequence, signalGroup)), openAfterRed + openAfterGreen);
+            SetOpenInterval(sequence, signalGroup, bestBegin, bestBegin + openDuration);
+        }
+
+        /// <summary>
+        /// Checks whether the signal group shows its green state more than once a cycle.
+        /// </summary>
+        public override bool HasSecondGreenTime(SignalStateSequence sequence) {
+            SignalState greenState = sequence.GetGreenState();
+            if (greenState == null) {
+                return false;
+            }
+            SignalStateList states = ComputeStatesFromCommands(sequence);
+            if (states == null) {
+                return false;
+            }
+            int count = 0;
+            foreach (SignalStatePair pair in states) {
+                if (pair.State == greenState.Display) {
+                    count++;
+                }
+            }
+            return count > 1;
+        }
+
+        /// <summary>
+        /// Sets the commands for one open interval [begin, end] (modulo the cycle time): the green state begins after the open
+        /// fixed states that precede it, the red state begins after the closed fixed states that follow the open interval.
+        /// </summary>
+        private void SetOpenInterval(SignalStateSequence sequence, SignalGroup signalGroup, int begin, int end) {
+            int openAfterGreen, closedAfterGreen, openAfterRed, closedAfterRed;
+            SumFixedStatesAfter(sequence, sequence.GetGreenState(), signalGroup, out openAfterGreen, out closedAfterGreen);
+            SumFixedStatesAfter(sequence, sequence.GetRedState(), signalGroup, out openAfterRed, out closedAfterRed);
+
+            int cycleTime = parent_.CycleTime;
+            Reset();
+            AddDefaultFixedStates(sequence, signalGroup);
+            AddCommand(new SignalStatePair(sequence.GetGreenState().Display, Modulo(begin + openAfterRed, cycleTime)));
+            AddCommand(new SignalStatePair(sequence.GetRedState().Display, Modulo(end + closedAfterGreen, cycleTime)));
+            ComputeStatesFromCommands(sequence);
+        }
+
+        /// <summary>
+        /// Sets the program of a permanent sequence: its (first) state the whole cycle.
+        /// </summary>
+        private void InitializePermanent(SignalStateSequence sequence, SignalGroup signalGroup) {
+            Reset();
+            AddDefaultFixedStates(sequence, signalGroup);
+            if (sequence.SignalStates.Count > 0) {
+                AddCommand(new SignalStatePair(sequence.SignalStates[0].Display, 0));
+            }
+            ComputeStatesFromCommands(sequence);
+        }
+
+        /// <summary>
+        /// The longest open time a cycle allows: the cycle time less the closed fixed states and the minimal red time.
+        /// </summary>
+        private int GetMaximalOpenDuration(SignalStateSequence sequence, SignalGroup signalGroup) {
+            int openAfterGreen, closedAfterGreen, openAfterRed, closedAfterRed;
+            SumFixedStatesAfter(sequence, sequence.GetGreenState(), signalGroup, out openAfterGreen, out closedAfterGreen);
+            SumFixedStatesAfter(sequence, sequence.GetRedState(), signalGroup, out openAfterRed, out closedAfterRed);
+            int minimalRed = GetDefaultDuration(sequence.GetRedState(), sequence, signalGroup);
+            return parent_.CycleTime - closedAfterGreen - closedAfterRed - minimalRed;
+        }
+
+        private void AddDefaultFixedStates(SignalStateSequence sequence, SignalGroup signalGroup) {
+            foreach (SignalState state in sequence.SignalStates) {
+                if (state.IsFixedDuration) {
+                    AddFixedState(new SignalStatePair(state.Display, GetDefaultDuration(state, sequence, signalGroup)));
+                }
+            }
+        }
+
+        /// <summary>
+        /// Sums the default durations of the fixed states that follow a state up to the next variable state,
+        /// separately for open and closed ones.
+        /// </summary>
+        private static void SumFixedStatesAfter(SignalStateSequence sequence, SignalState from, SignalGroup signalGroup, out int openDuration, out int closedDuration) {
+            openDuration = 0;
+            closedDuration = 0;
+            SignalState state = sequence.GetFollowingState(from);
+            for (int i = 0; state != null && state.IsFixedDuration && i < sequence.SignalStates.Count; i++) {
+                if (state.IsClosed) {
+                    closedDuration += GetDefaultDuration(state, sequence, signalGroup);
+                } else {
+                    openDuration += GetDefaultDuration(state, sequence, signalGroup);
+                }
+                state = sequence.GetFollowingState(state);
+            }
+        }
+
+        private static int GetDefaultDuration(SignalState state, SignalStateSequence sequence, SignalGroup signalGroup) {
+            return (signalGroup == null) ? state.DefaultDuration : signalGroup.GetDefaultSignalStateLength(state.Display, sequence);
+        }
+
+        private static int Modulo(int time, int cycleTime) {
+            return (cycleTime <= 0) ? time : ((time % cycleTime) + cycleTime) % cycleTime;
+        }
+    }
+}

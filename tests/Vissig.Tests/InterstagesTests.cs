@@ -1,0 +1,298 @@
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using System.Windows.Forms;
+using Xunit;
+
+namespace DRAVOLIA.Vision.Vissig.Tests
+{
+	/// <summary>
+	/// Issue 7: the interstages from MainForm's tree (EditInterstageView with InterstageProgramDataGridView),
+	/// the interstage computation (InterstageCalculation) and the extraction from a signal program (InterstageExtractor).
+	/// </summary>
+	public class InterstagesTests
+	{
+		[Fact]
+		public void ViewRecalculatesAndChangesTheLengthUndoably()
+		{
+			using (TestFrame frame = CreateFrame())
+			{
+				InterstageProgram program = frame.SignalControl.GetInterstageProgram(1);
+				EditInterstageView view = frame.Open<EditInterstageView>(1);
+				Assert.Equal(4, Field<InterstageProgramDataGridView>(view, "dataInterstage_").Rows.Count);
+				NumericUpDown numEnd = Field<NumericUpDown>(view, "numEnd_");
+				Assert.Equal(6.0M, numEnd.Value);
+
+				// 2 -> 3 now needs 8 s: recalculating moves the green start of 3
+				SetIntergreen(frame, 2, 3, 8000);
+				Field<Button>(view, "btnRecalculate_").PerformClick();
+				Assert.Equal(8000, program.CycleTime);
+				Assert.Equal(8000, GreenStart(frame, program, 3));
+				Assert.Equal(8.0M, numEnd.Value);
+
+				// 2 s longer: the switches stay, the states into the next stage run longer
+				numEnd.Value = 10.0M;
+				Invoke(numEnd, "OnLeave", EventArgs.Empty);
+				Assert.Equal(10000, program.CycleTime);
+				Assert.Equal(8000, GreenStart(frame, program, 3));
+				Assert.Equal(4000, GreenStart(frame, program, 4));
+				Assert.Equal(new[] { 0, 3000, 7000 }, Timeline(frame, program, 1));
+
+				frame.Undo();
+				Assert.Equal(8000, program.CycleTime);
+				Assert.Equal(8.0M, Field<NumericUpDown>(frame.Form.CurrentView, "numEnd_").Value);
+				frame.Undo();
+				Assert.Equal(6000, program.CycleTime);
+				Assert.Equal(6000, GreenStart(frame, program, 3));
+			}
+		}
+
+		[Fact]
+		public void ShorteningBeforeTheLastSwitchIsRefused()
+		{
+			using (TestFrame frame = CreateFrame())
+			{
+				InterstageProgram program = frame.SignalControl.GetInterstageProgram(1);
+				EditInterstageView view = frame.Open<EditInterstageView>(1);
+				NumericUpDown numEnd = Field<NumericUpDown>(view, "numEnd_");
+				numEnd.Value = 5.0M;
+				Assert.NotEqual(System.Drawing.SystemColors.Window, numEnd.BackColor);
+
+				Configuration configuration = frame.Form.Configuration;
+				Assert.False(frame.Do(new ChangeCycleTimeInInterstageProgramCommand(configuration, frame.SignalControl, 1, 0, 5000)));
+				Assert.False(frame.Do(new ChangeCycleTimeInInterstageProgramCommand(configuration, frame.SignalControl, 1, 1000, 6000)));
+				Assert.Equal(6000, program.CycleTime);
+				Assert.True(frame.Do(new ChangeCycleTimeInInterstageProgramCommand(configuration, frame.SignalControl, 1, -2000, 6000)));
+				Assert.Equal(8000, program.CycleTime);
+				Assert.Equal(new[] { 2000, 3000, 3000 }, Timeline(frame, program, 1));
+				Assert.Equal(8000, GreenStart(frame, program, 3));
+			}
+		}
+
+		[Fact]
+		public void DraggingASwitchInTheGridChangesTheProgramAndShowsTheIntergreenViolation()
+		{
+			using (TestFrame frame = CreateFrame())
+			{
+				InterstageProgram program = frame.SignalControl.GetInterstageProgram(1);
+				EditInterstageView view = frame.Open<EditInterstageView>(1);
+				InterstageProgramDataGridView grid = Field<InterstageProgramDataGridView>(view, "dataInterstage_");
+
+				// the switch of 4 from red to red/amber at 3 s, dragged to 2 s: green at 3 s, 1 s too early after 1
+				DataGridViewRow row = grid.Rows[3];
+				Drag(grid, row.Index, 3000, 2000, program.CycleTime);
+				Assert.Equal(3000, GreenStart(frame, program, 4));
+				Assert.Equal(new[] { 2000, 1000, 3000 }, Timeline(frame, program, 4));
+				Assert.Contains(Translator.Translate("Intergreen violated."), row.ErrorText);
+
+				frame.Undo();
+				Assert.Equal(4000, GreenStart(frame, program, 4));
+				Assert.Equal(string.Empty, Field<InterstageProgramDataGridView>(frame.Form.CurrentView, "dataInterstage_").Rows[3].ErrorText);
+			}
+		}
+
+		[Fact]
+		public void ActivationsAreSetWhereTheInterstageLeadsToNoStage()
+		{
+			using (TestFrame frame = CreateFrame())
+			{
+				InterstageProgram program = frame.SignalControl.GetInterstageProgram(1);
+				EditInterstageView view = frame.Open<EditInterstageView>(1);
+				InterstageProgramDataGridView grid = Field<InterstageProgramDataGridView>(view, "dataInterstage_");
+				SignalStateSequence sequence = frame.Form.Configuration.GetSignalStateSequence(SignalStateSequence.GERMANY_CAR);
+
+				// with a 'to' stage, the activations at the end are the stage's
+				Invoke(grid, "OnToStageActivationClicked", new ObjectIndexEventArgs(4));
+				Assert.Equal(StageActivation.On, ((SignalGroupInterstageProgram)program.GetSignalGroupProgram(4)).GetToStageActivation(sequence));
+
+				Field<ComboBox>(view, "cmbToStage_").SelectedIndex = 0;
+				Assert.Equal(0, program.ToStage);
+				Invoke(grid, "OnToStageActivationClicked", new ObjectIndexEventArgs(4));
+				Assert.Equal(StageActivation.Off, ((SignalGroupInterstageProgram)program.GetSignalGroupProgram(4)).GetToStageActivation(sequence));
+				Assert.Equal(6000, program.CycleTime);
+
+				// off -> on again: with a known 'from' activation the end can not be unknown
+				Invoke(grid, "OnToStageActivationClicked", new ObjectIndexEventArgs(4));
+				Assert.Equal(StageActivation.On, ((SignalGroupInterstageProgram)program.GetSignalGroupProgram(4)).GetToStageActivation(sequence));
+
+				frame.Undo();
+				Assert.Equal(StageActivation.Off, ((SignalGroupInterstageProgram)program.GetSignalGroupProgram(4)).GetToStageActivation(sequence));
+				frame.Undo();
+				frame.Undo();
+				Assert.Equal(2, program.ToStage);
+				Assert.Equal(StageActivation.On, ((SignalGroupInterstageProgram)program.GetSignalGroupProgram(4)).GetToStageActivation(sequence));
+			}
+		}
+
+		[Fact]
+		public void ComputedInterstageRespectsIntergreensAndMinimumDurations()
+		{
+			using (TestFrame frame = CreateFrame())
+			{
+				SignalControl signalControl = frame.SignalControl;
+				InterstageProgram program = signalControl.GetInterstageProgram(1);
+
+				// clearing 1 and 2 green up to 0, amber 3 s; entering 3 and 4 red/amber 1 s, green from the intergreen on
+				Assert.Equal(new[] { 0, 3000, 3000 }, Timeline(frame, program, 2));
+				Assert.Equal(new[] { 5000, 1000, 0 }, Timeline(frame, program, 3));
+				Assert.Equal(new[] { 3000, 1000, 2000 }, Timeline(frame, program, 4));
+				foreach (IntergreenItem item in signalControl.GetIntergreenMatrix(1).Items)
+				{
+					Assert.True(GreenStart(frame, program, item.EnteringSg) >= item.Time);
+				}
+				Assert.Equal(6000, program.CycleTime);
+
+				// with minimum durations the entering greens last their minimum (5 s) within the interstage
+				Assert.True(frame.Do(new ChangeUsingMinDurationsCommand(signalControl, true)));
+				Assert.True(frame.Do(new RecalculateOrChangeStagesInInterstageProgramCommand(signalControl, frame.Form.Configuration, frame.Form.UserConfiguration, 1)));
+				Assert.Equal(11000, program.CycleTime);
+				Assert.Equal(6000, GreenStart(frame, program, 3));
+				Assert.Equal(new[] { 0, 3000, 8000 }, Timeline(frame, program, 1));
+
+				// the slowest clearing decides: 1 -> 4 at 9 s
+				SetIntergreen(frame, 1, 4, 9000);
+				Assert.True(frame.Do(new RecalculateOrChangeStagesInInterstageProgramCommand(signalControl, frame.Form.Configuration, frame.Form.UserConfiguration, 1)));
+				Assert.Equal(9000, GreenStart(frame, program, 4));
+				Assert.Equal(14000, program.CycleTime);
+			}
+		}
+
+		[Fact]
+		public void ExtractionCopiesTheSignalProgramBetweenBeginAndEndAsOneStep()
+		{
+			using (TestFrame frame = CreateFrame())
+			{
+				SignalControl signalControl = frame.SignalControl;
+				Configuration configuration = frame.Form.Configuration;
+				SignalProgram signalProgram = signalControl.AddSignalProgram(1);
+				signalProgram.CycleTime = 60000;
+				for (int id = 1; id <= 4; id++)
+				{
+					BaseSignalGroupProgram signalGroupProgram = signalProgram.AddSignalGroupProgram(id, signalControl, configuration);
+					signalGroupProgram.SignalSequence = SignalStateSequence.GERMANY_CAR;
+					signalGroupProgram.AddFixedState(new SignalStatePair((int)SignalStateType.RedAmber, 1000));
+					signalGroupProgram.AddFixedState(new SignalStatePair(SignalState.AMBER, 3000));
+					signalGroupProgram.AddCommand(new SignalStatePair(SignalState.GREEN, id <= 2 ? 56000 : 26000));
+					signalGroupProgram.AddCommand(new SignalStatePair(SignalState.RED, id <= 2 ? 23000 : 53000));
+				}
+
+				InterstageExtractor extractor = new InterstageExtractor(frame.Form.CommandProcessor, signalControl, configuration, frame.Form.UserConfiguration);
+				InterstageProgram program = extractor.ExtractInterstageProgram(frame.Form.CurrentView, signalProgram, 2, 20000, 26000);
+
+				Assert.NotNull(program);
+				Assert.Equal(1, program.FromStage);
+				Assert.Equal(2, program.ToStage);
+				Assert.Equal(6000, program.CycleTime);
+				Assert.Equal(6000, program.VirtualCycleTime);
+				Assert.Equal(new[] { 0, 3000, 3000 }, Timeline(frame, program, 1));
+				Assert.Equal(new[] { 5000, 1000, 0 }, Timeline(frame, program, 4));
+				Assert.Equal(2, signalControl.Stages.Count);
+
+				frame.Undo();
+				Assert.Null(signalControl.GetInterstageProgram(2));
+				Assert.NotNull(signalControl.GetInterstageProgram(1));
+			}
+		}
+
+		/// <summary>
+		/// The durations of the signal states of a signal group over the interstage, equal neighbours joined.
+		/// </summary>
+		private static int[] Timeline(TestFrame frame, InterstageProgram program, int signalGroupId)
+		{
+			SignalGroupInterstageProgram signalGroupProgram = (SignalGroupInterstageProgram)program.GetSignalGroupProgram(signalGroupId);
+			List<int> durations = new List<int>();
+			foreach (SignalStatePair pair in signalGroupProgram.GetTimeline(frame.Form.Configuration.GetSignalStateSequence(signalGroupProgram.SignalSequence)))
+			{
+				durations.Add(pair.Time);
+			}
+			return durations.ToArray();
+		}
+
+		/// <summary>
+		/// The time the green of a signal group begins in the interstage.
+		/// </summary>
+		private static int GreenStart(TestFrame frame, InterstageProgram program, int signalGroupId)
+		{
+			SignalGroupInterstageProgram signalGroupProgram = (SignalGroupInterstageProgram)program.GetSignalGroupProgram(signalGroupId);
+			int time = 0;
+			foreach (SignalStatePair pair in signalGroupProgram.GetTimeline(frame.Form.Configuration.GetSignalStateSequence(signalGroupProgram.SignalSequence)))
+			{
+				if (pair.State == SignalState.GREEN)
+				{
+					return time;
+				}
+				time += pair.Time;
+			}
+			return -1;
+		}
+
+		/// <summary>
+		/// Drags with the left button in the program cell of a row from one time of the interstage to another.
+		/// </summary>
+		private static void Drag(InterstageProgramDataGridView grid, int rowIndex, int fromTime, int toTime, int cycleTime)
+		{
+			int column = grid.Columns["colProgram_"].Index;
+			System.Drawing.Rectangle cell = grid.GetCellDisplayRectangle(column, rowIndex, false);
+			System.Drawing.RectangleF bounds = grid.Renderer.GetSignalGroupBounds(new System.Drawing.Rectangle(cell.Left, 0, cell.Width, cell.Height));
+			int y = cell.Top + cell.Height / 2;
+			Func<int, int> x = t => (int)Math.Round(bounds.Left + bounds.Width * t / cycleTime);
+			Invoke(grid, "OnMouseDown", new MouseEventArgs(MouseButtons.Left, 1, x(fromTime), y, 0));
+			Invoke(grid, "OnMouseMove", new MouseEventArgs(MouseButtons.Left, 0, x(toTime), y, 0));
+			Invoke(grid, "OnMouseUp", new MouseEventArgs(MouseButtons.Left, 1, x(toTime), y, 0));
+		}
+
+		private static void SetIntergreen(TestFrame frame, int clearing, int entering, int time)
+		{
+			IntergreenMatrix matrix = frame.SignalControl.GetIntergreenMatrix(1);
+			matrix.RemoveItem(matrix.GetItem(clearing, entering));
+			matrix.AddItem(new IntergreenItem(clearing, entering, time));
+		}
+
+		private static void Invoke(object target, string method, EventArgs args)
+		{
+			MethodInfo info = null;
+			for (Type type = target.GetType(); info == null; type = type.BaseType)
+			{
+				info = type.GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
+			}
+			info.Invoke(target, new object[] { args });
+			Application.DoEvents();
+		}
+
+		/// <summary>
+		/// Four signal groups: 1 and 2 green in stage 1, 3 and 4 green in stage 2; interstage 1 leads from stage 1 to stage 2.
+		/// </summary>
+		private static TestFrame CreateFrame()
+		{
+			TestFrame frame = new TestFrame(PackageType.Full);
+			SignalControl signalControl = frame.SignalControl;
+			for (int id = 1; id <= 4; id++)
+			{
+				signalControl.AddSignalGroup(id).Name = "K" + id;
+				signalControl.GetSignalGroup(id).DefaultSignalSequence = SignalStateSequence.GERMANY_CAR;
+			}
+			IntergreenMatrix matrix = signalControl.AddIntergreenMatrix(1);
+			matrix.AddItem(new IntergreenItem(1, 3, 5000));
+			matrix.AddItem(new IntergreenItem(1, 4, 4000));
+			matrix.AddItem(new IntergreenItem(2, 3, 6000));
+			matrix.AddItem(new IntergreenItem(2, 4, 3000));
+			signalControl.DefaultIntergreenMatrix = 1;
+			Stage stage1 = signalControl.AddStage(1);
+			Stage stage2 = signalControl.AddStage(2);
+			for (int id = 1; id <= 4; id++)
+			{
+				stage1.AddSignalGroupActivation(id, id <= 2 ? StageActivation.On : StageActivation.Off);
+				stage2.AddSignalGroupActivation(id, id <= 2 ? StageActivation.Off : StageActivation.On);
+			}
+			Assert.True(frame.Do(new AddInterstageProgramCommand(signalControl, frame.Form.Configuration, frame.Form.UserConfiguration, 1, "1-2", 1, 2)));
+			// the model was built behind the views: the tree shows it once rebuilt
+			typeof(MainForm).GetMethod("BuildNavigationTree", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(frame.Form, null);
+			return frame;
+		}
+
+		private static T Field<T>(object owner, string name)
+		{
+			return (T)owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(owner);
+		}
+	}
+}

@@ -1,0 +1,331 @@
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using System.Windows.Forms;
+using Xunit;
+
+namespace DRAVOLIA.Vision.Vissig.Tests
+{
+	/// <summary>
+	/// Issue 8: signal programs and stage programs from MainForm's tree (SignalProgramView, EditStageProgramView,
+	/// EditSignalProgramView), their commands and the editing logics of their grids.
+	/// </summary>
+	public class SignalProgramsTests
+	{
+		[Fact]
+		public void ListAddsCopiesRenamesAndRemovesSignalPrograms()
+		{
+			using (TestFrame frame = CreateFrame())
+			{
+				SignalProgramView view = frame.Open<SignalProgramView>();
+				ObjectsDataGridView<SignalGroupBasedSignalProgram> grid = Field<ObjectsDataGridView<SignalGroupBasedSignalProgram>>(view, "dataSignalPrograms_");
+
+				ClickToolbar(frame, "Add");
+				SignalProgram added = Assert.IsType<SignalProgram>(frame.SignalControl.GetSignalProgram(1));
+				Assert.Equal(60000, added.CycleTime);
+				Assert.Equal(1, added.Intergreens);
+				Assert.Equal(4, added.SignalGroupPrograms.Count);
+				Assert.NotNull(frame.FindNode<EditSignalProgramView>(1));
+
+				ClickToolbar(frame, "Duplicate");
+				Assert.NotSame(added, frame.SignalControl.GetSignalProgram(2));
+				Assert.Equal(added.Name, frame.SignalControl.GetSignalProgram(2).Name);
+
+				// an id another signal program has is refused, a free one renames
+				Assert.False(EditCell(grid, 0, 1, "2"));
+				Assert.Same(added, frame.SignalControl.GetSignalProgram(1));
+				Assert.True(EditCell(grid, 0, 1, "7"));
+				Assert.Same(added, frame.SignalControl.GetSignalProgram(7));
+				Assert.True(EditCell(grid, 0, 2, "Morning"));
+				Assert.Equal("Morning", added.Name);
+
+				grid.CurrentCell = grid.Rows[1].Cells[1];
+				ClickToolbar(frame, "Delete");
+				Assert.Null(frame.SignalControl.GetSignalProgram(2));
+				frame.Undo();
+				Assert.NotNull(frame.SignalControl.GetSignalProgram(2));
+				Assert.Equal(2, grid.Rows.Count);
+			}
+		}
+
+		[Fact]
+		public void StageProgramStretchesWithItsCycleTimeAndTakesAnOffset()
+		{
+			using (TestFrame frame = CreateFrame())
+			{
+				StageProgram program = CreateStageProgram(frame);
+				EditStageProgramView view = frame.Open<EditStageProgramView>(1);
+				Assert.Equal(new[] { 24000, 24000 }, StageDurations(frame, program));
+
+				Field<NumericUpDown>(view, "numCycleTime_").Value = 90;
+				Assert.Equal(90000, program.CycleTime);
+				Assert.Equal(new[] { 39000, 39000 }, StageDurations(frame, program));
+				Assert.Equal(new[] { 24000, 69000 }, InterstageTimes(program));
+
+				Field<NumericUpDown>(view, "numOffset_").Value = 5;
+				Assert.Equal(5000, program.Offset);
+
+				frame.Undo();
+				frame.Undo();
+				Assert.Equal(0, program.Offset);
+				Assert.Equal(60000, program.CycleTime);
+				Assert.Equal(new[] { 24000, 54000 }, InterstageTimes(program));
+			}
+		}
+
+		[Fact]
+		public void StageAreasMoveAndStagesStretchInTheGrid()
+		{
+			using (TestFrame frame = CreateFrame())
+			{
+				StageProgram program = CreateStageProgram(frame);
+				EditStageProgramView view = frame.Open<EditStageProgramView>(1);
+				StageProgramDataGridView grid = Field<StageProgramDataGridView>(view, "dataStageProgram_");
+				BaseSignalGroupProgram row = program.GetSignalGroupProgram(1);
+
+				// interstage 1 (24 s to 30 s) dragged 5 s later: stage 1 longer, stage 2 shorter
+				StageSignalProgramLogic areas = grid.SignalGroupSignalProgramLogic;
+				Assert.Equal(EditMode.Move, areas.BeginEdit(26000, row, grid.Style));
+				areas.DoEditing(EditMode.Move, 31000, row, grid.Style);
+				Assert.True(areas.CommitEditing(EditMode.Move, row, grid.Style, 0));
+				Assert.Equal(new[] { 29000, 54000 }, InterstageTimes(program));
+				Assert.Equal(60000, program.CycleTime);
+
+				// within stage 1 dragged 10 s to the right: it and the cycle get 10 s longer
+				SignalGroupStretchCompressStageProgramLogic stretch = grid.SignalGroupStretchCompressSignalProgramLogic;
+				Assert.Equal(EditMode.Undefined, stretch.BeginEdit(30000, row, grid.Style));
+				Assert.Equal(EditMode.ChangeSize, stretch.BeginEdit(10000, row, grid.Style));
+				stretch.DoEditing(EditMode.ChangeSize, 20000, row, grid.Style);
+				Assert.True(stretch.CommitEditing(EditMode.ChangeSize, row, grid.Style, 0));
+				Assert.Equal(70000, program.CycleTime);
+				Assert.Equal(new[] { 39000, 64000 }, InterstageTimes(program));
+
+				frame.Undo();
+				frame.Undo();
+				Assert.Equal(60000, program.CycleTime);
+				Assert.Equal(new[] { 24000, 54000 }, InterstageTimes(program));
+			}
+		}
+
+		[Fact]
+		public void SignalProgramIsCreatedFromTheStageProgramAndItsGreenStretched()
+		{
+			using (TestFrame frame = CreateFrame())
+			{
+				StageProgram stageProgram = CreateStageProgram(frame);
+				EditStageProgramView stageView = frame.Open<EditStageProgramView>(1);
+				Field<StageProgramDataGridView>(stageView, "dataStageProgram_").ContextMenuStrip.Items["createSignalProgramMenu"].PerformClick();
+				Application.DoEvents();
+
+				SignalProgram program = Assert.IsType<SignalProgram>(frame.SignalControl.GetSignalProgram(2));
+				Assert.IsType<EditSignalProgramView>(frame.Form.CurrentView);
+				Assert.Equal(new[] { 2, 24000, 3, 3000, 1, 32000, 4, 1000 }, States(frame, program, 1));
+				Assert.Equal(States(frame, stageProgram, 3), States(frame, program, 3));
+
+				// opened from the list, the green of signal group 1 (0 s to 24 s) is stretched by 5 s
+				frame.Open<SignalProgramView>();
+				EditSignalProgramView view = frame.Open<EditSignalProgramView>(2);
+				SignalProgramDataGridView grid = Field<SignalProgramDataGridView>(view, "dataSignalProgram_");
+				Assert.Equal(4, grid.Rows.Count);
+				SignalGroupStretchCompressSignalProgramLogic stretch = grid.SignalGroupStretchCompressSignalProgramLogic;
+				BaseSignalGroupProgram row = program.GetSignalGroupProgram(1);
+				Assert.Equal(EditMode.ChangeSize, stretch.BeginEdit(10000, row, grid.Style));
+				stretch.DoEditing(EditMode.ChangeSize, 15000, row, grid.Style);
+				Assert.True(stretch.CommitEditing(EditMode.ChangeSize, row, grid.Style, 0));
+				Assert.Equal(65000, program.CycleTime);
+				Assert.Equal(new[] { 2, 29000, 3, 3000, 1, 32000, 4, 1000 }, States(frame, program, 1));
+				Assert.Equal(65m, Field<NumericUpDown>(view, "numCycleTime_").Value);
+
+				frame.Undo();
+				Assert.Equal(60000, program.CycleTime);
+				Assert.Equal(new[] { 2, 24000, 3, 3000, 1, 32000, 4, 1000 }, States(frame, program, 1));
+			}
+		}
+
+		[Fact]
+		public void StageProgramCycleTimeKeepsTheMinimalStagesAndRefusesLess()
+		{
+			using (TestFrame frame = CreateFrame())
+			{
+				StageProgram program = CreateStageProgram(frame);
+
+				// 2 interstages of 6 s and 2 stages of at least 3 s (StageProgram.ShortenToMinimum): 18 s at least
+				Assert.False(frame.Do(new ChangeNumCycleTimeInStageProgramCommand(frame.Form.Configuration, frame.SignalControl, 1, 17000)));
+				Assert.Equal(60000, program.CycleTime);
+				Assert.True(frame.Do(new ChangeNumCycleTimeInStageProgramCommand(frame.Form.Configuration, frame.SignalControl, 1, 18000)));
+				Assert.Equal(new[] { 3000, 3000 }, StageDurations(frame, program));
+
+				frame.Undo();
+				Assert.Equal(60000, program.CycleTime);
+				Assert.Equal(new[] { 24000, 24000 }, StageDurations(frame, program));
+			}
+		}
+
+		[Fact]
+		public void GridEditsKeepStatesAndStagesWithinTheirLimits()
+		{
+			using (TestFrame frame = CreateFrame())
+			{
+				StageProgram stageProgram = CreateStageProgram(frame);
+				EditStageProgramView stageView = frame.Open<EditStageProgramView>(1);
+				StageProgramDataGridView stageGrid = Field<StageProgramDataGridView>(stageView, "dataStageProgram_");
+
+				// interstage 1 dragged 40 s later stops where stage 2 (30 s to 54 s) keeps a second
+				StageSignalProgramLogic areas = stageGrid.SignalGroupSignalProgramLogic;
+				areas.BeginEdit(26000, stageProgram.GetSignalGroupProgram(1), stageGrid.Style);
+				areas.DoEditing(EditMode.Move, 66000, stageProgram.GetSignalGroupProgram(1), stageGrid.Style);
+				Assert.True(areas.CommitEditing(EditMode.Move, stageProgram.GetSignalGroupProgram(1), stageGrid.Style, 0));
+				Assert.Equal(new[] { 47000, 54000 }, InterstageTimes(stageProgram));
+
+				stageGrid.ContextMenuStrip.Items["createSignalProgramMenu"].PerformClick();
+				Application.DoEvents();
+				SignalProgram program = (SignalProgram)frame.SignalControl.GetSignalProgram(2);
+				SignalProgramDataGridView grid = Field<SignalProgramDataGridView>(frame.Form.CurrentView, "dataSignalProgram_");
+				BaseSignalGroupProgram row = program.GetSignalGroupProgram(1);
+				Assert.Equal(new[] { 2, 47000, 3, 3000, 1, 9000, 4, 1000 }, States(frame, program, 1));
+
+				// the end of the green of signal group 1 dragged 20 s later: red keeps a second
+				SignalGroupSignalProgramLogic states = grid.SignalGroupSignalProgramLogic;
+				Assert.Equal(EditMode.ChangeSize, states.BeginEdit(47000, row, grid.Style));
+				states.DoEditing(EditMode.ChangeSize, 67000, row, grid.Style);
+				Assert.True(states.CommitEditing(EditMode.ChangeSize, row, grid.Style, 0));
+				Assert.Equal(new[] { 2, 55000, 3, 3000, 1, 1000, 4, 1000 }, States(frame, program, 1));
+				Assert.Equal(60000, program.CycleTime);
+
+				// no stretching where a signal group shows a fixed state (amber of signal group 1), no compression below minimum times
+				SignalGroupStretchCompressSignalProgramLogic stretch = grid.SignalGroupStretchCompressSignalProgramLogic;
+				Assert.Equal(EditMode.Undefined, stretch.BeginEdit(56000, row, grid.Style));
+				Assert.Equal(EditMode.ChangeSize, stretch.BeginEdit(20000, row, grid.Style));
+				Assert.False(stretch.IsEditModeAllowed(EditMode.ChangeSize, row, -16000, false, grid.Style));
+				Assert.True(stretch.IsEditModeAllowed(EditMode.ChangeSize, row, -15000, false, grid.Style));
+				stretch.CancelEditing(EditMode.ChangeSize, row, grid.Style);
+
+				// changed states must fill the cycle
+				List<EditItem> items = new List<EditItem>();
+				items.Add(new EditItem(1, row.SignalStates, row.SignalStates));
+				Assert.False(frame.Do(new ChangeSignalGroupProgramsCommand(frame.Form.Configuration, frame.SignalControl, 2, 61000, items)));
+			}
+		}
+
+		private static int[] States(TestFrame frame, SignalGroupBasedSignalProgram program, int signalGroup)
+		{
+			BaseSignalGroupProgram sgp = program.GetSignalGroupProgram(signalGroup);
+			List<int> values = new List<int>();
+			foreach (SignalStatePair pair in sgp.ComputeStatesFromCommands(frame.Form.Configuration.GetSignalStateSequence(sgp.SignalSequence)))
+			{
+				values.Add(pair.State);
+				values.Add(pair.Time);
+			}
+			return values.ToArray();
+		}
+
+		private static int[] InterstageTimes(StageProgram program)
+		{
+			List<int> times = new List<int>();
+			foreach (SignalStatePair pair in program.Interstages)
+			{
+				times.Add(pair.Time);
+			}
+			return times.ToArray();
+		}
+
+		/// <summary>
+		/// The durations of stage 2 (after interstage 1) and stage 1 (after interstage 2).
+		/// </summary>
+		private static int[] StageDurations(TestFrame frame, StageProgram program)
+		{
+			Dictionary<int, int> durations = program.GetStageDuration(frame.SignalControl);
+			return new[] { durations[1], durations[2] };
+		}
+
+		private static void ClickToolbar(TestFrame frame, string name)
+		{
+			foreach (ToolStripItem item in Field<ToolStrip>(frame.Form, "toolbar_").Items)
+			{
+				MenuItemTag tag = item.Tag as MenuItemTag;
+				if (tag != null && tag.OrigMenuItemName == name)
+				{
+					item.PerformClick();
+					Application.DoEvents();
+					return;
+				}
+			}
+			throw new InvalidOperationException("No toolbar item " + name);
+		}
+
+		/// <summary>
+		/// Types a value into a cell and leaves it, as a user does.
+		/// </summary>
+		/// <returns>False if the grid refused the value (the cell stays in edit mode).</returns>
+		private static bool EditCell(DataGridView grid, int row, int column, string value)
+		{
+			grid.CurrentCell = grid.Rows[row].Cells[column];
+			grid.BeginEdit(true);
+			grid.EditingControl.Text = value;
+			grid.CurrentCell = grid.Rows[row].Cells[column == 1 ? 2 : 1];
+			Application.DoEvents();
+			bool accepted = !grid.IsCurrentCellInEditMode || grid.CurrentCell.ColumnIndex != column;
+			if (!accepted)
+			{
+				grid.CancelEdit();
+				grid.EndEdit();
+			}
+			return accepted;
+		}
+
+		/// <summary>
+		/// A stage program of 60 s over stages 1 and 2, created as the interstages view creates it.
+		/// </summary>
+		private static StageProgram CreateStageProgram(TestFrame frame)
+		{
+			SignalProgramCreator creator = new SignalProgramCreator(frame.Form.CommandProcessor, frame.SignalControl, frame.Form.Configuration, frame.Form.UserConfiguration);
+			StageProgram program = creator.ComputeStageProgram(frame.Open<SignalProgramView>(), new List<Stage>(frame.SignalControl.Stages), null, 1, "1, 2", 60000, true);
+			Rebuild(frame);
+			return program;
+		}
+
+		/// <summary>
+		/// Four signal groups: 1 and 2 green in stage 1, 3 and 4 green in stage 2; interstages 1 (1->2) and 2 (2->1).
+		/// </summary>
+		private static TestFrame CreateFrame()
+		{
+			TestFrame frame = new TestFrame(PackageType.Full);
+			SignalControl signalControl = frame.SignalControl;
+			for (int id = 1; id <= 4; id++)
+			{
+				signalControl.AddSignalGroup(id).Name = "K" + id;
+				signalControl.GetSignalGroup(id).DefaultSignalSequence = SignalStateSequence.GERMANY_CAR;
+			}
+			IntergreenMatrix matrix = signalControl.AddIntergreenMatrix(1);
+			foreach (int[] item in new[] { new[] { 1, 3, 5 }, new[] { 1, 4, 4 }, new[] { 2, 3, 6 }, new[] { 2, 4, 3 }, new[] { 3, 1, 5 }, new[] { 3, 2, 4 }, new[] { 4, 1, 6 }, new[] { 4, 2, 3 } })
+			{
+				matrix.AddItem(new IntergreenItem(item[0], item[1], item[2] * 1000));
+			}
+			signalControl.DefaultIntergreenMatrix = 1;
+			Stage stage1 = signalControl.AddStage(1);
+			Stage stage2 = signalControl.AddStage(2);
+			for (int id = 1; id <= 4; id++)
+			{
+				stage1.AddSignalGroupActivation(id, id <= 2 ? StageActivation.On : StageActivation.Off);
+				stage2.AddSignalGroupActivation(id, id <= 2 ? StageActivation.Off : StageActivation.On);
+			}
+			Assert.True(frame.Do(new AddInterstageProgramCommand(signalControl, frame.Form.Configuration, frame.Form.UserConfiguration, 1, "1-2", 1, 2)));
+			Assert.True(frame.Do(new AddInterstageProgramCommand(signalControl, frame.Form.Configuration, frame.Form.UserConfiguration, 2, "2-1", 2, 1)));
+			Rebuild(frame);
+			return frame;
+		}
+
+		/// <summary>
+		/// The model was built behind the views: the tree shows it once rebuilt.
+		/// </summary>
+		private static void Rebuild(TestFrame frame)
+		{
+			typeof(MainForm).GetMethod("BuildNavigationTree", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(frame.Form, null);
+		}
+
+		private static T Field<T>(object owner, string name)
+		{
+			return (T)owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(owner);
+		}
+	}
+}
