@@ -18,6 +18,7 @@ namespace DRAVOLIA.Vision.Vissig
 
         private List<SignalGroup> signalGroups_ = new List<SignalGroup>();
         private Configuration configuration_;
+        private bool isProcessingKeyUp_;
 
         #endregion
 
@@ -134,6 +135,29 @@ namespace DRAVOLIA.Vision.Vissig
 
         #endregion
 
+        #region Keys
+
+        /// <summary>
+        /// Notes while a released key is processed: it starts no editing (Mono lets it, e.g. the V of Ctrl+V
+        /// released after Ctrl).
+        /// </summary>
+        protected override bool ProcessKeyEventArgs(ref Message m)
+        {
+            const int WM_KEYUP = 0x0101;
+            const int WM_SYSKEYUP = 0x0105;
+            isProcessingKeyUp_ = m.Msg == WM_KEYUP || m.Msg == WM_SYSKEYUP;
+            try
+            {
+                return base.ProcessKeyEventArgs(ref m);
+            }
+            finally
+            {
+                isProcessingKeyUp_ = false;
+            }
+        }
+
+        #endregion
+
         #region Private
 
         /// <summary>
@@ -184,11 +208,13 @@ namespace DRAVOLIA.Vision.Vissig
         private class IntergreenCell : DataGridViewTextBoxCell
         {
             /// <summary>
-            /// A key with Ctrl or Alt (e.g. Ctrl+V: paste into the matrix) starts no editing (as under .NET; Mono lets it).
+            /// Neither a key with Ctrl or Alt (e.g. Ctrl+V: paste into the matrix) nor a released key starts editing
+            /// (as under .NET; Mono lets them).
             /// </summary>
             public override bool KeyEntersEditMode(KeyEventArgs e)
             {
-                return !e.Control && !e.Alt && base.KeyEntersEditMode(e);
+                IntergreenMatrixDataGridView grid = DataGridView as IntergreenMatrixDataGridView;
+                return !e.Control && !e.Alt && (grid == null || !grid.isProcessingKeyUp_) && base.KeyEntersEditMode(e);
             }
 
             protected override object GetFormattedValue(object value, int rowIndex, ref DataGridViewCellStyle cellStyle,

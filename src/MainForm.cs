@@ -955,6 +955,15 @@ namespace DRAVOLIA.Vision.Vissig
 			}
 			base.OnFormClosed(e);
 		}
+
+		/// <summary>
+		/// Validates the shown view only. Mono validates every child control when the form closes, also those
+		/// of the hidden views, whose handlers expect the object they show; Windows validates the active control.
+		/// </summary>
+		public override bool ValidateChildren()
+		{
+			return currentView_ == null || currentView_.ValidateChildren();
+		}
 		#endregion Closing
 	}
 }

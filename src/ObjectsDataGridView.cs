@@ -505,10 +505,11 @@ namespace DRAVOLIA.Vision.Vissig
             gridColumn.FillWeight = width;
             gridColumn.ReadOnly = readOnly;            
             gridColumn.Tag = tag;
-            Columns.Add(gridColumn);
 
+            // the data column first: Mono binds a grid column added later to no data column
             DataColumn column = new DataColumn(id, type);
             table_.Columns.Add(column);
+            Columns.Add(gridColumn);
 
             return column;
         }
@@ -535,10 +536,11 @@ namespace DRAVOLIA.Vision.Vissig
             column.FillWeight = width;
             column.ReadOnly = readOnly;
             column.Tag = tag;
-            Columns.Add(column);
 
+            // the data column first: Mono binds a grid column added later to no data column
             DataColumn tableColumn = new DataColumn(id, type);
             table_.Columns.Add(tableColumn);
+            Columns.Add(column);
 
             return tableColumn;
         }
