@@ -555,7 +555,7 @@ namespace DRAVOLIA.Vision.Vissig
             splitContainer_.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
             splitContainer_.Location = new Point(3, 3);
             splitContainer_.Name = "splitContainer_";
-            splitContainer_.Orientation = Orientation.Horizontal;
+            splitContainer_.Orientation = System.Windows.Forms.Orientation.Horizontal;
             splitContainer_.Size = new Size(646, 548);
             splitContainer_.SplitterDistance = 200;
             splitContainer_.TabIndex = 0;

@@ -210,14 +210,20 @@ namespace DRAVOLIA.Vision.Vissig
 			}
 			int start = transactionStarts_[transactionStarts_.Count - 1];
 			transactionStarts_.RemoveAt(transactionStarts_.Count - 1);
+			List<ICommand> undone = new List<ICommand>();
 			while (start < position_)
 			{
 				position_--;
 				ICommand command = commands_[position_];
 				command.Undo(this);
-				OnCommandUndone(new CommandEventArgs(command));
+				undone.Add(command);
 			}
 			commands_.RemoveRange(start, commands_.Count - start);
+			// reported once they are forgotten, so that nothing is left to redo
+			foreach (ICommand command in undone)
+			{
+				OnCommandUndone(new CommandEventArgs(command));
+			}
 		}
 		/// <summary>
 		/// Does a checked command and records it; commands undone before are dropped.

@@ -209,10 +209,11 @@ namespace DRAVOLIA.Vision.Vissig
         }
 
         /// <summary>
-        /// Removes all rows.
+        /// Removes all rows; a pending edit (e.g. a refused time) is discarded.
         /// </summary>
         public void Reset()
         {
+            CancelEdit();
             table_.Clear();
         }
 
@@ -428,10 +429,28 @@ namespace DRAVOLIA.Vision.Vissig
         }
 
         /// <summary>
-        /// A cell of the signal program column: reads the signal program chosen (its text) into its id.
+        /// A cell of the signal program column: shows the signal program of the id and reads the signal program
+        /// chosen (its text) into its id (under Mono the combo box cell maps neither).
         /// </summary>
         private class SignalProgramCell : DataGridViewComboBoxCell
         {
+            protected override object GetFormattedValue(object value, int rowIndex, ref DataGridViewCellStyle cellStyle,
+                TypeConverter valueTypeConverter, TypeConverter formattedValueTypeConverter, DataGridViewDataErrorContexts context)
+            {
+                DailySignalProgramDataGridView grid = DataGridView as DailySignalProgramDataGridView;
+                if (grid != null && value is int)
+                {
+                    foreach (DataRow row in grid.signalProgramsTable_.Rows)
+                    {
+                        if ((int)row["colId"] == (int)value)
+                        {
+                            return row["colName"];
+                        }
+                    }
+                }
+                return base.GetFormattedValue(value, rowIndex, ref cellStyle, valueTypeConverter, formattedValueTypeConverter, context);
+            }
+
             public override object ParseFormattedValue(object formattedValue, DataGridViewCellStyle cellStyle,
                 TypeConverter formattedValueTypeConverter, TypeConverter valueTypeConverter)
             {

@@ -249,7 +249,7 @@ namespace DRAVOLIA.Vision.Vissig
 					using (var t = new Transaction(CommandProcessor,
 				string.Format(Translate("Import intergreen data for intergreen matrix {0} from external source."), currentIntergreenMatrix_.Id)))
 					{
-						string[] cells = txt.Split(new string[] { "\r\n", "\n" }, StringSplitOptions.None);
+						string[] cells = txt.TrimEnd('\r', '\n').Split(new string[] { "\r\n", "\n" }, StringSplitOptions.None);
 						// search for upper left corner:
 						int row = int.MaxValue;
 						int col = int.MaxValue;

@@ -324,7 +324,8 @@ namespace DRAVOLIA.Vision.Vissig
 		}
 
 		/// <summary>
-		/// Creates a new stage in which every signal group is deactivated.
+		/// Creates a new stage (named as the signal groups view names a new signal group) in which every
+		/// signal group is deactivated.
 		/// </summary>
 		/// <param name="sender">Ignored.</param>
 		/// <param name="e">Ignored.</param>
@@ -337,7 +338,8 @@ namespace DRAVOLIA.Vision.Vissig
 				activations.Add(signalGroup.Id, StageActivation.Off);
 			}
 
-			ICommand command = new AddStageCommand(this.SignalControl, this.Configuration, this.UserConfiguration, id, string.Empty, activations);
+			string name = this.Translate("Stage") + " " + id;
+			ICommand command = new AddStageCommand(this.SignalControl, this.Configuration, this.UserConfiguration, id, name, activations);
 			if (this.CommandProcessor.AddCommand(this, command))
 			{
 				this.LeaveView(false);

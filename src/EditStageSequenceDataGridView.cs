@@ -231,13 +231,13 @@ namespace DRAVOLIA.Vision.Vissig
 
 		/// <summary>
 		/// One row: each stage (with its position in the sequence) followed by the interstage to the next stage;
-		/// all cells are squares as high as the grid.
+		/// all cells are squares (see <see cref="GetCellSize"/>).
 		/// </summary>
 		protected override void FillCells()
 		{
-			int size = GetCellSize();
 			List<StageUsage> stageUsages = StageUsages;
 			int interstageCount = stageUsages.Count > 1 ? stageUsages.Count : 0;
+			int size = GetCellSize(stageUsages.Count + interstageCount);
 
 			Columns.Clear();
 			for (int i = 0; i < stageUsages.Count; ++i)
@@ -272,11 +272,11 @@ namespace DRAVOLIA.Vision.Vissig
 		}
 
 		/// <summary>
-		/// The grid is laid out anew when its height changes the size of the cells.
+		/// The grid is laid out anew when its size changes the size of the cells.
 		/// </summary>
 		protected override bool NeedsNewLayout()
 		{
-			return Rows.Count > 0 && Rows[0].Height != GetCellSize();
+			return Rows.Count > 0 && Rows[0].Height != GetCellSize(Columns.Count);
 		}
 
 		#endregion
@@ -409,11 +409,18 @@ namespace DRAVOLIA.Vision.Vissig
 		}
 
 		/// <summary>
-		/// The size of a cell: the height of the grid (without a horizontal scroll bar).
+		/// The size of a cell: the height of the grid (without a horizontal scroll bar), or less if so all
+		/// cells fit into the width (but not less than a minimal size).
 		/// </summary>
-		private int GetCellSize()
+		/// <param name="columnCount">The number of cells in the row.</param>
+		private int GetCellSize(int columnCount)
 		{
-			return Math.Max(minimalCellSize_, ClientSize.Height - SystemInformation.HorizontalScrollBarHeight - 2);
+			int size = ClientSize.Height - SystemInformation.HorizontalScrollBarHeight - 2;
+			if (columnCount > 0)
+			{
+				size = Math.Min(size, (ClientSize.Width - 2) / columnCount);
+			}
+			return Math.Max(minimalCellSize_, size);
 		}
 
 		private void ContextMenu_Opening(object sender, System.ComponentModel.CancelEventArgs e)

@@ -347,7 +347,7 @@ namespace DRAVOLIA.Vision.Vissig
         /// <param name="e">The event arguments</param>
         private void DataStagesContextMenu_Opened(object sender, EventArgs e)
         {
-            Point clientPos = this.PointToClient(Control.MousePosition);
+            Point clientPos = dataStages_.PointToClient(Control.MousePosition);
             DataGridViewCell cell = dataStages_.GetCellAtPosition(clientPos);
             if (cell != null && !dataStages_.SelectedCells.Contains(cell))
             {

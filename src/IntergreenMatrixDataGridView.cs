@@ -94,10 +94,11 @@ namespace DRAVOLIA.Vision.Vissig
         }
 
         /// <summary>
-        /// Removes all rows and columns.
+        /// Removes all rows and columns; a pending edit (e.g. a refused value) is discarded.
         /// </summary>
         public void Reset()
         {
+            CancelEdit();
             Rows.Clear();
             Columns.Clear();
         }

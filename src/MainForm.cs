@@ -23,6 +23,7 @@ namespace DRAVOLIA.Vision.Vissig
 		//   SignalControlView           "Signal control"
 		//   SignalGroupsView            "Signal groups"              lists SignalGroup             (SignalControl.SignalGroups)
 		//   DetectorsView               "Detectors"                  [TypeRelatedView(Detector)]: edits all detectors
+		//   CallingPointsView           "Calling points"             [TypeRelatedView(CallingPoint)]: edits all calling points
 		//   CallingPointPairsView       "Calling-point pairs"        [TypeRelatedView(CallingPointPair)]: edits all pairs
 		//   IntergreenMatricesView      "Intergreen matrices"        lists IntergreenMatrix        (SignalControl.Intergreens)
 		//   EditStageAssignmentView     "Stages"                     [TypeRelatedView(Stage)]: edits all stages
@@ -37,7 +38,7 @@ namespace DRAVOLIA.Vision.Vissig
 		//   SignalGroup -> EditSignalGroupView, IntergreenMatrix -> EditIntergreenMatrixView,
 		//   InterstageProgram -> EditInterstageView, StageProgram -> EditStageProgramView,
 		//   DailySignalProgramList -> EditDailySignalProgramListView,
-		//   SignalProgram -> none in the build: such programs are shown by SignalProgramView only.
+		//   SignalProgram -> EditSignalProgramView.
 		// Under an object node:
 		//   SignalGroup:  one ActivationDescriptorNode per EPICS demand of the group that a view edits
 		//                 (EpicsITDemand -> EpicsITDemandView, EpicsPedDemand -> EpicsPedDemandView), EnterView(demand id)
@@ -54,6 +55,7 @@ namespace DRAVOLIA.Vision.Vissig
 			"SignalControlView",
 			"SignalGroupsView",
 			"DetectorsView",
+			"CallingPointsView",
 			"CallingPointPairsView",
 			"IntergreenMatricesView",
 			"EditStageAssignmentView",
@@ -75,6 +77,8 @@ namespace DRAVOLIA.Vision.Vissig
 					return Translator.Translate("Signal groups");
 				case "DetectorsView":
 					return Translator.DoBalanceTranslation("Detectors");
+				case "CallingPointsView":
+					return Translator.DoBalanceTranslation("Calling points");
 				case "CallingPointPairsView":
 					return Translator.DoBalanceTranslation("Calling-point pairs");
 				case "IntergreenMatricesView":
@@ -226,6 +230,9 @@ namespace DRAVOLIA.Vision.Vissig
 
 		private MenuStrip menu_;
 		private ToolStripMenuItem fileMenu_;
+		private ToolStripMenuItem spinnakerImportMenuItem_;
+		private ToolStripMenuItem excelExportMenuItem_;
+		private ToolStripMenuItem puaExportMenuItem_;
 		private ToolStripMenuItem exitMenuItem_;
 		private ToolStripMenuItem editMenu_;
 		private ToolStripMenuItem undoMenuItem_;
@@ -330,6 +337,12 @@ namespace DRAVOLIA.Vision.Vissig
 			fileMenu_ = new ToolStripMenuItem();
 			exitMenuItem_ = new ToolStripMenuItem(string.Empty, null, ExitMenuItem_Click);
 			// Entries for exports and imports go into the File menu, before the separator and Exit.
+			spinnakerImportMenuItem_ = new ToolStripMenuItem(string.Empty, null, SpinnakerImportMenuItem_Click);
+			excelExportMenuItem_ = new ToolStripMenuItem(string.Empty, null, ExcelExportMenuItem_Click);
+			puaExportMenuItem_ = new ToolStripMenuItem(string.Empty, null, PuaExportMenuItem_Click);
+			fileMenu_.DropDownItems.Add(spinnakerImportMenuItem_);
+			fileMenu_.DropDownItems.Add(excelExportMenuItem_);
+			fileMenu_.DropDownItems.Add(puaExportMenuItem_);
 			fileMenu_.DropDownItems.Add(new ToolStripSeparator());
 			fileMenu_.DropDownItems.Add(exitMenuItem_);
 			editMenu_ = new ToolStripMenuItem();
@@ -913,6 +926,9 @@ namespace DRAVOLIA.Vision.Vissig
 		private void TranslateForm()
 		{
 			fileMenu_.Text = Translator.Translate("&File");
+			spinnakerImportMenuItem_.Text = Translator.Translate("Spinnaker import...");
+			excelExportMenuItem_.Text = Translator.Translate("Excel export...");
+			puaExportMenuItem_.Text = Translator.Translate("PUA export...");
 			exitMenuItem_.Text = Translator.Translate("E&xit");
 			editMenu_.Text = Translator.Translate("&Edit");
 			undoMenuItem_.Text = Translator.Translate("Undo");
@@ -939,6 +955,52 @@ namespace DRAVOLIA.Vision.Vissig
 			}
 		}
 		#endregion Language
+
+		#region Import and export
+		private void SpinnakerImportMenuItem_Click(object sender, EventArgs e)
+		{
+			using (OpenFileDialog dialog = new OpenFileDialog())
+			{
+				dialog.Title = Translator.Translate("Spinnaker import: phase times file and optional timing plans file");
+				dialog.Filter = Translator.Translate("Spinnaker files (*.csv)|*.csv|All files (*.*)|*.*");
+				dialog.Multiselect = true;
+				if (dialog.ShowDialog(this) != DialogResult.OK)
+				{
+					return;
+				}
+				ImportSpinnakerFiles(dialog.FileNames);
+			}
+		}
+
+		/// <summary>
+		/// Imports a Spinnaker phase times file and an optional timing plans file (in any order) into the
+		/// signal control; refuses files that are not such files of one intersection.
+		/// </summary>
+		/// <param name="fileNames">The one or two files chosen.</param>
+		private void ImportSpinnakerFiles(string[] fileNames)
+		{
+			SpinnakerImporter importer = new SpinnakerImporter();
+			if (!importer.CheckFiles(fileNames))
+			{
+				MessageBox.Show(this, Translator.Translate("Choose a Spinnaker phase times file and, optionally, the timing plans file of the same intersection."),
+					userConfiguration_.DisplayName, MessageBoxButtons.OK, MessageBoxIcon.Information);
+				return;
+			}
+			importer.DoImport(signalControl_, configuration_, userConfiguration_);
+			BuildNavigationTree();
+			RefreshCurrentView();
+		}
+
+		private void ExcelExportMenuItem_Click(object sender, EventArgs e)
+		{
+			new ExcelExport(this, SignalControl, Configuration, UserConfiguration).Export();
+		}
+
+		private void PuaExportMenuItem_Click(object sender, EventArgs e)
+		{
+			new PUAExport(this, SignalControl, Configuration, UserConfiguration).Export();
+		}
+		#endregion Import and export
 
 		#region Closing
 		private void ExitMenuItem_Click(object sender, EventArgs e)

@@ -46,6 +46,8 @@ namespace DRAVOLIA.Vision.Vissig
         public ObjectsDataGridView()
         {
             DoubleBuffered = true;
+            // all columns are made by hand (AddColumn...), each bound to its data column
+            AutoGenerateColumns = false;
 
             AutoSizeColumnsMode = DataGridViewAutoSizeColumnsMode.Fill;
             AllowUserToAddRows = false;

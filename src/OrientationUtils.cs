@@ -28,6 +28,22 @@ namespace DRAVOLIA.Vision.Vissig
 		}
 
 		/// <summary>
+		/// Turns an orientation as if the junction were turned so that the given leg lies North:
+		/// the result lies to North as the orientation lies to the leg.
+		/// </summary>
+		/// <param name="leg">The orientation of the leg that is to lie North.</param>
+		/// <param name="orientation">The orientation to turn (a single flag).</param>
+		/// <returns>The turned orientation.</returns>
+		public static Orientation NormalizeToNorth(Orientation leg, Orientation orientation)
+		{
+			return NumberToOrientation(OrientationToNumber(orientation) - OrientationToNumber(leg));
+		}
+
+		#endregion
+
+		#region Private functions
+
+		/// <summary>
 		/// Returns the orientation of a number: 0 North, 1 NorthEast, ..., 7 NorthWest (taken modulo 8).
 		/// </summary>
 		/// <param name="number">The number of the orientation.</param>
@@ -40,18 +56,6 @@ namespace DRAVOLIA.Vision.Vissig
 				number += 8;
 			}
 			return (Orientation) (1 << number);
-		}
-
-		/// <summary>
-		/// Turns an orientation as if the junction were turned so that the given leg lies North:
-		/// the result lies to North as the orientation lies to the leg.
-		/// </summary>
-		/// <param name="leg">The orientation of the leg that is to lie North.</param>
-		/// <param name="orientation">The orientation to turn (a single flag).</param>
-		/// <returns>The turned orientation.</returns>
-		public static Orientation NormalizeToNorth(Orientation leg, Orientation orientation)
-		{
-			return NumberToOrientation(OrientationToNumber(orientation) - OrientationToNumber(leg));
 		}
 
 		#endregion

@@ -360,6 +360,7 @@ namespace DRAVOLIA.Vision.Vissig
 			// Add full matrix (with default values without conflicts)
 			IntergreenMatrix intergreenMatrix = signalControl_.AddIntergreenMatrix(1);
 			intergreenMatrix.Name = "Intergreen matrix " + intergreenMatrix.Id;
+			signalControl_.DefaultIntergreenMatrix = intergreenMatrix.Id;
 			foreach (SignalGroup signalGroupFrom in signalControl_.SignalGroups)
 			{
 				int value = signalGroupFrom.GetDefaultSignalStateLength((int)SignalState.RED, 1*1000) + signalGroupFrom.GetDefaultSignalStateLength((int)SignalState.AMBER, 3 * 1000);
@@ -642,6 +643,7 @@ namespace DRAVOLIA.Vision.Vissig
 					stageParameter.CostPreferred = stageParameter.CostNonPreferred;
 			foreach (EpicsSignalGroupParameter signalGroupParameter in stageProgram.EpicsSignalGroupParameters)
 				signalGroupParameter.Cyclical = signalGroupParameter.Id < 100;
+			stageProgram.CalculateCompleteEpicsCycles(signalControl_);
 
 			return stageProgram;
 		}
@@ -784,6 +786,7 @@ namespace DRAVOLIA.Vision.Vissig
 					stageParameter.PreferredEnd = regularStagePrg.GetEpicsStageParameter(stageParameter.Id).PreferredEnd;
 				}
 			}
+			realisticStagePrg.CalculateCompleteEpicsCycles(signalControl_);
 
 			// Set default balance parameters for regular green and regular extension
 			foreach (BalanceSignalGroupParameter balanceSignalGroupParameter in realisticStagePrg.BalanceSignalGroupParameters)

@@ -32,6 +32,9 @@ namespace DRAVOLIA.Vision.Vissig
 		private int highlightedSignalGroupId_;
 
 		private Rectangle dragBox_ = Rectangle.Empty;
+
+		// The selected cell pressed in a selection of several: selected alone if the button is released without dragging.
+		private DataGridViewCell pendingCell_;
 		private bool isUpdatingLayout_;
 
 		#endregion
@@ -425,22 +428,28 @@ namespace DRAVOLIA.Vision.Vissig
 		}
 
 		/// <summary>
-		/// Remembers where dragging may begin (on a stage).
+		/// Remembers where dragging may begin (on a stage). A press without modifier keys on a stage of a
+		/// selection of several keeps the selection, so that all of them can be dragged; it selects the stage
+		/// alone when the button is released without dragging.
 		/// </summary>
 		protected override void OnMouseDown(MouseEventArgs e)
 		{
-			base.OnMouseDown(e);
-
 			dragBox_ = Rectangle.Empty;
-			if (e.Button == MouseButtons.Left)
+			pendingCell_ = null;
+
+			DataGridViewCell cell = e.Button == MouseButtons.Left ? GetCellAtPosition(e.Location) : null;
+			if (cell != null && cell.Value is StageUsage)
 			{
-				DataGridViewCell cell = GetCellAtPosition(e.Location);
-				if (cell != null && cell.Value is StageUsage)
+				Size dragSize = SystemInformation.DragSize;
+				dragBox_ = new Rectangle(e.X - dragSize.Width / 2, e.Y - dragSize.Height / 2, dragSize.Width, dragSize.Height);
+				if (cell.Selected && SelectedCells.Count > 1 && Control.ModifierKeys == Keys.None)
 				{
-					Size dragSize = SystemInformation.DragSize;
-					dragBox_ = new Rectangle(e.X - dragSize.Width / 2, e.Y - dragSize.Height / 2, dragSize.Width, dragSize.Height);
+					pendingCell_ = cell;
+					return;
 				}
 			}
+
+			base.OnMouseDown(e);
 		}
 
 		/// <summary>
@@ -453,6 +462,7 @@ namespace DRAVOLIA.Vision.Vissig
 			if ((e.Button & MouseButtons.Left) != 0 && dragBox_ != Rectangle.Empty && !dragBox_.Contains(e.Location))
 			{
 				dragBox_ = Rectangle.Empty;
+				pendingCell_ = null;
 				if (Drag != null)
 				{
 					Drag(this, EventArgs.Empty);
@@ -461,12 +471,21 @@ namespace DRAVOLIA.Vision.Vissig
 		}
 
 		/// <summary>
-		/// Ends a possible dragging.
+		/// Ends a possible dragging; selects the stage alone that was pressed in a selection of several.
 		/// </summary>
 		protected override void OnMouseUp(MouseEventArgs e)
 		{
 			base.OnMouseUp(e);
+
 			dragBox_ = Rectangle.Empty;
+			if (pendingCell_ != null)
+			{
+				DataGridViewCell cell = pendingCell_;
+				pendingCell_ = null;
+				ClearSelection();
+				CurrentCell = cell;
+				cell.Selected = true;
+			}
 		}
 
 		#endregion

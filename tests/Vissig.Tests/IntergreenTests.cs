@@ -63,6 +63,26 @@ namespace DRAVOLIA.Vision.Vissig.Tests
 		}
 
 		[Fact]
+		public void RenumberingAMatrixMovesTheDefaultAndTheProgramsToTheNewId()
+		{
+			using (TestFrame frame = new TestFrame(PackageType.Full))
+			{
+				frame.Do(new AddIntergreenMatrixCommand(frame.SignalControl, frame.Form.Configuration, 1, "A"));
+				StageProgram program = frame.SignalControl.AddStageProgram(5);
+				frame.Do(new ChangeSignalControlCommand(frame.SignalControl, frame.SignalControl.Name, 1, frame.SignalControl.Notes));
+
+				frame.Do(new ChangeIntergreenMatrixCommand(frame.SignalControl, 1, 7, "A"));
+				Assert.Equal(7, frame.SignalControl.DefaultIntergreenMatrix);
+				Assert.Equal(7, program.Intergreens);
+				Assert.NotNull(frame.SignalControl.GetIntergreenMatrix(7));
+				frame.Undo();
+				Assert.Equal(1, frame.SignalControl.DefaultIntergreenMatrix);
+				Assert.Equal(1, program.Intergreens);
+				Assert.Null(frame.SignalControl.GetIntergreenMatrix(7));
+			}
+		}
+
+		[Fact]
 		public void EnteredIntergreenIsSetWithAnEmptyReverseAndUndoable()
 		{
 			using (TestFrame frame = CreateFrameWithMatrix())
@@ -117,22 +137,25 @@ namespace DRAVOLIA.Vision.Vissig.Tests
 			{
 				IntergreenMatrixDataGridView grid = FindControl<IntergreenMatrixDataGridView>(frame.Open<EditIntergreenMatrixView>(1));
 				IntergreenMatrix matrix = frame.SignalControl.GetIntergreenMatrix(1);
+				EditCell(grid, 2, 1, "9", 0);
 
-				Clipboard.SetText("4\t6\n\t5\n");
+				Clipboard.SetText("4\t6\r\n\t5\r\n");
 				grid.CurrentCell = grid.Rows[0].Cells[1];
 				PressCtrlV(grid);
 				Assert.Equal(4000, matrix.GetItem(1, 2).Time);
 				Assert.Equal(6000, matrix.GetItem(1, 3).Time);
 				Assert.Equal(5000, matrix.GetItem(2, 3).Time);
+				Assert.Equal(9000, matrix.GetItem(3, 2).Time);
 				Assert.Equal(6000, grid.Rows[0].Cells[2].Value);
 
 				Clipboard.SetText("7\t8");
 				grid.CurrentCell = grid.Rows[1].Cells[0];
 				PressCtrlV(grid);
-				Assert.Equal(3, matrix.Items.Count);
+				Assert.Null(matrix.GetItem(2, 1));
 
 				frame.Undo();
-				Assert.Empty(matrix.Items);
+				Assert.Null(matrix.GetItem(1, 2));
+				Assert.Equal(0, matrix.GetItem(2, 3).Time);
 			}
 		}
 

@@ -170,16 +170,25 @@ namespace DRAVOLIA.Vision.Vissig.Tests
 		}
 
 		[Fact]
-		public void ClickOnTheEpicsCellSwitchesEpicsControlUndoably()
+		public void SignalGroupsViewEditsEpicsControlAndTheStageProgramsMinimumRed()
 		{
 			using (TestFrame frame = FrameWithSignalGroups(PackageType.Epics, 1))
 			{
+				StageProgram program = frame.SignalControl.AddStageProgram(10);
+				program.CycleTime = 60000;
+				program.Initialize(frame.SignalControl, frame.Form.Configuration, frame.Form.UserConfiguration);
+				frame.Open<SignalControlView>();
 				ObjectsDataGridView<SignalGroup> grid = Find<ObjectsDataGridView<SignalGroup>>(frame.Open<SignalGroupsView>());
+
 				typeof(DataGridView).GetMethod("OnCellClick", BindingFlags.Instance | BindingFlags.NonPublic)
 					.Invoke(grid, new object[] { new DataGridViewCellEventArgs(4, 0) });
+				EditCell(grid, 0, 6, "7", 7);
 				Assert.False(frame.SignalControl.GetSignalGroup(1).UnderEpicsControl);
+				Assert.Equal(7000, program.GetEpicsSignalGroupParameter(1).EpicsMinRed);
+				frame.Undo();
 				frame.Undo();
 				Assert.True(frame.SignalControl.GetSignalGroup(1).UnderEpicsControl);
+				Assert.Equal(0, program.GetEpicsSignalGroupParameter(1).EpicsMinRed);
 			}
 		}
 
