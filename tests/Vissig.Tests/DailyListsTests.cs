@@ -16,28 +16,28 @@ namespace DRAVOLIA.Vision.Vissig.Tests
 			using (TestFrame frame = CreateFrameWithPrograms())
 			{
 				ObjectsDataGridView<DailySignalProgramList> grid =
-					IntergreenTests.FindControl<ObjectsDataGridView<DailySignalProgramList>>(frame.Open<DailySignalProgramListView>());
-				IntergreenTests.ToolbarButton(frame, "Add").PerformClick();
-				IntergreenTests.ToolbarButton(frame, "Add").PerformClick();
+					TestFrame.FindControl<ObjectsDataGridView<DailySignalProgramList>>(frame.Open<DailySignalProgramListView>());
+				frame.ToolbarButton("Add").PerformClick();
+				frame.ToolbarButton("Add").PerformClick();
 				Assert.NotNull(frame.SignalControl.GetDailySignalProgramList(3));
 				Assert.NotNull(frame.FindNode<EditDailySignalProgramListView>(4));
 
 				frame.Do(new AddDailySignalProgramListItemCommand(frame.SignalControl, 3, 6 * Hour, 1));
 				grid.CurrentCell = grid.Rows[0].Cells[1];
-				IntergreenTests.ToolbarButton(frame, "Duplicate").PerformClick();
+				frame.ToolbarButton("Duplicate").PerformClick();
 				Assert.Equal(1, frame.SignalControl.GetDailySignalProgramList(5).GetSignalProgramOfDayTime(7 * Hour));
 
-				IntergreenTests.EditCell(grid, 1, 1, "2", 2);
+				TestFrame.EditCell(grid, 1, 1, "2", 2);
 				Assert.NotNull(frame.SignalControl.GetDailySignalProgramList(4));
 				Assert.NotEmpty(grid.Rows[1].ErrorText);
 				grid.CancelEdit();
 
-				IntergreenTests.Rename(frame.Open<EditDailySignalProgramListView>(4), "Weekend");
+				TestFrame.Rename(frame.Open<EditDailySignalProgramListView>(4), "Weekend");
 				Assert.Equal("Weekend", frame.SignalControl.GetDailySignalProgramList(4).Name);
 
 				frame.Open<DailySignalProgramListView>();
 				grid.CurrentCell = grid.Rows[0].Cells[1];
-				IntergreenTests.ToolbarButton(frame, "Delete").PerformClick();
+				frame.ToolbarButton("Delete").PerformClick();
 				Assert.Null(frame.SignalControl.GetDailySignalProgramList(3));
 				Assert.Null(frame.FindNode<EditDailySignalProgramListView>(3));
 			}
@@ -67,11 +67,11 @@ namespace DRAVOLIA.Vision.Vissig.Tests
 			{
 				DailySignalProgramDataGridView grid = OpenList(frame);
 				AddItem(frame, grid, "06:00", 1);
-				IntergreenTests.ToolbarButton(frame, "Add").PerformClick();
+				frame.ToolbarButton("Add").PerformClick();
 
 				foreach (string refused in new[] { "06:00", "25:00", "six" })
 				{
-					IntergreenTests.EditCell(grid, 1, 1, refused, 2);
+					TestFrame.EditCell(grid, 1, 1, refused, 2);
 					Assert.Equal(1, grid.CurrentCell.ColumnIndex);
 					Assert.NotEmpty(grid.Rows[1].ErrorText);
 					grid.CancelEdit();
@@ -90,7 +90,7 @@ namespace DRAVOLIA.Vision.Vissig.Tests
 				AddItem(frame, grid, "06:00", 1);
 
 				grid.CurrentCell = grid.Rows[0].Cells[1];
-				IntergreenTests.ToolbarButton(frame, "Delete").PerformClick();
+				frame.ToolbarButton("Delete").PerformClick();
 				Assert.Empty(list.DailySignalProgramListItems);
 
 				frame.Undo();
@@ -102,7 +102,7 @@ namespace DRAVOLIA.Vision.Vissig.Tests
 				frame.Redo();
 				frame.Redo();
 				Assert.Equal(1, list.GetItem(6 * Hour).SignalProgramID);
-				grid = IntergreenTests.FindControl<DailySignalProgramDataGridView>(frame.Form.CurrentView);
+				grid = TestFrame.FindControl<DailySignalProgramDataGridView>(frame.Form.CurrentView);
 				Assert.Equal(6 * Hour, grid.Rows[0].Cells[1].Value);
 			}
 		}
@@ -119,13 +119,13 @@ namespace DRAVOLIA.Vision.Vissig.Tests
 		{
 			TestFrame frame = CreateFrameWithPrograms();
 			frame.Open<DailySignalProgramListView>();
-			IntergreenTests.ToolbarButton(frame, "Add").PerformClick();
+			frame.ToolbarButton("Add").PerformClick();
 			return frame;
 		}
 
 		private static DailySignalProgramDataGridView OpenList(TestFrame frame)
 		{
-			return IntergreenTests.FindControl<DailySignalProgramDataGridView>(frame.Open<EditDailySignalProgramListView>(3));
+			return TestFrame.FindControl<DailySignalProgramDataGridView>(frame.Open<EditDailySignalProgramListView>(3));
 		}
 
 		/// <summary>
@@ -133,9 +133,9 @@ namespace DRAVOLIA.Vision.Vissig.Tests
 		/// </summary>
 		private static void AddItem(TestFrame frame, DailySignalProgramDataGridView grid, string time, int signalProgramId)
 		{
-			IntergreenTests.ToolbarButton(frame, "Add").PerformClick();
+			frame.ToolbarButton("Add").PerformClick();
 			int row = grid.CurrentCell.RowIndex;
-			IntergreenTests.EditCell(grid, row, 1, time, 2);
+			TestFrame.EditCell(grid, row, 1, time, 2);
 			grid.BeginEdit(true);
 			((ComboBox)grid.EditingControl).SelectedValue = signalProgramId;
 			grid.NotifyCurrentCellDirty(true);

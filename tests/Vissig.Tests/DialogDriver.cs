@@ -75,16 +75,41 @@ namespace DRAVOLIA.Vision.Vissig.Tests
 			}
 			else if (form.GetType().Name == "MessageBoxForm")
 			{
-				FieldInfo text = form.GetType().GetField("msgbox_text", BindingFlags.Instance | BindingFlags.NonPublic);
-				MessageBoxTexts.Add((string)text.GetValue(form));
+				MessageBoxTexts.Add(TestFrame.Field<string>(form, "msgbox_text"));
 				form.Close();
 			}
-			else if (form.GetType().Name == "DialogForm")
+			else if (form.GetType().Name == "DialogForm" && StopThumbnails(form))
 			{
 				// Mono's open/save file dialog: the editable combo box takes the file name(s)
 				form.Controls.OfType<ComboBox>().Single(c => c.GetType() == typeof(ComboBox) && c.DropDownStyle == ComboBoxStyle.DropDown).Text = FileNames;
 				form.Controls.OfType<Button>().Single(b => b.Text == "Open" || b.Text == "Save").PerformClick();
 			}
+		}
+
+		/// <summary>
+		/// Stops the thumbnails Mono's file dialog makes of the images in its folder: closing the dialog while the
+		/// thumbnail thread hands one over deadlocks (the thread holds a lock while it waits for the dialog's thread,
+		/// which waits for the lock), so the dialog is answered on a later tick, once no thumbnail is under way.
+		/// </summary>
+		/// <returns>True if the thumbnails were stopped on an earlier tick and none is under way.</returns>
+		private static bool StopThumbnails(Form form)
+		{
+			Control fileView = form.Controls.Cast<Control>().Single(c => c.GetType().Name == "MWFFileView");
+			object creator = TestFrame.Field<object>(fileView, "thumbCreator");
+			if (creator == null)
+			{
+				return true;
+			}
+			bool stoppedBefore = TestFrame.Field<bool>(creator, "stopped");
+			creator.GetType().GetField("stopped", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(creator, true);
+			creator.GetType().GetField("thumbnailDelegate", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(creator, null);
+			object lockObject = TestFrame.Field<object>(creator, "lockobject");
+			if (!stoppedBefore || !System.Threading.Monitor.TryEnter(lockObject))
+			{
+				return false;
+			}
+			System.Threading.Monitor.Exit(lockObject);
+			return true;
 		}
 	}
 }

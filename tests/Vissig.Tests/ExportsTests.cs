@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Windows.Forms;
 using System.Xml.Linq;
 using ICSharpCode.SharpZipLib.Zip;
@@ -36,7 +35,7 @@ namespace DRAVOLIA.Vision.Vissig.Tests
 			using (TestFrame frame = CreateFrame())
 			using (DialogDriver driver = new DialogDriver(frame.Form, file))
 			{
-				Click(frame, "Excel export...");
+				frame.ClickFileMenu("Excel export...");
 				Assert.Empty(driver.RunDialogMessages);
 			}
 
@@ -58,7 +57,7 @@ namespace DRAVOLIA.Vision.Vissig.Tests
 			using (DialogDriver driver = new DialogDriver(frame.Form))
 			{
 				EditStageProgramView view = frame.Open<EditStageProgramView>(1);
-				DataGridView grid = (DataGridView)typeof(EditStageProgramView).GetField("dataStageProgram_", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(view);
+				DataGridView grid = TestFrame.Field<DataGridView>(view, "dataStageProgram_");
 				foreach (string file in new[] { png, svg })
 				{
 					driver.FileNames = file;
@@ -97,7 +96,7 @@ namespace DRAVOLIA.Vision.Vissig.Tests
 			using (TestFrame frame = CreateFrame())
 			using (DialogDriver driver = new DialogDriver(frame.Form, file))
 			{
-				Click(frame, "PUA export...");
+				frame.ClickFileMenu("PUA export...");
 				Assert.Empty(driver.RunDialogMessages);
 			}
 
@@ -120,11 +119,11 @@ namespace DRAVOLIA.Vision.Vissig.Tests
 			using (TestFrame frame = CreateFrame())
 			using (DialogDriver driver = new DialogDriver(frame.Form, Path.Combine(blocker, "control.pua")))
 			{
-				Click(frame, "PUA export...");
+				frame.ClickFileMenu("PUA export...");
 				Assert.StartsWith("An error occurred while exporting the PUA file: ", Assert.Single(driver.RunDialogMessages));
 
 				driver.FileNames = "/proc/control.xlsx";
-				Click(frame, "Excel export...");
+				frame.ClickFileMenu("Excel export...");
 				Assert.StartsWith("An error occurred while exporting the Excel workbook: ", driver.RunDialogMessages.Last());
 			}
 		}
@@ -135,41 +134,15 @@ namespace DRAVOLIA.Vision.Vissig.Tests
 		/// </summary>
 		private static TestFrame CreateFrame()
 		{
-			TestFrame frame = new TestFrame(PackageType.Full);
+			TestFrame frame = TestFrame.CreateWithTwoStages(PackageType.Full, true,
+				new[] { 1, 3, 5 }, new[] { 1, 4, 4 }, new[] { 2, 3, 6 }, new[] { 2, 4, 3 }, new[] { 3, 1, 4 }, new[] { 3, 2, 5 }, new[] { 4, 1, 3 }, new[] { 4, 2, 4 });
 			SignalControl signalControl = frame.SignalControl;
 			Configuration configuration = frame.Form.Configuration;
-			for (int id = 1; id <= 4; id++)
-			{
-				signalControl.AddSignalGroup(id).Name = "K" + id;
-				signalControl.GetSignalGroup(id).DefaultSignalSequence = SignalStateSequence.GERMANY_CAR;
-			}
-			IntergreenMatrix matrix = signalControl.AddIntergreenMatrix(1);
-			foreach (int[] item in new[] { new[] { 1, 3, 5 }, new[] { 1, 4, 4 }, new[] { 2, 3, 6 }, new[] { 2, 4, 3 }, new[] { 3, 1, 4 }, new[] { 3, 2, 5 }, new[] { 4, 1, 3 }, new[] { 4, 2, 4 } })
-			{
-				matrix.AddItem(new IntergreenItem(item[0], item[1], item[2] * 1000));
-			}
-			signalControl.DefaultIntergreenMatrix = 1;
-			for (int id = 1; id <= 2; id++)
-			{
-				Stage stage = signalControl.AddStage(id);
-				for (int sg = 1; sg <= 4; sg++)
-				{
-					stage.AddSignalGroupActivation(sg, (sg <= 2) == (id == 1) ? StageActivation.On : StageActivation.Off);
-				}
-			}
-			Assert.True(frame.Do(new AddInterstageProgramCommand(signalControl, configuration, frame.Form.UserConfiguration, 1, "1-2", 1, 2)));
-			Assert.True(frame.Do(new AddInterstageProgramCommand(signalControl, configuration, frame.Form.UserConfiguration, 2, "2-1", 2, 1)));
 			Assert.True(frame.Do(new AddStageProgramCommand(signalControl, configuration, 1, "Morning", 60000)));
 			Assert.True(frame.Do(new InitializeStageProgramCommand(signalControl, configuration, frame.Form.UserConfiguration, 1,
 				new List<SignalStatePair> { new SignalStatePair(1, 25000), new SignalStatePair(2, 55000) })));
-			typeof(MainForm).GetMethod("BuildNavigationTree", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(frame.Form, null);
+			frame.RefreshTree();
 			return frame;
-		}
-
-		private static void Click(TestFrame frame, string text)
-		{
-			frame.Form.FileMenu.DropDownItems.Cast<ToolStripItem>().Single(item => item.Text == text).PerformClick();
-			Application.DoEvents();
 		}
 
 		private static string[] Words(string line)

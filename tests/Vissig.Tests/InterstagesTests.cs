@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Reflection;
 using System.Windows.Forms;
 using Xunit;
 
@@ -19,20 +18,20 @@ namespace DRAVOLIA.Vision.Vissig.Tests
 			{
 				InterstageProgram program = frame.SignalControl.GetInterstageProgram(1);
 				EditInterstageView view = frame.Open<EditInterstageView>(1);
-				Assert.Equal(4, Field<InterstageProgramDataGridView>(view, "dataInterstage_").Rows.Count);
-				NumericUpDown numEnd = Field<NumericUpDown>(view, "numEnd_");
+				Assert.Equal(4, TestFrame.Field<InterstageProgramDataGridView>(view, "dataInterstage_").Rows.Count);
+				NumericUpDown numEnd = TestFrame.Field<NumericUpDown>(view, "numEnd_");
 				Assert.Equal(6.0M, numEnd.Value);
 
 				// 2 -> 3 now needs 8 s: recalculating moves the green start of 3
 				SetIntergreen(frame, 2, 3, 8000);
-				Field<Button>(view, "btnRecalculate_").PerformClick();
+				TestFrame.Field<Button>(view, "btnRecalculate_").PerformClick();
 				Assert.Equal(8000, program.CycleTime);
 				Assert.Equal(8000, GreenStart(frame, program, 3));
 				Assert.Equal(8.0M, numEnd.Value);
 
 				// 2 s longer: the switches stay, the states into the next stage run longer
 				numEnd.Value = 10.0M;
-				Invoke(numEnd, "OnLeave", EventArgs.Empty);
+				TestFrame.Invoke(numEnd, "OnLeave", EventArgs.Empty);
 				Assert.Equal(10000, program.CycleTime);
 				Assert.Equal(8000, GreenStart(frame, program, 3));
 				Assert.Equal(4000, GreenStart(frame, program, 4));
@@ -40,7 +39,7 @@ namespace DRAVOLIA.Vision.Vissig.Tests
 
 				frame.Undo();
 				Assert.Equal(8000, program.CycleTime);
-				Assert.Equal(8.0M, Field<NumericUpDown>(frame.Form.CurrentView, "numEnd_").Value);
+				Assert.Equal(8.0M, TestFrame.Field<NumericUpDown>(frame.Form.CurrentView, "numEnd_").Value);
 				frame.Undo();
 				Assert.Equal(6000, program.CycleTime);
 				Assert.Equal(6000, GreenStart(frame, program, 3));
@@ -54,7 +53,7 @@ namespace DRAVOLIA.Vision.Vissig.Tests
 			{
 				InterstageProgram program = frame.SignalControl.GetInterstageProgram(1);
 				EditInterstageView view = frame.Open<EditInterstageView>(1);
-				NumericUpDown numEnd = Field<NumericUpDown>(view, "numEnd_");
+				NumericUpDown numEnd = TestFrame.Field<NumericUpDown>(view, "numEnd_");
 				numEnd.Value = 5.0M;
 				Assert.NotEqual(System.Drawing.SystemColors.Window, numEnd.BackColor);
 
@@ -76,7 +75,7 @@ namespace DRAVOLIA.Vision.Vissig.Tests
 			{
 				InterstageProgram program = frame.SignalControl.GetInterstageProgram(1);
 				EditInterstageView view = frame.Open<EditInterstageView>(1);
-				InterstageProgramDataGridView grid = Field<InterstageProgramDataGridView>(view, "dataInterstage_");
+				InterstageProgramDataGridView grid = TestFrame.Field<InterstageProgramDataGridView>(view, "dataInterstage_");
 
 				// the switch of 4 from red to red/amber at 3 s, dragged to 2 s: green at 3 s, 1 s too early after 1
 				DataGridViewRow row = grid.Rows[3];
@@ -87,7 +86,7 @@ namespace DRAVOLIA.Vision.Vissig.Tests
 
 				frame.Undo();
 				Assert.Equal(4000, GreenStart(frame, program, 4));
-				Assert.Equal(string.Empty, Field<InterstageProgramDataGridView>(frame.Form.CurrentView, "dataInterstage_").Rows[3].ErrorText);
+				Assert.Equal(string.Empty, TestFrame.Field<InterstageProgramDataGridView>(frame.Form.CurrentView, "dataInterstage_").Rows[3].ErrorText);
 			}
 		}
 
@@ -98,21 +97,21 @@ namespace DRAVOLIA.Vision.Vissig.Tests
 			{
 				InterstageProgram program = frame.SignalControl.GetInterstageProgram(1);
 				EditInterstageView view = frame.Open<EditInterstageView>(1);
-				InterstageProgramDataGridView grid = Field<InterstageProgramDataGridView>(view, "dataInterstage_");
+				InterstageProgramDataGridView grid = TestFrame.Field<InterstageProgramDataGridView>(view, "dataInterstage_");
 				SignalStateSequence sequence = frame.Form.Configuration.GetSignalStateSequence(SignalStateSequence.GERMANY_CAR);
 
 				// with a 'to' stage, the activations at the end are the stage's
-				Invoke(grid, "OnToStageActivationClicked", new ObjectIndexEventArgs(4));
+				TestFrame.Invoke(grid, "OnToStageActivationClicked", new ObjectIndexEventArgs(4));
 				Assert.Equal(StageActivation.On, ((SignalGroupInterstageProgram)program.GetSignalGroupProgram(4)).GetToStageActivation(sequence));
 
-				Field<ComboBox>(view, "cmbToStage_").SelectedIndex = 0;
+				TestFrame.Field<ComboBox>(view, "cmbToStage_").SelectedIndex = 0;
 				Assert.Equal(0, program.ToStage);
-				Invoke(grid, "OnToStageActivationClicked", new ObjectIndexEventArgs(4));
+				TestFrame.Invoke(grid, "OnToStageActivationClicked", new ObjectIndexEventArgs(4));
 				Assert.Equal(StageActivation.Off, ((SignalGroupInterstageProgram)program.GetSignalGroupProgram(4)).GetToStageActivation(sequence));
 				Assert.Equal(6000, program.CycleTime);
 
 				// off -> on again: with a known 'from' activation the end can not be unknown
-				Invoke(grid, "OnToStageActivationClicked", new ObjectIndexEventArgs(4));
+				TestFrame.Invoke(grid, "OnToStageActivationClicked", new ObjectIndexEventArgs(4));
 				Assert.Equal(StageActivation.On, ((SignalGroupInterstageProgram)program.GetSignalGroupProgram(4)).GetToStageActivation(sequence));
 
 				frame.Undo();
@@ -176,10 +175,20 @@ namespace DRAVOLIA.Vision.Vissig.Tests
 					signalGroupProgram.AddCommand(new SignalStatePair(SignalState.RED, id <= 2 ? 23000 : 53000));
 				}
 
-				InterstageExtractor extractor = new InterstageExtractor(frame.Form.CommandProcessor, signalControl, configuration, frame.Form.UserConfiguration);
-				InterstageProgram program = extractor.ExtractInterstageProgram(frame.Form.CurrentView, signalProgram, 2, 20000, 26000);
+				frame.RefreshTree();
 
+				// "Extract interstage" in the signal program's grid, dragged from 20 s to 26 s
+				SignalProgramDataGridView grid = TestFrame.Field<SignalProgramDataGridView>(frame.Open<EditSignalProgramView>(1), "dataSignalProgram_");
+				SignalGroupExtractInterstageSignalProgramLogic extract = grid.SignalGroupExtractInterstageSignalProgramLogic;
+				BaseSignalGroupProgram row = signalProgram.GetSignalGroupProgram(1);
+				Assert.Equal(EditMode.Cut, extract.BeginEdit(20000, row, grid.Style));
+				extract.DoEditing(EditMode.Cut, 26000, row, grid.Style);
+				Assert.True(extract.CommitEditing(EditMode.Cut, row, grid.Style, 0));
+				Application.DoEvents();
+
+				InterstageProgram program = signalControl.GetInterstageProgram(2);
 				Assert.NotNull(program);
+				Assert.IsType<EditInterstageView>(frame.Form.CurrentView);
 				Assert.Equal(1, program.FromStage);
 				Assert.Equal(2, program.ToStage);
 				Assert.Equal(6000, program.CycleTime);
@@ -236,9 +245,9 @@ namespace DRAVOLIA.Vision.Vissig.Tests
 			System.Drawing.RectangleF bounds = grid.Renderer.GetSignalGroupBounds(new System.Drawing.Rectangle(cell.Left, 0, cell.Width, cell.Height));
 			int y = cell.Top + cell.Height / 2;
 			Func<int, int> x = t => (int)Math.Round(bounds.Left + bounds.Width * t / cycleTime);
-			Invoke(grid, "OnMouseDown", new MouseEventArgs(MouseButtons.Left, 1, x(fromTime), y, 0));
-			Invoke(grid, "OnMouseMove", new MouseEventArgs(MouseButtons.Left, 0, x(toTime), y, 0));
-			Invoke(grid, "OnMouseUp", new MouseEventArgs(MouseButtons.Left, 1, x(toTime), y, 0));
+			TestFrame.Invoke(grid, "OnMouseDown", new MouseEventArgs(MouseButtons.Left, 1, x(fromTime), y, 0));
+			TestFrame.Invoke(grid, "OnMouseMove", new MouseEventArgs(MouseButtons.Left, 0, x(toTime), y, 0));
+			TestFrame.Invoke(grid, "OnMouseUp", new MouseEventArgs(MouseButtons.Left, 1, x(toTime), y, 0));
 		}
 
 		private static void SetIntergreen(TestFrame frame, int clearing, int entering, int time)
@@ -248,51 +257,12 @@ namespace DRAVOLIA.Vision.Vissig.Tests
 			matrix.AddItem(new IntergreenItem(clearing, entering, time));
 		}
 
-		private static void Invoke(object target, string method, EventArgs args)
-		{
-			MethodInfo info = null;
-			for (Type type = target.GetType(); info == null; type = type.BaseType)
-			{
-				info = type.GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-			}
-			info.Invoke(target, new object[] { args });
-			Application.DoEvents();
-		}
-
 		/// <summary>
 		/// Four signal groups: 1 and 2 green in stage 1, 3 and 4 green in stage 2; interstage 1 leads from stage 1 to stage 2.
 		/// </summary>
 		private static TestFrame CreateFrame()
 		{
-			TestFrame frame = new TestFrame(PackageType.Full);
-			SignalControl signalControl = frame.SignalControl;
-			for (int id = 1; id <= 4; id++)
-			{
-				signalControl.AddSignalGroup(id).Name = "K" + id;
-				signalControl.GetSignalGroup(id).DefaultSignalSequence = SignalStateSequence.GERMANY_CAR;
-			}
-			IntergreenMatrix matrix = signalControl.AddIntergreenMatrix(1);
-			matrix.AddItem(new IntergreenItem(1, 3, 5000));
-			matrix.AddItem(new IntergreenItem(1, 4, 4000));
-			matrix.AddItem(new IntergreenItem(2, 3, 6000));
-			matrix.AddItem(new IntergreenItem(2, 4, 3000));
-			signalControl.DefaultIntergreenMatrix = 1;
-			Stage stage1 = signalControl.AddStage(1);
-			Stage stage2 = signalControl.AddStage(2);
-			for (int id = 1; id <= 4; id++)
-			{
-				stage1.AddSignalGroupActivation(id, id <= 2 ? StageActivation.On : StageActivation.Off);
-				stage2.AddSignalGroupActivation(id, id <= 2 ? StageActivation.Off : StageActivation.On);
-			}
-			Assert.True(frame.Do(new AddInterstageProgramCommand(signalControl, frame.Form.Configuration, frame.Form.UserConfiguration, 1, "1-2", 1, 2)));
-			// the model was built behind the views: the tree shows it once rebuilt
-			typeof(MainForm).GetMethod("BuildNavigationTree", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(frame.Form, null);
-			return frame;
-		}
-
-		private static T Field<T>(object owner, string name)
-		{
-			return (T)owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(owner);
+			return TestFrame.CreateWithTwoStages(PackageType.Full, false, new[] { 1, 3, 5 }, new[] { 1, 4, 4 }, new[] { 2, 3, 6 }, new[] { 2, 4, 3 });
 		}
 	}
 }

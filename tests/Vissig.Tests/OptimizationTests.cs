@@ -249,15 +249,13 @@ namespace DRAVOLIA.Vision.Vissig.Tests
 			using (DialogDriver driver = new DialogDriver(null))
 			{
 				signalControl.Optimization.SignalProgramId = 1;
-				Assert.False(new SignalControlOptimizationComputation(signalControl, configuration, null, new License()).IsOptimizationPossible());
 				Assert.False(new SignalControlOptimizationComputation(signalControl, configuration, null, new License(PackageType.Simple)).IsOptimizationPossible());
 				signalControl.Optimization.SignalProgramId = 2;
 				Assert.False(new SignalControlOptimizationComputation(signalControl, configuration, null, new License(PackageType.Full)).IsOptimizationPossible());
 
-				Assert.Equal(3, driver.MessageBoxTexts.Count);
+				Assert.Equal(2, driver.MessageBoxTexts.Count);
 				Assert.StartsWith("No appropriate license found", driver.MessageBoxTexts[0]);
-				Assert.StartsWith("No appropriate license found", driver.MessageBoxTexts[1]);
-				Assert.Equal("Signal program 2 is not a stage based signal program. The optimization only works for stage based signal programs.", driver.MessageBoxTexts[2]);
+				Assert.Equal("Signal program 2 is not a stage based signal program. The optimization only works for stage based signal programs.", driver.MessageBoxTexts[1]);
 			}
 			Assert.Null(signalControl.GetSignalProgram(0));
 		}

@@ -1,6 +1,4 @@
-using System;
 using System.Collections.Generic;
-using System.Reflection;
 using System.Windows.Forms;
 using Xunit;
 
@@ -18,29 +16,31 @@ namespace DRAVOLIA.Vision.Vissig.Tests
 			using (TestFrame frame = CreateFrame())
 			{
 				SignalProgramView view = frame.Open<SignalProgramView>();
-				ObjectsDataGridView<SignalGroupBasedSignalProgram> grid = Field<ObjectsDataGridView<SignalGroupBasedSignalProgram>>(view, "dataSignalPrograms_");
+				ObjectsDataGridView<SignalGroupBasedSignalProgram> grid = TestFrame.Field<ObjectsDataGridView<SignalGroupBasedSignalProgram>>(view, "dataSignalPrograms_");
 
-				ClickToolbar(frame, "Add");
+				frame.ToolbarButton("Add").PerformClick();
 				SignalProgram added = Assert.IsType<SignalProgram>(frame.SignalControl.GetSignalProgram(1));
 				Assert.Equal(60000, added.CycleTime);
 				Assert.Equal(1, added.Intergreens);
 				Assert.Equal(4, added.SignalGroupPrograms.Count);
 				Assert.NotNull(frame.FindNode<EditSignalProgramView>(1));
 
-				ClickToolbar(frame, "Duplicate");
+				frame.ToolbarButton("Duplicate").PerformClick();
 				Assert.NotSame(added, frame.SignalControl.GetSignalProgram(2));
 				Assert.Equal(added.Name, frame.SignalControl.GetSignalProgram(2).Name);
 
 				// an id another signal program has is refused, a free one renames
-				Assert.False(EditCell(grid, 0, 1, "2"));
+				Assert.False(TestFrame.EditCell(grid, 0, 1, "2", 2));
+				grid.CancelEdit();
+				grid.EndEdit();
 				Assert.Same(added, frame.SignalControl.GetSignalProgram(1));
-				Assert.True(EditCell(grid, 0, 1, "7"));
+				Assert.True(TestFrame.EditCell(grid, 0, 1, "7", 2));
 				Assert.Same(added, frame.SignalControl.GetSignalProgram(7));
-				Assert.True(EditCell(grid, 0, 2, "Morning"));
+				Assert.True(TestFrame.EditCell(grid, 0, 2, "Morning", 1));
 				Assert.Equal("Morning", added.Name);
 
 				grid.CurrentCell = grid.Rows[1].Cells[1];
-				ClickToolbar(frame, "Delete");
+				frame.ToolbarButton("Delete").PerformClick();
 				Assert.Null(frame.SignalControl.GetSignalProgram(2));
 				frame.Undo();
 				Assert.NotNull(frame.SignalControl.GetSignalProgram(2));
@@ -53,16 +53,16 @@ namespace DRAVOLIA.Vision.Vissig.Tests
 		{
 			using (TestFrame frame = CreateFrame())
 			{
-				StageProgram program = CreateStageProgram(frame);
+				StageProgram program = frame.CreateStageProgram();
 				EditStageProgramView view = frame.Open<EditStageProgramView>(1);
 				Assert.Equal(new[] { 24000, 24000 }, StageDurations(frame, program));
 
-				Field<NumericUpDown>(view, "numCycleTime_").Value = 90;
+				TestFrame.Field<NumericUpDown>(view, "numCycleTime_").Value = 90;
 				Assert.Equal(90000, program.CycleTime);
 				Assert.Equal(new[] { 39000, 39000 }, StageDurations(frame, program));
 				Assert.Equal(new[] { 24000, 69000 }, InterstageTimes(program));
 
-				Field<NumericUpDown>(view, "numOffset_").Value = 5;
+				TestFrame.Field<NumericUpDown>(view, "numOffset_").Value = 5;
 				Assert.Equal(5000, program.Offset);
 
 				frame.Undo();
@@ -78,9 +78,9 @@ namespace DRAVOLIA.Vision.Vissig.Tests
 		{
 			using (TestFrame frame = CreateFrame())
 			{
-				StageProgram program = CreateStageProgram(frame);
+				StageProgram program = frame.CreateStageProgram();
 				EditStageProgramView view = frame.Open<EditStageProgramView>(1);
-				StageProgramDataGridView grid = Field<StageProgramDataGridView>(view, "dataStageProgram_");
+				StageProgramDataGridView grid = TestFrame.Field<StageProgramDataGridView>(view, "dataStageProgram_");
 				BaseSignalGroupProgram row = program.GetSignalGroupProgram(1);
 
 				// interstage 1 (24 s to 30 s) dragged 5 s later: stage 1 longer, stage 2 shorter
@@ -112,9 +112,9 @@ namespace DRAVOLIA.Vision.Vissig.Tests
 		{
 			using (TestFrame frame = CreateFrame())
 			{
-				StageProgram stageProgram = CreateStageProgram(frame);
+				StageProgram stageProgram = frame.CreateStageProgram();
 				EditStageProgramView stageView = frame.Open<EditStageProgramView>(1);
-				Field<StageProgramDataGridView>(stageView, "dataStageProgram_").ContextMenuStrip.Items["createSignalProgramMenu"].PerformClick();
+				TestFrame.Field<StageProgramDataGridView>(stageView, "dataStageProgram_").ContextMenuStrip.Items["createSignalProgramMenu"].PerformClick();
 				Application.DoEvents();
 
 				SignalProgram program = Assert.IsType<SignalProgram>(frame.SignalControl.GetSignalProgram(2));
@@ -125,7 +125,7 @@ namespace DRAVOLIA.Vision.Vissig.Tests
 				// opened from the list, the green of signal group 1 (0 s to 24 s) is stretched by 5 s
 				frame.Open<SignalProgramView>();
 				EditSignalProgramView view = frame.Open<EditSignalProgramView>(2);
-				SignalProgramDataGridView grid = Field<SignalProgramDataGridView>(view, "dataSignalProgram_");
+				SignalProgramDataGridView grid = TestFrame.Field<SignalProgramDataGridView>(view, "dataSignalProgram_");
 				Assert.Equal(4, grid.Rows.Count);
 				SignalGroupStretchCompressSignalProgramLogic stretch = grid.SignalGroupStretchCompressSignalProgramLogic;
 				BaseSignalGroupProgram row = program.GetSignalGroupProgram(1);
@@ -134,7 +134,7 @@ namespace DRAVOLIA.Vision.Vissig.Tests
 				Assert.True(stretch.CommitEditing(EditMode.ChangeSize, row, grid.Style, 0));
 				Assert.Equal(65000, program.CycleTime);
 				Assert.Equal(new[] { 2, 29000, 3, 3000, 1, 32000, 4, 1000 }, States(frame, program, 1));
-				Assert.Equal(65m, Field<NumericUpDown>(view, "numCycleTime_").Value);
+				Assert.Equal(65m, TestFrame.Field<NumericUpDown>(view, "numCycleTime_").Value);
 
 				frame.Undo();
 				Assert.Equal(60000, program.CycleTime);
@@ -147,7 +147,7 @@ namespace DRAVOLIA.Vision.Vissig.Tests
 		{
 			using (TestFrame frame = CreateFrame())
 			{
-				StageProgram program = CreateStageProgram(frame);
+				StageProgram program = frame.CreateStageProgram();
 
 				// 2 interstages of 6 s and 2 stages of at least 3 s (StageProgram.ShortenToMinimum): 18 s at least
 				Assert.False(frame.Do(new ChangeNumCycleTimeInStageProgramCommand(frame.Form.Configuration, frame.SignalControl, 1, 17000)));
@@ -166,9 +166,9 @@ namespace DRAVOLIA.Vision.Vissig.Tests
 		{
 			using (TestFrame frame = CreateFrame())
 			{
-				StageProgram stageProgram = CreateStageProgram(frame);
+				StageProgram stageProgram = frame.CreateStageProgram();
 				EditStageProgramView stageView = frame.Open<EditStageProgramView>(1);
-				StageProgramDataGridView stageGrid = Field<StageProgramDataGridView>(stageView, "dataStageProgram_");
+				StageProgramDataGridView stageGrid = TestFrame.Field<StageProgramDataGridView>(stageView, "dataStageProgram_");
 
 				// interstage 1 dragged 40 s later stops where stage 2 (30 s to 54 s) keeps a second
 				StageSignalProgramLogic areas = stageGrid.SignalGroupSignalProgramLogic;
@@ -180,7 +180,7 @@ namespace DRAVOLIA.Vision.Vissig.Tests
 				stageGrid.ContextMenuStrip.Items["createSignalProgramMenu"].PerformClick();
 				Application.DoEvents();
 				SignalProgram program = (SignalProgram)frame.SignalControl.GetSignalProgram(2);
-				SignalProgramDataGridView grid = Field<SignalProgramDataGridView>(frame.Form.CurrentView, "dataSignalProgram_");
+				SignalProgramDataGridView grid = TestFrame.Field<SignalProgramDataGridView>(frame.Form.CurrentView, "dataSignalProgram_");
 				BaseSignalGroupProgram row = program.GetSignalGroupProgram(1);
 				Assert.Equal(new[] { 2, 47000, 3, 3000, 1, 9000, 4, 1000 }, States(frame, program, 1));
 
@@ -238,94 +238,13 @@ namespace DRAVOLIA.Vision.Vissig.Tests
 			return new[] { durations[1], durations[2] };
 		}
 
-		private static void ClickToolbar(TestFrame frame, string name)
-		{
-			foreach (ToolStripItem item in Field<ToolStrip>(frame.Form, "toolbar_").Items)
-			{
-				MenuItemTag tag = item.Tag as MenuItemTag;
-				if (tag != null && tag.OrigMenuItemName == name)
-				{
-					item.PerformClick();
-					Application.DoEvents();
-					return;
-				}
-			}
-			throw new InvalidOperationException("No toolbar item " + name);
-		}
-
-		/// <summary>
-		/// Types a value into a cell and leaves it, as a user does.
-		/// </summary>
-		/// <returns>False if the grid refused the value (the cell stays in edit mode).</returns>
-		private static bool EditCell(DataGridView grid, int row, int column, string value)
-		{
-			grid.CurrentCell = grid.Rows[row].Cells[column];
-			grid.BeginEdit(true);
-			grid.EditingControl.Text = value;
-			grid.CurrentCell = grid.Rows[row].Cells[column == 1 ? 2 : 1];
-			Application.DoEvents();
-			bool accepted = !grid.IsCurrentCellInEditMode || grid.CurrentCell.ColumnIndex != column;
-			if (!accepted)
-			{
-				grid.CancelEdit();
-				grid.EndEdit();
-			}
-			return accepted;
-		}
-
-		/// <summary>
-		/// A stage program of 60 s over stages 1 and 2, created as the interstages view creates it.
-		/// </summary>
-		private static StageProgram CreateStageProgram(TestFrame frame)
-		{
-			SignalProgramCreator creator = new SignalProgramCreator(frame.Form.CommandProcessor, frame.SignalControl, frame.Form.Configuration, frame.Form.UserConfiguration);
-			StageProgram program = creator.ComputeStageProgram(frame.Open<SignalProgramView>(), new List<Stage>(frame.SignalControl.Stages), null, 1, "1, 2", 60000, true);
-			Rebuild(frame);
-			return program;
-		}
-
 		/// <summary>
 		/// Four signal groups: 1 and 2 green in stage 1, 3 and 4 green in stage 2; interstages 1 (1->2) and 2 (2->1).
 		/// </summary>
 		private static TestFrame CreateFrame()
 		{
-			TestFrame frame = new TestFrame(PackageType.Full);
-			SignalControl signalControl = frame.SignalControl;
-			for (int id = 1; id <= 4; id++)
-			{
-				signalControl.AddSignalGroup(id).Name = "K" + id;
-				signalControl.GetSignalGroup(id).DefaultSignalSequence = SignalStateSequence.GERMANY_CAR;
-			}
-			IntergreenMatrix matrix = signalControl.AddIntergreenMatrix(1);
-			foreach (int[] item in new[] { new[] { 1, 3, 5 }, new[] { 1, 4, 4 }, new[] { 2, 3, 6 }, new[] { 2, 4, 3 }, new[] { 3, 1, 5 }, new[] { 3, 2, 4 }, new[] { 4, 1, 6 }, new[] { 4, 2, 3 } })
-			{
-				matrix.AddItem(new IntergreenItem(item[0], item[1], item[2] * 1000));
-			}
-			signalControl.DefaultIntergreenMatrix = 1;
-			Stage stage1 = signalControl.AddStage(1);
-			Stage stage2 = signalControl.AddStage(2);
-			for (int id = 1; id <= 4; id++)
-			{
-				stage1.AddSignalGroupActivation(id, id <= 2 ? StageActivation.On : StageActivation.Off);
-				stage2.AddSignalGroupActivation(id, id <= 2 ? StageActivation.Off : StageActivation.On);
-			}
-			Assert.True(frame.Do(new AddInterstageProgramCommand(signalControl, frame.Form.Configuration, frame.Form.UserConfiguration, 1, "1-2", 1, 2)));
-			Assert.True(frame.Do(new AddInterstageProgramCommand(signalControl, frame.Form.Configuration, frame.Form.UserConfiguration, 2, "2-1", 2, 1)));
-			Rebuild(frame);
-			return frame;
-		}
-
-		/// <summary>
-		/// The model was built behind the views: the tree shows it once rebuilt.
-		/// </summary>
-		private static void Rebuild(TestFrame frame)
-		{
-			typeof(MainForm).GetMethod("BuildNavigationTree", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(frame.Form, null);
-		}
-
-		private static T Field<T>(object owner, string name)
-		{
-			return (T)owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(owner);
+			return TestFrame.CreateWithTwoStages(PackageType.Full, true,
+				new[] { 1, 3, 5 }, new[] { 1, 4, 4 }, new[] { 2, 3, 6 }, new[] { 2, 4, 3 }, new[] { 3, 1, 5 }, new[] { 3, 2, 4 }, new[] { 4, 1, 6 }, new[] { 4, 2, 3 });
 		}
 	}
 }

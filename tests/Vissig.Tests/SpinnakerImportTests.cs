@@ -49,7 +49,7 @@ namespace DRAVOLIA.Vision.Vissig.Tests
 			using (TestFrame frame = new TestFrame(PackageType.Full | PackageType.Epics))
 			using (DialogDriver driver = new DialogDriver(frame.Form, "\"" + plans + "\" \"" + phase + "\""))
 			{
-				ClickImport(frame);
+				frame.ClickFileMenu("Spinnaker import...");
 				Assert.Empty(driver.MessageBoxTexts);
 
 				SignalControl sc = frame.SignalControl;
@@ -110,7 +110,7 @@ namespace DRAVOLIA.Vision.Vissig.Tests
 			using (TestFrame frame = new TestFrame(PackageType.Full))
 			using (DialogDriver driver = new DialogDriver(frame.Form, "\"" + phase + "\" \"" + otherPlans + "\""))
 			{
-				ClickImport(frame);
+				frame.ClickFileMenu("Spinnaker import...");
 				Assert.Contains("timing plans file of the same intersection", Assert.Single(driver.MessageBoxTexts));
 				Assert.Empty(frame.SignalControl.SignalGroups);
 			}
@@ -159,12 +159,6 @@ namespace DRAVOLIA.Vision.Vissig.Tests
 				Assert.Empty(sc.Stages);
 				return Assert.Single(driver.MessageBoxTexts);
 			}
-		}
-
-		private static void ClickImport(TestFrame frame)
-		{
-			frame.Form.FileMenu.DropDownItems.Cast<ToolStripItem>().Single(i => i.Text == "Spinnaker import...").PerformClick();
-			Application.DoEvents();
 		}
 
 		private static int[] GreenIn(SignalControl sc, int stageId)

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
-using System.Reflection;
 using System.Windows.Forms;
 using Xunit;
 
@@ -22,12 +21,12 @@ namespace DRAVOLIA.Vision.Vissig.Tests
 				EditStageAssignmentView view = frame.Open<EditStageAssignmentView>();
 				for (int i = 0; i < 3; i++)
 				{
-					Button(frame, "New stage").PerformClick();
+					frame.ToolbarButton("New stage").PerformClick();
 					Application.DoEvents();
 				}
 				SignalControl signalControl = frame.SignalControl;
 				Assert.Equal(3, signalControl.Stages.Count);
-				StageActivationDataGridView grid = Field<StageActivationDataGridView>(view, "dataAssignments_");
+				StageActivationDataGridView grid = TestFrame.Field<StageActivationDataGridView>(view, "dataAssignments_");
 				Assert.Equal(3, grid.Columns.Count);
 				Assert.Equal(4, grid.Rows.Count);
 
@@ -37,7 +36,7 @@ namespace DRAVOLIA.Vision.Vissig.Tests
 				Assert.Equal(StageActivation.On, grid.Rows[0].Cells[1].Value);
 
 				// a click on the arrow of K1 (the north leg) in the picture of stage 1 makes it of no concern there
-				StageSequenceDataGridView pictures = Field<StageSequenceDataGridView>(view, "dataStages_");
+				StageSequenceDataGridView pictures = TestFrame.Field<StageSequenceDataGridView>(view, "dataStages_");
 				pictures.Refresh();
 				StageCell cell = CellOf(pictures, signalControl.GetStage(1));
 				Rectangle bounds = pictures.GetCellDisplayRectangle(cell.ColumnIndex, cell.RowIndex, false);
@@ -54,7 +53,7 @@ namespace DRAVOLIA.Vision.Vissig.Tests
 				Assert.Equal(StageActivation.Off, signalControl.GetStage(2).GetSignalGroupActivation(1));
 				frame.Undo();
 				Assert.Equal(2, signalControl.Stages.Count);
-				Assert.Equal(2, Field<StageActivationDataGridView>(frame.Form.CurrentView, "dataAssignments_").Columns.Count);
+				Assert.Equal(2, TestFrame.Field<StageActivationDataGridView>(frame.Form.CurrentView, "dataAssignments_").Columns.Count);
 				frame.Redo();
 				Assert.Equal(3, signalControl.Stages.Count);
 			}
@@ -67,7 +66,7 @@ namespace DRAVOLIA.Vision.Vissig.Tests
 			{
 				AddStages(frame.SignalControl);
 				EditStageAssignmentView view = frame.Open<EditStageAssignmentView>();
-				StageActivationDataGridView grid = Field<StageActivationDataGridView>(view, "dataAssignments_");
+				StageActivationDataGridView grid = TestFrame.Field<StageActivationDataGridView>(view, "dataAssignments_");
 				Assert.True(grid.ValidateStageActivationGrid(frame.Form.Configuration));
 
 				// K3 in stage 1 beside K1 and K2, which have intergreen times with it
@@ -77,7 +76,7 @@ namespace DRAVOLIA.Vision.Vissig.Tests
 				Assert.Equal(string.Empty, grid.Rows[2].Cells[1].ErrorText);
 
 				// without a default intergreen matrix there is no conflict
-				ComboBox matrices = Field<ComboBox>(view, "cmbIntergreenMatrices_");
+				ComboBox matrices = TestFrame.Field<ComboBox>(view, "cmbIntergreenMatrices_");
 				matrices.SelectedIndex = 0;
 				Assert.Equal(0, frame.SignalControl.DefaultIntergreenMatrix);
 				Assert.True(grid.ValidateStageActivationGrid(frame.Form.Configuration));
@@ -93,7 +92,7 @@ namespace DRAVOLIA.Vision.Vissig.Tests
 				AddStages(signalControl);
 				EditStageSequenceView view = frame.Open<EditStageSequenceView>();
 				EditStageSequenceDataGridView sequence = DragSequence(view, signalControl, 1, 2, 3);
-				Assert.Equal(new[] { 1, 2, 3 }, Ids(sequence.Stages));
+				Assert.Equal(new[] { 1, 2, 3 }, TestFrame.Ids(sequence.Stages));
 				Assert.Equal(new[] { 1, 2, 3 }, Positions(sequence));
 
 				for (int i = 0; i < 3; i++)
@@ -113,7 +112,7 @@ namespace DRAVOLIA.Vision.Vissig.Tests
 
 				// removing a stage from the sequence leaves the interstages that still lead to the next stage
 				sequence.RemoveStage(1);
-				Assert.Equal(new[] { 1, 3 }, Ids(sequence.Stages));
+				Assert.Equal(new[] { 1, 3 }, TestFrame.Ids(sequence.Stages));
 				Assert.Null(sequence.Interstages[0]);
 				Assert.Equal(interstages[2], sequence.Interstages[1]);
 
@@ -139,14 +138,18 @@ namespace DRAVOLIA.Vision.Vissig.Tests
 
 				string png = Path.Combine(Path.GetTempPath(), "vissig-stages-test.png");
 				string svg = Path.ChangeExtension(png, ".svg");
-				foreach (string file in new[] { png, svg })
+				frame.Form.UserConfiguration.ExportStageWidth = 100;
+				using (DialogDriver driver = new DialogDriver(frame.Form))
 				{
-					// as the sequence grid's 'Export stages' does, past the file dialog
-					StageExport export = new StageExport(frame.Form, sequence.Style, frame.Form.UserConfiguration, sequence.Stages, new StageRenderer(), 100);
-					export.FileName = file;
-					File.Delete(file);
-					export.Do();
-					Assert.True(File.Exists(file));
+					foreach (string file in new[] { png, svg })
+					{
+						File.Delete(file);
+						driver.FileNames = file;
+						sequence.ContextMenuStrip.Items["exportMenu"].PerformClick();
+						Application.DoEvents();
+						Assert.True(File.Exists(file));
+					}
+					Assert.Empty(driver.RunDialogMessages);
 				}
 
 				// stage 1 activates K1 (its arrow green), stage 2 deactivates it (red)
@@ -247,20 +250,19 @@ namespace DRAVOLIA.Vision.Vissig.Tests
 		/// </summary>
 		private static EditStageSequenceDataGridView DragSequence(EditStageSequenceView view, SignalControl signalControl, params int[] stageIds)
 		{
-			StageSequenceDataGridView stages = Field<StageSequenceDataGridView>(view, "dataStages_");
+			StageSequenceDataGridView stages = TestFrame.Field<StageSequenceDataGridView>(view, "dataStages_");
 			stages.ClearSelection();
 			foreach (int id in stageIds)
 			{
 				// as a Ctrl+click does
 				CellOf(stages, signalControl.GetStage(id)).Selected = true;
-				typeof(DataGridView).GetMethod("OnSelectionChanged", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(stages, new object[] { EventArgs.Empty });
+				TestFrame.Invoke(stages, "OnSelectionChanged", EventArgs.Empty);
 			}
-			List<StageUsage> dragged = Field<List<StageUsage>>(view, "selectedStages_");
+			List<StageUsage> dragged = TestFrame.Field<List<StageUsage>>(view, "selectedStages_");
 
-			EditStageSequenceDataGridView sequence = Field<EditStageSequenceDataGridView>(view, "dataSequence_");
+			EditStageSequenceDataGridView sequence = TestFrame.Field<EditStageSequenceDataGridView>(view, "dataSequence_");
 			DragEventArgs args = new DragEventArgs(new DataObject(dragged), 0, 0, 0, DragDropEffects.Copy, DragDropEffects.Copy);
-			typeof(Control).GetMethod("OnDragDrop", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(sequence, new object[] { args });
-			Application.DoEvents();
+			TestFrame.Invoke(sequence, "OnDragDrop", args);
 			return sequence;
 		}
 
@@ -319,40 +321,6 @@ namespace DRAVOLIA.Vision.Vissig.Tests
 				positions.Add(stageUsage.Position);
 			}
 			return positions.ToArray();
-		}
-
-		private static int[] Ids(IEnumerable<Stage> stages)
-		{
-			List<int> ids = new List<int>();
-			foreach (Stage stage in stages)
-			{
-				ids.Add(stage.Id);
-			}
-			return ids.ToArray();
-		}
-
-		private static T Field<T>(object owner, string name)
-		{
-			return (T)owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(owner);
-		}
-
-		private static ToolStripItem Button(TestFrame frame, string text)
-		{
-			foreach (Control control in frame.Form.Controls)
-			{
-				ToolStrip toolStrip = control as ToolStrip;
-				if (toolStrip != null && !(toolStrip is MenuStrip))
-				{
-					foreach (ToolStripItem item in toolStrip.Items)
-					{
-						if (item.Text == text)
-						{
-							return item;
-						}
-					}
-				}
-			}
-			throw new InvalidOperationException("No toolbar button " + text);
 		}
 	}
 }
