@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 
 namespace DRAVOLIA.Vision.Vissig
 {
@@ -23,9 +22,7 @@ namespace DRAVOLIA.Vision.Vissig
 
         // what the first Do has created, added again on redo
         private SignalGroup signalGroup_;
-        private List<KeyValuePair<SignalGroupBasedSignalProgram, BaseSignalGroupProgram>> signalGroupPrograms_ = new List<KeyValuePair<SignalGroupBasedSignalProgram, BaseSignalGroupProgram>>();
-        private List<KeyValuePair<StageProgram, EpicsSignalGroupParameter>> epicsParameters_ = new List<KeyValuePair<StageProgram, EpicsSignalGroupParameter>>();
-        private List<KeyValuePair<StageProgram, BalanceSignalGroupParameter>> balanceParameters_ = new List<KeyValuePair<StageProgram, BalanceSignalGroupParameter>>();
+        private SignalGroupProgramParts parts_ = new SignalGroupProgramParts();
 
         #endregion private stuff
 
@@ -72,18 +69,7 @@ namespace DRAVOLIA.Vision.Vissig
             {
                 // redo: the objects created before
                 signalControl_.AddSignalGroup(signalGroup_);
-                foreach (KeyValuePair<SignalGroupBasedSignalProgram, BaseSignalGroupProgram> pair in signalGroupPrograms_)
-                {
-                    pair.Key.AddSignalGroupProgram(pair.Value);
-                }
-                foreach (KeyValuePair<StageProgram, EpicsSignalGroupParameter> pair in epicsParameters_)
-                {
-                    pair.Key.AddEpicsSignalGroupParameter(pair.Value);
-                }
-                foreach (KeyValuePair<StageProgram, BalanceSignalGroupParameter> pair in balanceParameters_)
-                {
-                    pair.Key.AddBalanceSignalGroupParameter(pair.Value);
-                }
+                parts_.AddToPrograms();
                 return;
             }
 
@@ -97,7 +83,7 @@ namespace DRAVOLIA.Vision.Vissig
             foreach (SignalGroupBasedSignalProgram program in signalControl_.SignalPrograms)
             {
                 BaseSignalGroupProgram signalGroupProgram = program.AddSignalGroupProgram(id_, signalControl_, configuration_);
-                signalGroupPrograms_.Add(new KeyValuePair<SignalGroupBasedSignalProgram, BaseSignalGroupProgram>(program, signalGroupProgram));
+                parts_.Add(program, signalGroupProgram);
 
                 StageProgram stageProgram = program as StageProgram;
                 if (stageProgram != null)
@@ -106,12 +92,12 @@ namespace DRAVOLIA.Vision.Vissig
                     EpicsSignalGroupParameter epicsParameter = stageProgram.AddEpicsSignalGroupParameter(signalGroup_, signalControl_, configuration_, isEpicsMode);
                     if (epicsParameter != null)
                     {
-                        epicsParameters_.Add(new KeyValuePair<StageProgram, EpicsSignalGroupParameter>(stageProgram, epicsParameter));
+                        parts_.Add(stageProgram, epicsParameter);
                     }
                     BalanceSignalGroupParameter balanceParameter = stageProgram.AddBalanceSignalGroupParameter(signalGroup_, signalControl_, configuration_, isEpicsMode);
                     if (balanceParameter != null)
                     {
-                        balanceParameters_.Add(new KeyValuePair<StageProgram, BalanceSignalGroupParameter>(stageProgram, balanceParameter));
+                        parts_.Add(stageProgram, balanceParameter);
                     }
                     continue;
                 }
@@ -136,18 +122,7 @@ namespace DRAVOLIA.Vision.Vissig
         /// <param name="sender">The object issuing the command.</param>
         public void Undo(object sender)
         {
-            foreach (KeyValuePair<SignalGroupBasedSignalProgram, BaseSignalGroupProgram> pair in signalGroupPrograms_)
-            {
-                pair.Key.RemoveSignalGroupProgram(id_);
-            }
-            foreach (KeyValuePair<StageProgram, EpicsSignalGroupParameter> pair in epicsParameters_)
-            {
-                pair.Key.RemoveEpicsSignalGroupParameter(id_);
-            }
-            foreach (KeyValuePair<StageProgram, BalanceSignalGroupParameter> pair in balanceParameters_)
-            {
-                pair.Key.RemoveBalanceSignalGroupParameter(id_);
-            }
+            parts_.RemoveFromPrograms(id_);
             foreach (Stage stage in signalControl_.Stages)
             {
                 stage.RemoveSignalGroupActivation(id_);

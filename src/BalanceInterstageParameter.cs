@@ -32,9 +32,6 @@ namespace DRAVOLIA.Vision.Vissig
 		{
 			Name = name;
 			signalProgram_ = signalProgram;
-			signalControl_ = signalControl;
-			configuration_ = configuration;
-			toBeSaved_ = toBeSaved;
 
 			SetDefaultParameters(-1);
 		}
@@ -284,9 +281,6 @@ namespace DRAVOLIA.Vision.Vissig
 		#region Members
 
 		private StageProgram signalProgram_;
-		private SignalControl signalControl_;
-		private Configuration configuration_;
-		private bool toBeSaved_;
 		private int earliestInterstageStart_;
 		private int originalInterstageStart_;
 		private int latestInterstageStart_;

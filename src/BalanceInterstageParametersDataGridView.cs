@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Data;
 using System.Windows.Forms;
 
 namespace DRAVOLIA.Vision.Vissig
@@ -50,27 +49,10 @@ namespace DRAVOLIA.Vision.Vissig
         /// <returns>True if all BALANCE interstages are valid.</returns>
         public bool ValidateBalanceInterstageParametersGrid()
         {
-            bool isValid = true;
-
-            foreach (DataRow dataRow in Data.Rows)
+            return ValidateParameterRows(delegate(BalanceInterstageParameter parameter, out string errorText, out List<int> columnIndices)
             {
-                BalanceInterstageParameter balanceInterstageParameter = dataRow[0] as BalanceInterstageParameter;
-                if (balanceInterstageParameter == null)
-                {
-                    continue;
-                }
-
-                string errorText;
-                List<int> columnIndices;
-                if (!balanceInterstageParameter.Validate(out errorText, out columnIndices))
-                {
-                    isValid = false;
-                }
-                SetRowError(dataRow, errorText, columnIndices);
-            }
-            ShowRowErrors();
-
-            return isValid;
+                return parameter.Validate(out errorText, out columnIndices);
+            });
         }
 
         /// <summary>

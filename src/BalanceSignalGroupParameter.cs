@@ -33,7 +33,6 @@ namespace DRAVOLIA.Vision.Vissig
 			signalProgram_ = signalProgram;
 			signalControl_ = signalControl;
 			configuration_ = configuration;
-			toBeSaved_ = toBeSaved;
 
 			SetDefaultParameters(-1);
 		}
@@ -252,7 +251,6 @@ namespace DRAVOLIA.Vision.Vissig
 		private StageProgram signalProgram_;
 		private SignalControl signalControl_;
 		private Configuration configuration_;
-		private bool toBeSaved_;
 		private int balMinGreen_;
 		private int balOrigGreen_;
 		private int balMaxGreen_;

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Data;
 
 namespace DRAVOLIA.Vision.Vissig
 {
@@ -16,27 +15,10 @@ namespace DRAVOLIA.Vision.Vissig
         /// <returns>True if all conditions are valid.</returns>
         public bool ValidateBalanceSignalGroupParametersGrid()
         {
-            bool isValid = true;
-
-            foreach (DataRow dataRow in Data.Rows)
+            return ValidateParameterRows(delegate(BalanceSignalGroupParameter parameter, out string errorText, out List<int> columnIndices)
             {
-                BalanceSignalGroupParameter balanceSignalGroupParameter = dataRow[0] as BalanceSignalGroupParameter;
-                if (balanceSignalGroupParameter == null)
-                {
-                    continue;
-                }
-
-                string errorText;
-                List<int> columnIndices;
-                if (!balanceSignalGroupParameter.Validate(out errorText, out columnIndices))
-                {
-                    isValid = false;
-                }
-                SetRowError(dataRow, errorText, columnIndices);
-            }
-            ShowRowErrors();
-
-            return isValid;
+                return parameter.Validate(out errorText, out columnIndices);
+            });
         }
     }
 }

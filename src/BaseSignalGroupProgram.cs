@@ -508,5 +508,77 @@ namespace DRAVOLIA.Vision.Vissig {
         }
 
         public abstract bool HasSecondGreenTime(SignalStateSequence sequence); 
+
+        /// <summary>
+        /// Checks whether the green state is shown more than once in the states.
+        /// </summary>
+        /// <param name="greenState">The green state of the sequence (null: false).</param>
+        /// <param name="states">The states (null: false).</param>
+        protected static bool ShowsGreenStateTwice(SignalState greenState, IEnumerable<SignalStatePair> states) {
+            if (greenState == null || states == null) {
+                return false;
+            }
+            int count = 0;
+            foreach (SignalStatePair pair in states) {
+                if (pair.State == greenState.Display) {
+                    count++;
+                }
+            }
+            return count > 1;
+        }
+
+        /// <summary>
+        /// Sets the program of a sequence that does not switch between a green and a red state (a permanent sequence,
+        /// or one without a green or a red state): its (first) state the whole program.
+        /// </summary>
+        /// <returns>false (and nothing set) if the sequence has a green and a red state to switch between.</returns>
+        protected bool TryInitializePermanent(SignalStateSequence sequence, SignalGroup signalGroup) {
+            if (!sequence.IsPermanentSequence() && sequence.GetGreenState() != null && sequence.GetRedState() != null) {
+                return false;
+            }
+            Reset();
+            AddDefaultFixedStates(sequence, signalGroup);
+            if (sequence.SignalStates.Count > 0) {
+                AddCommand(new SignalStatePair(sequence.SignalStates[0].Display, 0));
+            }
+            ComputeStatesFromCommands(sequence);
+            return true;
+        }
+
+        /// <summary>
+        /// Adds the fixed duration states of the sequence with their default durations.
+        /// </summary>
+        protected void AddDefaultFixedStates(SignalStateSequence sequence, SignalGroup signalGroup) {
+            foreach (SignalState state in sequence.SignalStates) {
+                if (state.IsFixedDuration) {
+                    AddFixedState(new SignalStatePair(state.Display, GetDefaultDuration(state, sequence, signalGroup)));
+                }
+            }
+        }
+
+        /// <summary>
+        /// Sums the default durations of the fixed states that follow a state up to the next variable state,
+        /// separately for open and closed ones.
+        /// </summary>
+        protected static void SumFixedStatesAfter(SignalStateSequence sequence, SignalState from, SignalGroup signalGroup, out int openDuration, out int closedDuration) {
+            openDuration = 0;
+            closedDuration = 0;
+            SignalState state = sequence.GetFollowingState(from);
+            for (int i = 0; state != null && state.IsFixedDuration && i < sequence.SignalStates.Count; i++) {
+                if (state.IsClosed) {
+                    closedDuration += GetDefaultDuration(state, sequence, signalGroup);
+                } else {
+                    openDuration += GetDefaultDuration(state, sequence, signalGroup);
+                }
+                state = sequence.GetFollowingState(state);
+            }
+        }
+
+        /// <summary>
+        /// The default duration of a state for the signal group (without signal group: the state's own).
+        /// </summary>
+        protected static int GetDefaultDuration(SignalState state, SignalStateSequence sequence, SignalGroup signalGroup) {
+            return (signalGroup == null) ? state.DefaultDuration : signalGroup.GetDefaultSignalStateLength(state.Display, sequence);
+        }
     }
 }

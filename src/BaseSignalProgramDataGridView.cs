@@ -69,7 +69,6 @@ namespace DRAVOLIA.Vision.Vissig
 		private List<LogicItem> logics_ = new List<LogicItem>();
 		private SignalProgramLogic selectedLogic_;
 		private SignalProgramDataTable table_;
-		private UserConfiguration userConfiguration_;
 		private bool selectionDisabled_;
 		private bool isClearingSelection_;
 		private Point lastClickPosition_;
@@ -266,8 +265,6 @@ namespace DRAVOLIA.Vision.Vissig
 		/// <param name="columns">The columns to show.</param>
 		public void Initialize(UserConfiguration userConfiguration, bool multiSelect, SignalProgramColumns columns)
 		{
-			userConfiguration_ = userConfiguration;
-
 			DataSource = null;
 			Columns.Clear();
 			AutoGenerateColumns = false;
@@ -649,8 +646,9 @@ namespace DRAVOLIA.Vision.Vissig
 		/// </summary>
 		protected override void OnCellPainting(DataGridViewCellPaintingEventArgs e)
 		{
-			DataGridViewColumn column = ProgramColumn;
-			if (e.RowIndex < 0 && column != null && e.ColumnIndex == column.Index && renderer_ != null && Style != null && Style.SignalProgram != null)
+			// the time axis goes into a column header only: the program column is looked up (by name) for header cells alone
+			DataGridViewColumn column = (e.RowIndex < 0) ? ProgramColumn : null;
+			if (column != null && e.ColumnIndex == column.Index && renderer_ != null && Style != null && Style.SignalProgram != null)
 			{
 				e.PaintBackground(e.ClipBounds, false);
 				Rectangle bounds = new Rectangle(e.CellBounds.Left, e.CellBounds.Top, e.CellBounds.Width - 1, e.CellBounds.Height - 1);

@@ -217,38 +217,27 @@ namespace DRAVOLIA.Vision.Vissig
             return string.Format(Translator.Translate("{0} must be an integer."), Columns[columnIndex].HeaderText);
         }
 
-        private int CountColumns<TColumn>() where TColumn : DataGridViewColumn
-        {
-            int count = 0;
-            foreach (DataGridViewColumn column in Columns)
-            {
-                if (column is TColumn)
-                {
-                    count++;
-                }
-            }
-            return count;
-        }
-
         /// <summary>
         /// Tells whether the last column of a kind may be deleted: one column of each kind stays, and a column
         /// holding a log point stays.
         /// </summary>
         private bool CanDeleteLastColumn<TColumn>() where TColumn : DataGridViewColumn
         {
-            if (CountColumns<TColumn>() <= 1)
-            {
-                return false;
-            }
-
+            int count = 0;
             int lastIndex = -1;
             foreach (DataGridViewColumn column in Columns)
             {
                 if (column is TColumn)
                 {
+                    count++;
                     lastIndex = Math.Max(lastIndex, column.Index);
                 }
             }
+            if (count <= 1)
+            {
+                return false;
+            }
+
             foreach (DataGridViewRow row in Rows)
             {
                 if (row.Cells[lastIndex].Value is BaseObject)

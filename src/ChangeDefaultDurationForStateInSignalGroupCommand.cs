@@ -70,13 +70,13 @@ namespace DRAVOLIA.Vision.Vissig
             {
                 // redo: the state the first Do has computed
                 signalGroup.SetDefaultSignalStateLength(state_, duration_);
-                RestoreInterstagePrograms(after_);
+                InterstageProgramCopies.Restore(signalControl_, after_);
                 return;
             }
 
             int oldDuration;
             oldDuration_ = signalGroup.DefaultDurations.TryGetValue(state_, out oldDuration) ? (int?)oldDuration : null;
-            before_ = CopyInterstagePrograms();
+            before_ = InterstageProgramCopies.Copy(signalControl_, interstagePrograms_);
 
             signalGroup.SetDefaultSignalStateLength(state_, duration_);
             foreach (InterstageProgram copy in before_)
@@ -84,7 +84,7 @@ namespace DRAVOLIA.Vision.Vissig
                 signalControl_.GetInterstageProgram(copy.Id).InitializeOptimal(signalControl_, configuration_, userConfiguration_);
             }
 
-            after_ = CopyInterstagePrograms();
+            after_ = InterstageProgramCopies.Copy(signalControl_, interstagePrograms_);
         }
 
         /// <summary>
@@ -94,7 +94,7 @@ namespace DRAVOLIA.Vision.Vissig
         public void Undo(object sender)
         {
             signalControl_.GetSignalGroup(signalGroupId_).SetDefaultSignalStateLength(state_, oldDuration_);
-            RestoreInterstagePrograms(before_);
+            InterstageProgramCopies.Restore(signalControl_, before_);
         }
 
         /// <summary>
@@ -108,45 +108,5 @@ namespace DRAVOLIA.Vision.Vissig
         }
 
         #endregion public interface
-
-        /// <summary>
-        /// Copies the interstage programs to recalculate.
-        /// </summary>
-        private List<InterstageProgram> CopyInterstagePrograms()
-        {
-            List<InterstageProgram> copies = new List<InterstageProgram>();
-            if (interstagePrograms_ != null)
-            {
-                foreach (int id in interstagePrograms_)
-                {
-                    InterstageProgram program = signalControl_.GetInterstageProgram(id);
-                    if (program != null)
-                    {
-                        copies.Add((InterstageProgram)program.Clone());
-                    }
-                }
-            }
-            return copies;
-        }
-
-        /// <summary>
-        /// Gives the interstage programs the cycle times and signal group programs of the copies.
-        /// </summary>
-        private void RestoreInterstagePrograms(List<InterstageProgram> copies)
-        {
-            foreach (InterstageProgram copy in copies)
-            {
-                InterstageProgram program = signalControl_.GetInterstageProgram(copy.Id);
-                program.CycleTime = copy.CycleTime;
-                program.VirtualCycleTime = copy.VirtualCycleTime;
-                program.ClearSignalGroupPrograms();
-                foreach (BaseSignalGroupProgram signalGroupProgram in copy.SignalGroupPrograms)
-                {
-                    BaseSignalGroupProgram restored = (BaseSignalGroupProgram)signalGroupProgram.Clone();
-                    restored.SignalProgram = program;
-                    program.AddSignalGroupProgram(restored);
-                }
-            }
-        }
     }
 }

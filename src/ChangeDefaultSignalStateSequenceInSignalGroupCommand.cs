@@ -67,12 +67,12 @@ namespace DRAVOLIA.Vision.Vissig
             {
                 // redo: the state the first Do has computed
                 signalGroup.DefaultSignalSequence = sequenceId_;
-                RestoreInterstagePrograms(after_);
+                InterstageProgramCopies.Restore(signalControl_, after_);
                 return;
             }
 
             oldSequenceId_ = signalGroup.DefaultSignalSequence;
-            before_ = CopyInterstagePrograms();
+            before_ = InterstageProgramCopies.Copy(signalControl_, interstagePrograms_);
 
             signalGroup.DefaultSignalSequence = sequenceId_;
             foreach (InterstageProgram copy in before_)
@@ -86,7 +86,7 @@ namespace DRAVOLIA.Vision.Vissig
                 program.InitializeOptimal(signalControl_, configuration_, userConfiguration_);
             }
 
-            after_ = CopyInterstagePrograms();
+            after_ = InterstageProgramCopies.Copy(signalControl_, interstagePrograms_);
         }
 
         /// <summary>
@@ -96,7 +96,7 @@ namespace DRAVOLIA.Vision.Vissig
         public void Undo(object sender)
         {
             signalControl_.GetSignalGroup(signalGroupId_).DefaultSignalSequence = oldSequenceId_;
-            RestoreInterstagePrograms(before_);
+            InterstageProgramCopies.Restore(signalControl_, before_);
         }
 
         /// <summary>
@@ -110,45 +110,5 @@ namespace DRAVOLIA.Vision.Vissig
         }
 
         #endregion public interface
-
-        /// <summary>
-        /// Copies the interstage programs to recalculate.
-        /// </summary>
-        private List<InterstageProgram> CopyInterstagePrograms()
-        {
-            List<InterstageProgram> copies = new List<InterstageProgram>();
-            if (interstagePrograms_ != null)
-            {
-                foreach (int id in interstagePrograms_)
-                {
-                    InterstageProgram program = signalControl_.GetInterstageProgram(id);
-                    if (program != null)
-                    {
-                        copies.Add((InterstageProgram)program.Clone());
-                    }
-                }
-            }
-            return copies;
-        }
-
-        /// <summary>
-        /// Gives the interstage programs the cycle times and signal group programs of the copies.
-        /// </summary>
-        private void RestoreInterstagePrograms(List<InterstageProgram> copies)
-        {
-            foreach (InterstageProgram copy in copies)
-            {
-                InterstageProgram program = signalControl_.GetInterstageProgram(copy.Id);
-                program.CycleTime = copy.CycleTime;
-                program.VirtualCycleTime = copy.VirtualCycleTime;
-                program.ClearSignalGroupPrograms();
-                foreach (BaseSignalGroupProgram signalGroupProgram in copy.SignalGroupPrograms)
-                {
-                    BaseSignalGroupProgram restored = (BaseSignalGroupProgram)signalGroupProgram.Clone();
-                    restored.SignalProgram = program;
-                    program.AddSignalGroupProgram(restored);
-                }
-            }
-        }
     }
 }

@@ -48,12 +48,15 @@ internal class ChangeSignalGroupProgramsCommand : ICommand
 	}
 
 	/// <summary>
-	/// Sets the cycle time and the given signal states (a copy of them) and computes the switching commands.
+	/// Exchanges the cycle time with the one kept here, sets the given signal states (a copy of them) and computes
+	/// the switching commands.
 	/// </summary>
-	private void Apply(int cycleTime, bool changed)
+	private void Apply(bool changed)
 	{
 		SignalGroupBasedSignalProgram signalProgram = signalControl_.GetSignalProgram(id_);
-		signalProgram.CycleTime = cycleTime;
+		int cycleTime = signalProgram.CycleTime;
+		signalProgram.CycleTime = cycleTime_;
+		cycleTime_ = cycleTime;
 		foreach (EditItem item in editItems_)
 		{
 			BaseSignalGroupProgram program = signalProgram.GetSignalGroupProgram(item.SignalGroupId);
@@ -69,9 +72,7 @@ internal class ChangeSignalGroupProgramsCommand : ICommand
 	/// <param name="sender">The object telling this command to do something.</param>
 	public void Do(object sender)
 	{
-		int cycleTime = signalControl_.GetSignalProgram(id_).CycleTime;
-		Apply(cycleTime_, true);
-		cycleTime_ = cycleTime;
+		Apply(true);
 	}
 
 	/// <summary>
@@ -80,9 +81,7 @@ internal class ChangeSignalGroupProgramsCommand : ICommand
 	/// <param name="sender">The object telling this command to do something.</param>
 	public void Undo(object sender)
 	{
-		int cycleTime = signalControl_.GetSignalProgram(id_).CycleTime;
-		Apply(cycleTime_, false);
-		cycleTime_ = cycleTime;
+		Apply(false);
 	}
 
 	/// <summary>

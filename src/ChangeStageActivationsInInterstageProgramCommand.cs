@@ -18,10 +18,8 @@ namespace DRAVOLIA.Vision.Vissig
 		private StageActivation toActivation_;
 		private string description_;
 
-		// The program before the command.
-		private int oldCycleTime_;
-		private int oldVirtualCycleTime_;
-		private List<BaseSignalGroupProgram> oldPrograms_;
+		// A copy of the program before the command.
+		private InterstageProgram oldProgram_;
 
 		/// <summary>
 		/// Creates the command.
@@ -61,17 +59,11 @@ namespace DRAVOLIA.Vision.Vissig
 		public void Do(object sender)
 		{
 			InterstageProgram program = signalControl_.GetInterstageProgram(id_);
-			oldCycleTime_ = program.CycleTime;
-			oldVirtualCycleTime_ = program.VirtualCycleTime;
-			oldPrograms_ = new List<BaseSignalGroupProgram>();
-			foreach (BaseSignalGroupProgram signalGroupProgram in program.SignalGroupPrograms)
-			{
-				oldPrograms_.Add((BaseSignalGroupProgram)signalGroupProgram.Clone());
-			}
+			oldProgram_ = (InterstageProgram)program.Clone();
 
 			if (!Change(program))
 			{
-				Restore(program);
+				InterstageProgramCopies.Restore(program, oldProgram_);
 			}
 		}
 
@@ -81,7 +73,7 @@ namespace DRAVOLIA.Vision.Vissig
 		/// <param name="sender">The object telling the command to do something.</param>
 		public void Undo(object sender)
 		{
-			Restore(signalControl_.GetInterstageProgram(id_));
+			InterstageProgramCopies.Restore(signalControl_.GetInterstageProgram(id_), oldProgram_);
 		}
 
 		/// <summary>
@@ -133,17 +125,6 @@ namespace DRAVOLIA.Vision.Vissig
 				return activations;
 			}
 			return atBegin ? program.GetStageActivationsAtBegin(signalControl_, configuration_) : program.GetStageActivationsAtEnd(signalControl_, configuration_);
-		}
-
-		private void Restore(InterstageProgram program)
-		{
-			program.CycleTime = oldCycleTime_;
-			program.VirtualCycleTime = oldVirtualCycleTime_;
-			program.ClearSignalGroupPrograms();
-			foreach (BaseSignalGroupProgram signalGroupProgram in oldPrograms_)
-			{
-				program.AddSignalGroupProgram((BaseSignalGroupProgram)signalGroupProgram.Clone());
-			}
 		}
 	}
 }

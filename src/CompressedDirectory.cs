@@ -36,7 +36,6 @@ namespace DRAVOLIA.Vision.Vissig
             using (ZipOutputStream zip = new ZipOutputStream(File.Create(fileName)))
             {
                 zip.SetLevel(6);
-                byte[] buffer = new byte[4096];
                 foreach (string file in files)
                 {
                     string relativeName = file.Substring(root.Length + 1);
@@ -47,11 +46,7 @@ namespace DRAVOLIA.Vision.Vissig
                     zip.PutNextEntry(entry);
                     using (FileStream input = File.OpenRead(file))
                     {
-                        int count;
-                        while ((count = input.Read(buffer, 0, buffer.Length)) > 0)
-                        {
-                            zip.Write(buffer, 0, count);
-                        }
+                        input.CopyTo(zip);
                     }
                     zip.CloseEntry();
                 }

@@ -29,19 +29,20 @@ namespace DRAVOLIA.Vision.Vissig
 		/// </summary>
 		public Configuration()
 		{
+			Color green = Color.FromArgb(0, 192, 0);
 			Color amber = Color.FromArgb(255, 191, 0);
 
 			AddSignalStateDefinition(new SignalStateDefinition((int)SignalStateType.Red, "Red", Color.Red, Color.Empty, false));
-			AddSignalStateDefinition(new SignalStateDefinition((int)SignalStateType.Green, "Green", Color.LimeGreen, Color.Empty, false));
+			AddSignalStateDefinition(new SignalStateDefinition((int)SignalStateType.Green, "Green", green, Color.Empty, false));
 			AddSignalStateDefinition(new SignalStateDefinition((int)SignalStateType.Amber, "Amber", amber, Color.Empty, false));
 			AddSignalStateDefinition(new SignalStateDefinition((int)SignalStateType.RedAmber, "Red/Amber", Color.Red, amber, false));
-			AddSignalStateDefinition(new SignalStateDefinition((int)SignalStateType.FlashingGreen, "Flashing green", Color.LimeGreen, Color.Empty, true));
+			AddSignalStateDefinition(new SignalStateDefinition((int)SignalStateType.FlashingGreen, "Flashing green", green, Color.Empty, true));
 			AddSignalStateDefinition(new SignalStateDefinition((int)SignalStateType.FlashingRed, "Flashing red", Color.Red, Color.Empty, true));
 			AddSignalStateDefinition(new SignalStateDefinition((int)SignalStateType.FlashingAmber, "Flashing amber", amber, Color.Empty, true));
 			AddSignalStateDefinition(new SignalStateDefinition((int)SignalStateType.Off, "Off", Color.DarkGray, Color.Empty, false));
 			AddSignalStateDefinition(new SignalStateDefinition((int)SignalStateType.AllRed, "All red", Color.Red, Color.Empty, false));
-			AddSignalStateDefinition(new SignalStateDefinition((int)SignalStateType.PedWalk, "Pedestrian walk", Color.LimeGreen, Color.Empty, false));
-			AddSignalStateDefinition(new SignalStateDefinition((int)SignalStateType.PedInterGreen, "Pedestrian intergreen", Color.LimeGreen, Color.Empty, true));
+			AddSignalStateDefinition(new SignalStateDefinition((int)SignalStateType.PedWalk, "Pedestrian walk", green, Color.Empty, false));
+			AddSignalStateDefinition(new SignalStateDefinition((int)SignalStateType.PedInterGreen, "Pedestrian intergreen", green, Color.Empty, true));
 			AddSignalStateDefinition(new SignalStateDefinition((int)SignalStateType.PedXYellow, "Pedestrian crossing yellow", amber, Color.Empty, false));
 			AddSignalStateDefinition(new SignalStateDefinition((int)SignalStateType.PedInterYellow, "Pedestrian intergreen yellow", amber, Color.Empty, true));
 

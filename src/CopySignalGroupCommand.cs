@@ -20,9 +20,7 @@ namespace DRAVOLIA.Vision.Vissig
 
         // what the first Do has created, added again on redo
         private SignalGroup signalGroup_;
-        private List<KeyValuePair<SignalGroupBasedSignalProgram, BaseSignalGroupProgram>> signalGroupPrograms_ = new List<KeyValuePair<SignalGroupBasedSignalProgram, BaseSignalGroupProgram>>();
-        private List<KeyValuePair<StageProgram, EpicsSignalGroupParameter>> epicsParameters_ = new List<KeyValuePair<StageProgram, EpicsSignalGroupParameter>>();
-        private List<KeyValuePair<StageProgram, BalanceSignalGroupParameter>> balanceParameters_ = new List<KeyValuePair<StageProgram, BalanceSignalGroupParameter>>();
+        private SignalGroupProgramParts parts_ = new SignalGroupProgramParts();
 
         #endregion private stuff
 
@@ -60,18 +58,7 @@ namespace DRAVOLIA.Vision.Vissig
             {
                 // redo: the objects created before
                 signalControl_.AddSignalGroup(signalGroup_);
-                foreach (KeyValuePair<SignalGroupBasedSignalProgram, BaseSignalGroupProgram> pair in signalGroupPrograms_)
-                {
-                    pair.Key.AddSignalGroupProgram(pair.Value);
-                }
-                foreach (KeyValuePair<StageProgram, EpicsSignalGroupParameter> pair in epicsParameters_)
-                {
-                    pair.Key.AddEpicsSignalGroupParameter(pair.Value);
-                }
-                foreach (KeyValuePair<StageProgram, BalanceSignalGroupParameter> pair in balanceParameters_)
-                {
-                    pair.Key.AddBalanceSignalGroupParameter(pair.Value);
-                }
+                parts_.AddToPrograms();
                 return;
             }
 
@@ -92,7 +79,7 @@ namespace DRAVOLIA.Vision.Vissig
                 {
                     // the program of a stage program follows its interstages
                     BaseSignalGroupProgram stageSignalGroupProgram = stageProgram.AddSignalGroupProgram(id_, signalControl_, configuration_);
-                    signalGroupPrograms_.Add(new KeyValuePair<SignalGroupBasedSignalProgram, BaseSignalGroupProgram>(stageProgram, stageSignalGroupProgram));
+                    parts_.Add(stageProgram, stageSignalGroupProgram);
 
                     EpicsSignalGroupParameter epicsParameter = stageProgram.GetEpicsSignalGroupParameter(origId_);
                     if (epicsParameter != null)
@@ -100,7 +87,7 @@ namespace DRAVOLIA.Vision.Vissig
                         epicsParameter = (EpicsSignalGroupParameter)epicsParameter.Clone();
                         epicsParameter.Id = id_;
                         stageProgram.AddEpicsSignalGroupParameter(epicsParameter);
-                        epicsParameters_.Add(new KeyValuePair<StageProgram, EpicsSignalGroupParameter>(stageProgram, epicsParameter));
+                        parts_.Add(stageProgram, epicsParameter);
                     }
                     BalanceSignalGroupParameter balanceParameter = stageProgram.GetBalanceSignalGroupParameter(origId_);
                     if (balanceParameter != null)
@@ -108,7 +95,7 @@ namespace DRAVOLIA.Vision.Vissig
                         balanceParameter = (BalanceSignalGroupParameter)balanceParameter.Clone();
                         balanceParameter.Id = id_;
                         stageProgram.AddBalanceSignalGroupParameter(balanceParameter);
-                        balanceParameters_.Add(new KeyValuePair<StageProgram, BalanceSignalGroupParameter>(stageProgram, balanceParameter));
+                        parts_.Add(stageProgram, balanceParameter);
                     }
                     continue;
                 }
@@ -119,7 +106,7 @@ namespace DRAVOLIA.Vision.Vissig
                     BaseSignalGroupProgram signalGroupProgram = (BaseSignalGroupProgram)origProgram.Clone();
                     signalGroupProgram.Id = id_;
                     program.AddSignalGroupProgram(signalGroupProgram);
-                    signalGroupPrograms_.Add(new KeyValuePair<SignalGroupBasedSignalProgram, BaseSignalGroupProgram>(program, signalGroupProgram));
+                    parts_.Add(program, signalGroupProgram);
                 }
             }
         }
@@ -130,18 +117,7 @@ namespace DRAVOLIA.Vision.Vissig
         /// <param name="sender">The object issuing the command.</param>
         public void Undo(object sender)
         {
-            foreach (KeyValuePair<SignalGroupBasedSignalProgram, BaseSignalGroupProgram> pair in signalGroupPrograms_)
-            {
-                pair.Key.RemoveSignalGroupProgram(id_);
-            }
-            foreach (KeyValuePair<StageProgram, EpicsSignalGroupParameter> pair in epicsParameters_)
-            {
-                pair.Key.RemoveEpicsSignalGroupParameter(id_);
-            }
-            foreach (KeyValuePair<StageProgram, BalanceSignalGroupParameter> pair in balanceParameters_)
-            {
-                pair.Key.RemoveBalanceSignalGroupParameter(id_);
-            }
+            parts_.RemoveFromPrograms(id_);
             foreach (Stage stage in signalControl_.Stages)
             {
                 stage.RemoveSignalGroupActivation(id_);

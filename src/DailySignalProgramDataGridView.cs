@@ -326,18 +326,12 @@ namespace DRAVOLIA.Vision.Vissig
         /// </summary>
         protected override void OnCellValidated(DataGridViewCellEventArgs e)
         {
+            // the base stores the edited value first (Mono stores it only after CellValidated)
+            base.OnCellValidated(e);
             if (e.RowIndex < 0 || e.RowIndex >= Rows.Count)
             {
-                base.OnCellValidated(e);
                 return;
             }
-            // under Mono the edited value is committed only after CellValidated: commit it now
-            DataGridViewCell cell = Rows[e.RowIndex].Cells[e.ColumnIndex];
-            if (cell.IsInEditMode)
-            {
-                cell.Value = cell.ParseFormattedValue(cell.EditedFormattedValue, cell.InheritedStyle, null, null);
-            }
-            base.OnCellValidated(e);
 
             DataGridViewRow row = Rows[e.RowIndex];
             DailySignalProgramListItem item = row.Cells[0].Value as DailySignalProgramListItem;

@@ -268,7 +268,7 @@ namespace DRAVOLIA.Vision.Vissig
         return;
       }
 
-      string fractionalFormatString = "N" + Configuration.GetFractionalDigits().ToString();
+      string fractionalFormatString = Configuration.GetTimeFormat();
       string second = (Configuration.RoundToFrequency(e.Second) * 0.001).ToString(fractionalFormatString);
       string status = e.Status == null ? string.Empty : e.Status;
       SetInformation(string.Format(Translate("Current second: {0} sec. {1}"), second, status));
@@ -279,10 +279,6 @@ namespace DRAVOLIA.Vision.Vissig
     /// </summary>
     private void DataSignalProgram_SignalProgramHasChanged(object sender, SignalProgramChangeEventArgs e)
     {
-      foreach (EditItem item in e.EditItems)
-      {
-        currentProgram_.GetSignalGroupProgram(item.SignalGroupId).SignalStates = item.OriginalStates;
-      }
       ICommand command = new ChangeSignalGroupProgramsCommand(Configuration, SignalControl, currentProgram_.Id, e.CycleTime, e.EditItems);
       if (CommandProcessor.AddCommand(this, command))
       {
@@ -401,7 +397,6 @@ namespace DRAVOLIA.Vision.Vissig
       isInitializing_ = true;
       SetTimes();
       isInitializing_ = false;
-      dataSignalProgram_.UpdateLayout();
       FillDataSignalProgram();
       OnItemChanged(new ItemEventArgs(currentProgram_));
     }

@@ -19,6 +19,14 @@ namespace DRAVOLIA.Vision.Vissig
 		// The smallest size of a cell.
 		private const int minimalCellSize_ = 40;
 
+		// The format of the texts in an interstage cell: centred in one line, cut off with an ellipsis.
+		private static readonly StringFormat textFormat_ = new StringFormat(StringFormatFlags.NoWrap)
+		{
+			Alignment = StringAlignment.Center,
+			LineAlignment = StringAlignment.Center,
+			Trimming = StringTrimming.EllipsisCharacter
+		};
+
 		// The interstage programs chosen for the sequence (set or created); they take precedence over
 		// other interstage programs between the same stages.
 		private List<InterstageProgram> chosenInterstages_ = new List<InterstageProgram>();
@@ -302,10 +310,6 @@ namespace DRAVOLIA.Vision.Vissig
 			Rectangle bounds = Rectangle.Inflate(e.CellBounds, -3, -3);
 			Font font = e.CellStyle.Font;
 			IGraphics graphics = new GDIGraphics(e.Graphics);
-			StringFormat format = new StringFormat(StringFormatFlags.NoWrap);
-			format.Alignment = StringAlignment.Center;
-			format.LineAlignment = StringAlignment.Center;
-			format.Trimming = StringTrimming.EllipsisCharacter;
 
 			InterstageProgram interstage = GetInterstage(index);
 			if (interstage == null)
@@ -315,15 +319,15 @@ namespace DRAVOLIA.Vision.Vissig
 					pen.DashStyle = System.Drawing.Drawing2D.DashStyle.Dash;
 					e.Graphics.DrawRectangle(pen, bounds);
 				}
-				graphics.DrawString(Translator.Translate("Create an interstage"), font, Brushes.Blue, bounds, format);
+				graphics.DrawString(Translator.Translate("Create an interstage"), font, Brushes.Blue, bounds, textFormat_);
 				e.Handled = true;
 				return;
 			}
 
 			RectangleF nameBounds = new RectangleF(bounds.Left, bounds.Top, bounds.Width, font.Height + 2);
-			graphics.DrawString(interstage.ToString(), font, Brushes.Black, nameBounds, format);
+			graphics.DrawString(interstage.ToString(), font, Brushes.Black, nameBounds, textFormat_);
 
-			List<BaseSignalGroupProgram> programs = new List<BaseSignalGroupProgram>(interstage.SignalGroupPrograms);
+			ICollection<BaseSignalGroupProgram> programs = interstage.SignalGroupPrograms;
 			if (programs.Count != 0)
 			{
 				SignalProgramStyle style = new SignalProgramStyle();

@@ -365,15 +365,25 @@ namespace DRAVOLIA.Vision.Vissig
 			isInitializing_ = false;
 		}
 
-		// Mono raises CellValidated before it stores the edited value (.NET after): store it first
 		protected override void OnCellValidated(DataGridViewCellEventArgs e)
 		{
-			DataGridViewCell cell = CurrentCell;
+			StoreEditedValue(this, e);
+			base.OnCellValidated(e);
+		}
+
+		/// <summary>
+		/// Stores the value being edited in the cell of <paramref name="e"/> before the handlers of CellValidated
+		/// read it: Mono raises CellValidated before it stores the edited value (.NET after).
+		/// </summary>
+		/// <param name="grid">The grid raising CellValidated.</param>
+		/// <param name="e">The arguments of CellValidated.</param>
+		internal static void StoreEditedValue(DataGridView grid, DataGridViewCellEventArgs e)
+		{
+			DataGridViewCell cell = grid.CurrentCell;
 			if (cell != null && cell.IsInEditMode && cell.RowIndex == e.RowIndex && cell.ColumnIndex == e.ColumnIndex)
 			{
 				cell.Value = cell.ParseFormattedValue(cell.EditedFormattedValue, cell.InheritedStyle, null, null);
 			}
-			base.OnCellValidated(e);
 		}
 
 		protected override void OnCellMouseEnter(DataGridViewCellEventArgs e)

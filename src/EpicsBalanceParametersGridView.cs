@@ -63,13 +63,52 @@ namespace DRAVOLIA.Vision.Vissig
         }
 
         /// <summary>
+        /// Validates the parameter of a row (the Validate method of the parameter classes).
+        /// </summary>
+        /// <param name="parameter">The parameter.</param>
+        /// <param name="errorText">The error lines; each line starts with a placeholder for its column.</param>
+        /// <param name="columnIndices">The column of each error line.</param>
+        /// <returns>True, if the parameter is valid.</returns>
+        protected delegate bool ParameterValidation(T parameter, out string errorText, out List<int> columnIndices);
+
+        /// <summary>
+        /// Validates the parameters of the grid and sets the error text of their rows.
+        /// </summary>
+        /// <param name="validate">Validates the parameter of a row.</param>
+        /// <returns>True if all parameters are valid.</returns>
+        protected bool ValidateParameterRows(ParameterValidation validate)
+        {
+            bool isValid = true;
+
+            foreach (DataRow dataRow in Data.Rows)
+            {
+                T parameter = dataRow[0] as T;
+                if (parameter == null)
+                {
+                    continue;
+                }
+
+                string errorText;
+                List<int> columnIndices;
+                if (!validate(parameter, out errorText, out columnIndices))
+                {
+                    isValid = false;
+                }
+                SetRowError(dataRow, errorText, columnIndices);
+            }
+            ShowRowErrors();
+
+            return isValid;
+        }
+
+        /// <summary>
         /// Sets the error text of a data row from the result of a parameter's validation: each error line
         /// starts with a placeholder for its column, which is replaced by the column's header text.
         /// </summary>
         /// <param name="dataRow">The data row of the parameter.</param>
         /// <param name="errorText">The error lines, or null.</param>
         /// <param name="columnIndices">The column of each placeholder.</param>
-        protected void SetRowError(DataRow dataRow, string errorText, List<int> columnIndices)
+        private void SetRowError(DataRow dataRow, string errorText, List<int> columnIndices)
         {
             if (errorText != null && columnIndices != null && columnIndices.Count > 0)
             {
@@ -86,7 +125,7 @@ namespace DRAVOLIA.Vision.Vissig
         /// <summary>
         /// Shows the error text of the data rows on the grid rows (Mono shows no DataRow.RowError by itself).
         /// </summary>
-        protected void ShowRowErrors()
+        private void ShowRowErrors()
         {
             foreach (DataGridViewRow row in Rows)
             {

@@ -25,7 +25,6 @@ namespace DRAVOLIA.Vision.Vissig
 		{
 			Name = name;
 			signalProgram_ = signalProgram;
-			toBeSaved_ = toBeSaved;
 
 			cyclical_ = true;
 			epicsMinRed_ = 0;
@@ -138,7 +137,6 @@ namespace DRAVOLIA.Vision.Vissig
 		#region Members
 
 		private StageProgram signalProgram_;
-		private bool toBeSaved_;
 		private bool cyclical_;
 		private int epicsMinRed_;
 		private int epicsMaxRed_;

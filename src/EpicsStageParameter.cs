@@ -40,7 +40,6 @@ namespace DRAVOLIA.Vision.Vissig
 			signalProgram_ = signalProgram;
 			signalControl_ = signalControl;
 			configuration_ = configuration;
-			toBeSaved_ = toBeSaved;
 
 			SetDefaultParameters(false, -1);
 		}
@@ -448,7 +447,6 @@ namespace DRAVOLIA.Vision.Vissig
 		private StageProgram signalProgram_;
 		private SignalControl signalControl_;
 		private Configuration configuration_;
-		private bool toBeSaved_;
 		private int earliestStart_;
 		private int latestEnd_;
 		private int minimumLength_;

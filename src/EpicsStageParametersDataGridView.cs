@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Data;
 
 namespace DRAVOLIA.Vision.Vissig
 {
@@ -16,35 +15,19 @@ namespace DRAVOLIA.Vision.Vissig
         /// <returns>True if all parameters are valid.</returns>
         public bool ValidateEpicsStageParametersGrid()
         {
-            bool isValid = true;
             StageProgram validatedProgram = null;
 
-            foreach (DataRow dataRow in Data.Rows)
+            return ValidateParameterRows(delegate(EpicsStageParameter parameter, out string errorText, out List<int> columnIndices)
             {
-                EpicsStageParameter epicsStageParameter = dataRow[0] as EpicsStageParameter;
-                if (epicsStageParameter == null)
-                {
-                    continue;
-                }
-
-                if (validatedProgram != epicsStageParameter.SignalProgram)
+                if (validatedProgram != parameter.SignalProgram)
                 {
                     // as StageProgram.ValidateEpicsStageParameters does before the parameters of a program are validated
-                    validatedProgram = epicsStageParameter.SignalProgram;
+                    validatedProgram = parameter.SignalProgram;
                     validatedProgram.BeforeValidatingEpicsStageParameters();
                 }
 
-                string errorText;
-                List<int> columnIndices;
-                if (!epicsStageParameter.Validate(out errorText, out columnIndices))
-                {
-                    isValid = false;
-                }
-                SetRowError(dataRow, errorText, columnIndices);
-            }
-            ShowRowErrors();
-
-            return isValid;
+                return parameter.Validate(out errorText, out columnIndices);
+            });
         }
     }
 }

@@ -126,11 +126,7 @@ namespace DRAVOLIA.Vision.Vissig
         /// </summary>
         protected override void OnCellValidated(DataGridViewCellEventArgs e)
         {
-            DataGridViewCell cell = Rows[e.RowIndex].Cells[e.ColumnIndex];
-            if (cell.IsInEditMode)
-            {
-                cell.Value = cell.ParseFormattedValue(cell.EditedFormattedValue, cell.InheritedStyle, null, null);
-            }
+            ContextMenuDataGridView.StoreEditedValue(this, e);
             base.OnCellValidated(e);
         }
 

@@ -69,7 +69,7 @@ namespace DRAVOLIA.Vision.Vissig
 		/// </summary>
 		public void RemoveRange(IntervalList intervals)
 		{
-			foreach (IntervalItem interval in new List<IntervalItem>(intervals.items_))
+			foreach (IntervalItem interval in intervals.items_)
 			{
 				Remove(interval);
 			}

@@ -188,7 +188,7 @@ namespace DRAVOLIA.Vision.Vissig
 						text = Translator.DoBalanceTranslation("Public transport demand");
 					}
 					text += " " + demand.Id;
-					Type type = GetRelatedType(view.GetType());
+					Type type = GetRelatedType(view);
 					ActivationDescriptorNode node = new ActivationDescriptorNode(text, demand.Id, IsValid(type, demand.Id),
 						demand.IsActive, view, -1, -1);
 					node.Tag = type;
@@ -221,6 +221,8 @@ namespace DRAVOLIA.Vision.Vissig
 		private ViewProcessor viewProcessor_;
 
 		private List<CommonView> views_ = new List<CommonView>();
+		// the type named by the [TypeRelatedView] of each hosted view (null if none), read once when the view is created
+		private Dictionary<CommonView, Type> relatedTypes_ = new Dictionary<CommonView, Type>();
 		private CommonView currentView_;
 		private int currentId_;
 		// validity reported by the views, per node type and id
@@ -323,6 +325,8 @@ namespace DRAVOLIA.Vision.Vissig
 				view.ItemValidityChanged += View_ItemValidityChanged;
 				view.InformationChanged += View_InformationChanged;
 				views_.Add(view);
+				TypeRelatedViewAttribute related = (TypeRelatedViewAttribute)Attribute.GetCustomAttribute(type, typeof(TypeRelatedViewAttribute));
+				relatedTypes_.Add(view, related == null ? null : related.RelatedType);
 			}
 		}
 
@@ -655,7 +659,7 @@ namespace DRAVOLIA.Vision.Vissig
 			foreach (CommonView view in GetTopViews())
 			{
 				Type listedType = GetListedType(view);
-				Type nodeType = listedType != null ? listedType : GetRelatedType(view.GetType());
+				Type nodeType = listedType != null ? listedType : GetRelatedType(view);
 				ValidationDescriptorNode topNode = CreateNode(GetTopNodeText(view), 0, view, nodeType);
 				tree_.Nodes.Add(topNode);
 				if (listedType == null)
@@ -670,7 +674,7 @@ namespace DRAVOLIA.Vision.Vissig
 						continue;
 					}
 					ValidationDescriptorNode objectNode = CreateNode(baseObject.ToString(), baseObject.Id, objectView,
-						GetRelatedType(objectView.GetType()));
+						GetRelatedType(objectView));
 					topNode.Nodes.Add(objectNode);
 					AddSubNodes(objectNode, baseObject);
 				}
@@ -694,7 +698,7 @@ namespace DRAVOLIA.Vision.Vissig
 			List<CommonView> topViews = new List<CommonView>();
 			foreach (CommonView view in views_)
 			{
-				Type relatedType = GetRelatedType(view.GetType());
+				Type relatedType = GetRelatedType(view);
 				bool isHeld = relatedType != null && heldTypes.Exists(delegate(Type held) { return held.IsAssignableFrom(relatedType); });
 				if (!isHeld)
 				{
@@ -716,12 +720,11 @@ namespace DRAVOLIA.Vision.Vissig
 		}
 
 		/// <summary>
-		/// The type named by the [TypeRelatedView] of a view class; null if it has none.
+		/// The type named by the [TypeRelatedView] of a hosted view; null if it has none.
 		/// </summary>
-		private static Type GetRelatedType(Type viewType)
+		private Type GetRelatedType(CommonView view)
 		{
-			TypeRelatedViewAttribute related = (TypeRelatedViewAttribute)Attribute.GetCustomAttribute(viewType, typeof(TypeRelatedViewAttribute));
-			return related == null ? null : related.RelatedType;
+			return relatedTypes_[view];
 		}
 
 		/// <summary>
@@ -733,7 +736,7 @@ namespace DRAVOLIA.Vision.Vissig
 			{
 				foreach (CommonView view in views_)
 				{
-					if (GetRelatedType(view.GetType()) == t)
+					if (GetRelatedType(view) == t)
 					{
 						return view;
 					}

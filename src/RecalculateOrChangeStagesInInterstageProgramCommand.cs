@@ -1,5 +1,3 @@
-using System.Collections.Generic;
-
 namespace DRAVOLIA.Vision.Vissig
 {
 	/// <summary>
@@ -19,12 +17,8 @@ namespace DRAVOLIA.Vision.Vissig
 		private int toStage_;
 		private string description_;
 
-		// The program before the command.
-		private int oldFromStage_;
-		private int oldToStage_;
-		private int oldCycleTime_;
-		private int oldVirtualCycleTime_;
-		private List<BaseSignalGroupProgram> oldPrograms_;
+		// A copy of the program before the command.
+		private InterstageProgram oldProgram_;
 
 		/// <summary>
 		/// Creates the command to recalculate the interstage program.
@@ -75,15 +69,7 @@ namespace DRAVOLIA.Vision.Vissig
 		public void Do(object sender)
 		{
 			InterstageProgram program = signalControl_.GetInterstageProgram(id_);
-			oldFromStage_ = program.FromStage;
-			oldToStage_ = program.ToStage;
-			oldCycleTime_ = program.CycleTime;
-			oldVirtualCycleTime_ = program.VirtualCycleTime;
-			oldPrograms_ = new List<BaseSignalGroupProgram>();
-			foreach (BaseSignalGroupProgram signalGroupProgram in program.SignalGroupPrograms)
-			{
-				oldPrograms_.Add((BaseSignalGroupProgram)signalGroupProgram.Clone());
-			}
+			oldProgram_ = (InterstageProgram)program.Clone();
 
 			if (!Recalculate(program))
 			{
@@ -151,15 +137,9 @@ namespace DRAVOLIA.Vision.Vissig
 
 		private void Restore(InterstageProgram program)
 		{
-			program.FromStage = oldFromStage_;
-			program.ToStage = oldToStage_;
-			program.CycleTime = oldCycleTime_;
-			program.VirtualCycleTime = oldVirtualCycleTime_;
-			program.ClearSignalGroupPrograms();
-			foreach (BaseSignalGroupProgram signalGroupProgram in oldPrograms_)
-			{
-				program.AddSignalGroupProgram((BaseSignalGroupProgram)signalGroupProgram.Clone());
-			}
+			program.FromStage = oldProgram_.FromStage;
+			program.ToStage = oldProgram_.ToStage;
+			InterstageProgramCopies.Restore(program, oldProgram_);
 		}
 	}
 }

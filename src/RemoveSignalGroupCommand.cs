@@ -20,9 +20,7 @@ namespace DRAVOLIA.Vision.Vissig
         // what Do has removed or changed
         private SignalGroup signalGroup_;
         private List<KeyValuePair<Stage, StageActivation>> activations_ = new List<KeyValuePair<Stage, StageActivation>>();
-        private List<KeyValuePair<SignalGroupBasedSignalProgram, BaseSignalGroupProgram>> signalGroupPrograms_ = new List<KeyValuePair<SignalGroupBasedSignalProgram, BaseSignalGroupProgram>>();
-        private List<KeyValuePair<StageProgram, EpicsSignalGroupParameter>> epicsParameters_ = new List<KeyValuePair<StageProgram, EpicsSignalGroupParameter>>();
-        private List<KeyValuePair<StageProgram, BalanceSignalGroupParameter>> balanceParameters_ = new List<KeyValuePair<StageProgram, BalanceSignalGroupParameter>>();
+        private SignalGroupProgramParts parts_ = new SignalGroupProgramParts();
         private List<KeyValuePair<IntergreenMatrix, List<IntergreenItem>>> intergreenItems_ = new List<KeyValuePair<IntergreenMatrix, List<IntergreenItem>>>();
         private List<EpicsDemand> demandsWithHelpSignalGroup_ = new List<EpicsDemand>();
         private List<EpicsDemand> demandsWithCompetingSignalGroup_ = new List<EpicsDemand>();
@@ -70,15 +68,13 @@ namespace DRAVOLIA.Vision.Vissig
 
             List<SignalGroupBasedSignalProgram> programs = new List<SignalGroupBasedSignalProgram>(signalControl_.SignalPrograms);
             programs.AddRange(signalControl_.InterstagePrograms);
-            signalGroupPrograms_.Clear();
-            epicsParameters_.Clear();
-            balanceParameters_.Clear();
+            parts_.Clear();
             foreach (SignalGroupBasedSignalProgram program in programs)
             {
                 BaseSignalGroupProgram signalGroupProgram = program.GetSignalGroupProgram(id_);
                 if (signalGroupProgram != null)
                 {
-                    signalGroupPrograms_.Add(new KeyValuePair<SignalGroupBasedSignalProgram, BaseSignalGroupProgram>(program, signalGroupProgram));
+                    parts_.Add(program, signalGroupProgram);
                     program.RemoveSignalGroupProgram(id_);
                 }
 
@@ -90,13 +86,13 @@ namespace DRAVOLIA.Vision.Vissig
                 EpicsSignalGroupParameter epicsParameter = stageProgram.GetEpicsSignalGroupParameter(id_);
                 if (epicsParameter != null)
                 {
-                    epicsParameters_.Add(new KeyValuePair<StageProgram, EpicsSignalGroupParameter>(stageProgram, epicsParameter));
+                    parts_.Add(stageProgram, epicsParameter);
                     stageProgram.RemoveEpicsSignalGroupParameter(id_);
                 }
                 BalanceSignalGroupParameter balanceParameter = stageProgram.GetBalanceSignalGroupParameter(id_);
                 if (balanceParameter != null)
                 {
-                    balanceParameters_.Add(new KeyValuePair<StageProgram, BalanceSignalGroupParameter>(stageProgram, balanceParameter));
+                    parts_.Add(stageProgram, balanceParameter);
                     stageProgram.RemoveBalanceSignalGroupParameter(id_);
                 }
             }
@@ -163,18 +159,7 @@ namespace DRAVOLIA.Vision.Vissig
                 pair.Key.AddSignalGroupActivation(id_, pair.Value);
             }
 
-            foreach (KeyValuePair<SignalGroupBasedSignalProgram, BaseSignalGroupProgram> pair in signalGroupPrograms_)
-            {
-                pair.Key.AddSignalGroupProgram(pair.Value);
-            }
-            foreach (KeyValuePair<StageProgram, EpicsSignalGroupParameter> pair in epicsParameters_)
-            {
-                pair.Key.AddEpicsSignalGroupParameter(pair.Value);
-            }
-            foreach (KeyValuePair<StageProgram, BalanceSignalGroupParameter> pair in balanceParameters_)
-            {
-                pair.Key.AddBalanceSignalGroupParameter(pair.Value);
-            }
+            parts_.AddToPrograms();
 
             // the items in their former order
             foreach (KeyValuePair<IntergreenMatrix, List<IntergreenItem>> pair in intergreenItems_)

@@ -116,7 +116,7 @@ namespace DRAVOLIA.Vision.Vissig
 			{
 				return (mode == EditMode.Cut) ? Translator.Translate("Drag over the time of the interstage to extract.") : null;
 			}
-			string format = "N" + style.Configuration.GetFractionalDigits().ToString();
+			string format = style.Configuration.GetTimeFormat();
 			return string.Format(Translator.Translate("Interstage from {0} to {1} sec."),
 				(Math.Min(beginMsec_, endMsec_) * 0.001).ToString(format), (Math.Max(beginMsec_, endMsec_) * 0.001).ToString(format));
 		}

@@ -68,10 +68,7 @@ namespace DRAVOLIA.Vision.Vissig {
                 sequence = configuration.GetSignalStateSequence(signalSequence_);
             }
             SignalGroup signalGroup = signalControl.GetSignalGroup(id_);
-            SignalState greenState = sequence.GetGreenState();
-            SignalState redState = sequence.GetRedState();
-            if (sequence.IsPermanentSequence() || greenState == null || redState == null) {
-                InitializePermanent(sequence, signalGroup);
+            if (TryInitializePermanent(sequence, signalGroup)) {
                 return;
             }
 
@@ -84,8 +81,8 @@ namespace DRAVOLIA.Vision.Vissig {
 
             int cycleTime = parent_.CycleTime;
             int openAfterGreen, closedAfterGreen, openAfterRed, closedAfterRed;
-            SumFixedStatesAfter(sequence, greenState, signalGroup, out openAfterGreen, out closedAfterGreen);
-            SumFixedStatesAfter(sequence, redState, signalGroup, out openAfterRed, out closedAfterRed);
+            SumFixedStatesAfter(sequence, sequence.GetGreenState(), signalGroup, out openAfterGreen, out closedAfterGreen);
+            SumFixedStatesAfter(sequence, sequence.GetRedState(), signalGroup, out openAfterRed, out closedAfterRed);
 
             IntervalList intervals = new IntervalList();
             if (fromActivation == StageActivation.On && toActivation == StageActivation.On) {
@@ -142,8 +139,7 @@ namespace DRAVOLIA.Vision.Vissig {
                 sequence = configuration.GetSignalStateSequence(signalSequence_);
             }
             SignalGroup signalGroup = signalControl.GetSignalGroup(id_);
-            if (sequence.IsPermanentSequence() || sequence.GetGreenState() == null || sequence.GetRedState() == null) {
-                InitializePermanent(sequence, signalGroup);
+            if (TryInitializePermanent(sequence, signalGroup)) {
                 return;
             }
             if (intervals == null || intervals.Count == 0) {
@@ -267,18 +263,7 @@ namespace DRAVOLIA.Vision.Vissig {
         /// Checks whether the signal group shows its green state more than once in the interstage.
         /// </summary>
         public override bool HasSecondGreenTime(SignalStateSequence sequence) {
-            SignalState greenState = sequence.GetGreenState();
-            List<SignalStatePair> timeline = GetTimeline(sequence);
-            if (greenState == null || timeline == null) {
-                return false;
-            }
-            int count = 0;
-            foreach (SignalStatePair pair in timeline) {
-                if (pair.State == greenState.Display) {
-                    count++;
-                }
-            }
-            return count > 1;
+            return ShowsGreenStateTwice(sequence.GetGreenState(), GetTimeline(sequence));
         }
 
         /// <summary>
@@ -372,48 +357,6 @@ namespace DRAVOLIA.Vision.Vissig {
                 }
             }
             ComputeStatesFromCommands(sequence);
-        }
-
-        /// <summary>
-        /// Sets the program of a permanent sequence: its (first) state the whole interstage.
-        /// </summary>
-        private void InitializePermanent(SignalStateSequence sequence, SignalGroup signalGroup) {
-            Reset();
-            AddDefaultFixedStates(sequence, signalGroup);
-            if (sequence.SignalStates.Count > 0) {
-                AddCommand(new SignalStatePair(sequence.SignalStates[0].Display, 0));
-            }
-            ComputeStatesFromCommands(sequence);
-        }
-
-        private void AddDefaultFixedStates(SignalStateSequence sequence, SignalGroup signalGroup) {
-            foreach (SignalState state in sequence.SignalStates) {
-                if (state.IsFixedDuration) {
-                    AddFixedState(new SignalStatePair(state.Display, GetDefaultDuration(state, sequence, signalGroup)));
-                }
-            }
-        }
-
-        /// <summary>
-        /// Sums the default durations of the fixed states that follow a state up to the next variable state,
-        /// separately for open and closed ones.
-        /// </summary>
-        private static void SumFixedStatesAfter(SignalStateSequence sequence, SignalState from, SignalGroup signalGroup, out int openDuration, out int closedDuration) {
-            openDuration = 0;
-            closedDuration = 0;
-            SignalState state = sequence.GetFollowingState(from);
-            for (int i = 0; state != null && state.IsFixedDuration && i < sequence.SignalStates.Count; i++) {
-                if (state.IsClosed) {
-                    closedDuration += GetDefaultDuration(state, sequence, signalGroup);
-                } else {
-                    openDuration += GetDefaultDuration(state, sequence, signalGroup);
-                }
-                state = sequence.GetFollowingState(state);
-            }
-        }
-
-        private static int GetDefaultDuration(SignalState state, SignalStateSequence sequence, SignalGroup signalGroup) {
-            return (signalGroup == null) ? state.DefaultDuration : signalGroup.GetDefaultSignalStateLength(state.Display, sequence);
         }
 
         #endregion

@@ -28,10 +28,7 @@ namespace DRAVOLIA.Vision.Vissig {
                 sequence = configuration.GetSignalStateSequence(signalSequence_);
             }
             SignalGroup signalGroup = signalControl.GetSignalGroup(id_);
-            SignalState greenState = sequence.GetGreenState();
-            SignalState redState = sequence.GetRedState();
-            if (sequence.IsPermanentSequence() || greenState == null || redState == null) {
-                InitializePermanent(sequence, signalGroup);
+            if (TryInitializePermanent(sequence, signalGroup)) {
                 return;
             }
 
@@ -57,10 +54,7 @@ namespace DRAVOLIA.Vision.Vissig {
                 sequence = configuration.GetSignalStateSequence(signalSequence_);
             }
             SignalGroup signalGroup = signalControl.GetSignalGroup(id_);
-            SignalState greenState = sequence.GetGreenState();
-            SignalState redState = sequence.GetRedState();
-            if (sequence.IsPermanentSequence() || greenState == null || redState == null) {
-                InitializePermanent(sequence, signalGroup);
+            if (TryInitializePermanent(sequence, signalGroup)) {
                 return;
             }
 
@@ -96,8 +90,8 @@ namespace DRAVOLIA.Vision.Vissig {
             }
 
             int openAfterGreen, closedAfterGreen, openAfterRed, closedAfterRed;
-            SumFixedStatesAfter(sequence, greenState, signalGroup, out openAfterGreen, out closedAfterGreen);
-            SumFixedStatesAfter(sequence, redState, signalGroup, out openAfterRed, out closedAfterRed);
+            SumFixedStatesAfter(sequence, sequence.GetGreenState(), signalGroup, out openAfterGreen, out closedAfterGreen);
+            SumFixedStatesAfter(sequence, sequence.GetRedState(), signalGroup, out openAfterRed, out closedAfterRed);
             int openDuration = Math.Max(Math.Min(bestLength, GetMaximalOpenDuration(sequence, signalGroup)), openAfterRed + openAfterGreen);
             SetOpenInterval(sequence, signalGroup, bestBegin, bestBegin + openDuration);
         }
@@ -106,21 +100,7 @@ namespace DRAVOLIA.Vision.Vissig {
         /// Checks whether the signal group shows its green state more than once a cycle.
         /// </summary>
         public override bool HasSecondGreenTime(SignalStateSequence sequence) {
-            SignalState greenState = sequence.GetGreenState();
-            if (greenState == null) {
-                return false;
-            }
-            SignalStateList states = ComputeStatesFromCommands(sequence);
-            if (states == null) {
-                return false;
-            }
-            int count = 0;
-            foreach (SignalStatePair pair in states) {
-                if (pair.State == greenState.Display) {
-                    count++;
-                }
-            }
-            return count > 1;
+            return ShowsGreenStateTwice(sequence.GetGreenState(), ComputeStatesFromCommands(sequence));
         }
 
         /// <summary>
@@ -141,18 +121,6 @@ namespace DRAVOLIA.Vision.Vissig {
         }
 
         /// <summary>
-        /// Sets the program of a permanent sequence: its (first) state the whole cycle.
-        /// </summary>
-        private void InitializePermanent(SignalStateSequence sequence, SignalGroup signalGroup) {
-            Reset();
-            AddDefaultFixedStates(sequence, signalGroup);
-            if (sequence.SignalStates.Count > 0) {
-                AddCommand(new SignalStatePair(sequence.SignalStates[0].Display, 0));
-            }
-            ComputeStatesFromCommands(sequence);
-        }
-
-        /// <summary>
         /// The longest open time a cycle allows: the cycle time less the closed fixed states and the minimal red time.
         /// </summary>
         private int GetMaximalOpenDuration(SignalStateSequence sequence, SignalGroup signalGroup) {
@@ -161,36 +129,6 @@ namespace DRAVOLIA.Vision.Vissig {
             SumFixedStatesAfter(sequence, sequence.GetRedState(), signalGroup, out openAfterRed, out closedAfterRed);
             int minimalRed = GetDefaultDuration(sequence.GetRedState(), sequence, signalGroup);
             return parent_.CycleTime - closedAfterGreen - closedAfterRed - minimalRed;
-        }
-
-        private void AddDefaultFixedStates(SignalStateSequence sequence, SignalGroup signalGroup) {
-            foreach (SignalState state in sequence.SignalStates) {
-                if (state.IsFixedDuration) {
-                    AddFixedState(new SignalStatePair(state.Display, GetDefaultDuration(state, sequence, signalGroup)));
-                }
-            }
-        }
-
-        /// <summary>
-        /// Sums the default durations of the fixed states that follow a state up to the next variable state,
-        /// separately for open and closed ones.
-        /// </summary>
-        private static void SumFixedStatesAfter(SignalStateSequence sequence, SignalState from, SignalGroup signalGroup, out int openDuration, out int closedDuration) {
-            openDuration = 0;
-            closedDuration = 0;
-            SignalState state = sequence.GetFollowingState(from);
-            for (int i = 0; state != null && state.IsFixedDuration && i < sequence.SignalStates.Count; i++) {
-                if (state.IsClosed) {
-                    closedDuration += GetDefaultDuration(state, sequence, signalGroup);
-                } else {
-                    openDuration += GetDefaultDuration(state, sequence, signalGroup);
-                }
-                state = sequence.GetFollowingState(state);
-            }
-        }
-
-        private static int GetDefaultDuration(SignalState state, SignalStateSequence sequence, SignalGroup signalGroup) {
-            return (signalGroup == null) ? state.DefaultDuration : signalGroup.GetDefaultSignalStateLength(state.Display, sequence);
         }
 
         private static int Modulo(int time, int cycleTime) {

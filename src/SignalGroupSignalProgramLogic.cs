@@ -198,7 +198,7 @@ namespace DRAVOLIA.Vision.Vissig
 		/// </summary>
 		public string GetStatusMessage(EditMode mode, BaseSignalGroupProgram signalGroupProgram, int msecs, SignalProgramStyle style)
 		{
-			string format = "N" + style.Configuration.GetFractionalDigits().ToString();
+			string format = style.Configuration.GetTimeFormat();
 			if (signalGroupProgram == program_ && originalStates_ != null)
 			{
 				return string.Format(Translator.Translate("Change: {0} sec."), (change_ * 0.001).ToString(format));

@@ -150,18 +150,7 @@ namespace DRAVOLIA.Vision.Vissig {
         /// Checks whether the signal group shows its green state more than once a cycle.
         /// </summary>
         public override bool HasSecondGreenTime(SignalStateSequence sequence) {
-            SignalState greenState = sequence.GetGreenState();
-            SignalStateList states = ComputeStatesFromCommands(sequence);
-            if (greenState == null || states == null) {
-                return false;
-            }
-            int count = 0;
-            foreach (SignalStatePair pair in states) {
-                if (pair.State == greenState.Display) {
-                    count++;
-                }
-            }
-            return count > 1;
+            return ShowsGreenStateTwice(sequence.GetGreenState(), ComputeStatesFromCommands(sequence));
         }
 
         /// <summary>

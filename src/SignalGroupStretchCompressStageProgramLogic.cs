@@ -12,9 +12,6 @@ namespace DRAVOLIA.Vision.Vissig
 	/// </summary>
 	public class SignalGroupStretchCompressStageProgramLogic : SignalProgramLogic
 	{
-		// An interstage shorter than this is shown (and picked) this long before and after its start.
-		private const int shortInterstageMargin_ = 1000;
-
 		#region private variables
 
 		private StageProgram stageProgram_;
@@ -52,8 +49,8 @@ namespace DRAVOLIA.Vision.Vissig
 
 			stageProgram_ = stageProgram;
 			program_ = signalGroupProgram;
-			originalInterstages_ = CopyInterstages(stageProgram.Interstages);
-			changedInterstages_ = CopyInterstages(originalInterstages_);
+			originalInterstages_ = StageSignalProgramLogic.CopyInterstages(stageProgram.Interstages);
+			changedInterstages_ = StageSignalProgramLogic.CopyInterstages(originalInterstages_);
 			originalCycleTime_ = stageProgram.CycleTime;
 			stageLength_ = stageLength;
 			beginMsec_ = msec;
@@ -84,14 +81,14 @@ namespace DRAVOLIA.Vision.Vissig
 
 			// The interstages after the time move, all times within the new cycle.
 			int newCycleTime = originalCycleTime_ + change;
-			List<SignalStatePair> interstages = CopyInterstages(originalInterstages_);
+			List<SignalStatePair> interstages = StageSignalProgramLogic.CopyInterstages(originalInterstages_);
 			foreach (SignalStatePair pair in interstages)
 			{
 				if (pair.Time > beginMsec_)
 				{
 					pair.Time += change;
 				}
-				pair.Time = ((pair.Time % newCycleTime) + newCycleTime) % newCycleTime;
+				pair.Time = StageSignalProgramLogic.Modulo(pair.Time, newCycleTime);
 			}
 			interstages.Sort(delegate(SignalStatePair lhs, SignalStatePair rhs) { return lhs.Time.CompareTo(rhs.Time); });
 
@@ -164,7 +161,7 @@ namespace DRAVOLIA.Vision.Vissig
 		/// </summary>
 		public string GetStatusMessage(EditMode mode, BaseSignalGroupProgram signalGroupProgram, int msecs, SignalProgramStyle style)
 		{
-			string format = "N" + style.Configuration.GetFractionalDigits().ToString();
+			string format = style.Configuration.GetTimeFormat();
 			if (signalGroupProgram == program_ && originalInterstages_ != null)
 			{
 				return string.Format(Translator.Translate("Cycle time: {0} sec."), ((originalCycleTime_ + change_) * 0.001).ToString(format));
@@ -189,35 +186,25 @@ namespace DRAVOLIA.Vision.Vissig
 			}
 
 			int cycleTime = stageProgram.CycleTime;
+			int margin = StageSignalProgramLogic.ShortInterstageMargin;
 			List<SignalStatePair> interstages = new List<SignalStatePair>(stageProgram.Interstages);
 			interstages.Sort(delegate(SignalStatePair lhs, SignalStatePair rhs) { return lhs.Time.CompareTo(rhs.Time); });
 			for (int i = 0; i < interstages.Count; i++)
 			{
 				SignalStatePair pair = interstages[i];
 				SignalStatePair next = interstages[(i + 1) % interstages.Count];
-				InterstageProgram interstage = style.SignalControl.GetInterstageProgram(pair.State);
-				int length = (interstage == null) ? 0 : interstage.CycleTime;
-				int end = pair.Time + ((length < shortInterstageMargin_) ? shortInterstageMargin_ : length);
-				int begin = next.Time - ((style.SignalControl.GetInterstageProgram(next.State) != null
-					&& style.SignalControl.GetInterstageProgram(next.State).CycleTime < shortInterstageMargin_) ? shortInterstageMargin_ : 0);
-				int stageLength = Modulo(next.Time - pair.Time - length, cycleTime);
-				int offset = Modulo(msec - end, cycleTime);
-				if (offset < Modulo(begin - end, cycleTime) && stageLength > 0)
+				int length = StageSignalProgramLogic.GetInterstageLength(pair, style);
+				int end = pair.Time + ((length < margin) ? margin : length);
+				InterstageProgram nextInterstage = style.SignalControl.GetInterstageProgram(next.State);
+				int begin = next.Time - ((nextInterstage != null && nextInterstage.CycleTime < margin) ? margin : 0);
+				int stageLength = StageSignalProgramLogic.Modulo(next.Time - pair.Time - length, cycleTime);
+				int offset = StageSignalProgramLogic.Modulo(msec - end, cycleTime);
+				if (offset < StageSignalProgramLogic.Modulo(begin - end, cycleTime) && stageLength > 0)
 				{
 					return stageLength;
 				}
 			}
 			return 0;
-		}
-
-		private static List<SignalStatePair> CopyInterstages(ICollection<SignalStatePair> interstages)
-		{
-			List<SignalStatePair> copy = new List<SignalStatePair>();
-			foreach (SignalStatePair pair in interstages)
-			{
-				copy.Add(new SignalStatePair(pair.State, pair.Time));
-			}
-			return copy;
 		}
 
 		/// <summary>
@@ -226,14 +213,9 @@ namespace DRAVOLIA.Vision.Vissig
 		private void SetProgram(List<SignalStatePair> interstages, int cycleTime, SignalProgramStyle style)
 		{
 			stageProgram_.Reset();
-			stageProgram_.AddInterstages(CopyInterstages(interstages));
+			stageProgram_.AddInterstages(StageSignalProgramLogic.CopyInterstages(interstages));
 			stageProgram_.CycleTime = cycleTime;
 			stageProgram_.Update(style.SignalControl, style.Configuration, style.UserConfiguration);
-		}
-
-		private static int Modulo(int time, int cycleTime)
-		{
-			return ((time % cycleTime) + cycleTime) % cycleTime;
 		}
 
 		#endregion

@@ -207,10 +207,10 @@ namespace DRAVOLIA.Vision.Vissig
 				return;
 			}
 
-			Color color;
-			Color secondColor;
-			bool flashing;
-			GetStateLook(definition, out color, out secondColor, out flashing);
+			// An unknown state is light gray.
+			Color color = (definition != null) ? definition.Color : Color.LightGray;
+			Color secondColor = (definition != null) ? definition.SecondColor : Color.Empty;
+			bool flashing = definition != null && definition.IsFlashing;
 			bool twoColored = !secondColor.IsEmpty;
 
 			RectangleF bounds = new RectangleF(left, top, width, height);
@@ -273,67 +273,6 @@ namespace DRAVOLIA.Vision.Vissig
 			}
 			brush.Blend = blend;
 			return brush;
-		}
-
-		/// <summary>
-		/// Gets how a signal state looks from its definition, whose id is a SignalStateType value.
-		/// </summary>
-		/// <param name="definition">The signal state definition (null for an unknown state).</param>
-		/// <param name="color">The colour of the state (of its upper half if it shows two colours).</param>
-		/// <param name="secondColor">The colour of the lower half of a state showing two colours (red/amber), else Color.Empty.</param>
-		/// <param name="flashing">Whether the state flashes.</param>
-		private static void GetStateLook(SignalStateDefinition definition, out Color color, out Color secondColor, out bool flashing)
-		{
-			Color red = Color.Red;
-			Color green = Color.FromArgb(0, 192, 0);
-			Color amber = Color.FromArgb(255, 191, 0);
-
-			color = Color.LightGray;
-			secondColor = Color.Empty;
-			flashing = false;
-			if (definition == null)
-			{
-				return;
-			}
-
-			// Yellow and RedYellow are the same values as Amber and RedAmber.
-			int id = definition.Id;
-			if (id == (int) SignalStateType.Red || id == (int) SignalStateType.AllRed)
-			{
-				color = red;
-			}
-			else if (id == (int) SignalStateType.Green || id == (int) SignalStateType.PedWalk)
-			{
-				color = green;
-			}
-			else if (id == (int) SignalStateType.Amber || id == (int) SignalStateType.PedXYellow)
-			{
-				color = amber;
-			}
-			else if (id == (int) SignalStateType.RedAmber)
-			{
-				color = red;
-				secondColor = amber;
-			}
-			else if (id == (int) SignalStateType.FlashingGreen || id == (int) SignalStateType.PedInterGreen)
-			{
-				color = green;
-				flashing = true;
-			}
-			else if (id == (int) SignalStateType.FlashingRed)
-			{
-				color = red;
-				flashing = true;
-			}
-			else if (id == (int) SignalStateType.FlashingAmber || id == (int) SignalStateType.PedInterYellow)
-			{
-				color = amber;
-				flashing = true;
-			}
-			else if (id == (int) SignalStateType.Off)
-			{
-				color = Color.DarkGray;
-			}
 		}
 
 		#endregion

@@ -301,15 +301,7 @@ namespace DRAVOLIA.Vision.Vissig
 			{
 				Rows.Clear();
 				FillCells();
-				ClearSelection();
-				foreach (Stage stage in selected)
-				{
-					DataGridViewCell cell = GetCellOf(stage);
-					if (cell != null)
-					{
-						cell.Selected = true;
-					}
-				}
+				SelectStages(selected);
 			}
 			finally
 			{

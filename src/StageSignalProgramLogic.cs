@@ -13,8 +13,11 @@ namespace DRAVOLIA.Vision.Vissig
 	/// </summary>
 	public class StageSignalProgramLogic : SignalProgramLogic
 	{
-		// An interstage shorter than this can be picked this long before and after its start (as the renderer shows it).
-		private const int shortInterstageMargin_ = 1000;
+		/// <summary>
+		/// An interstage shorter than this (ms) is shown, and picked, this long before and after its start (as the renderer
+		/// shows it); the stage program logics share it.
+		/// </summary>
+		internal const int ShortInterstageMargin = 1000;
 
 		#region private variables
 
@@ -156,8 +159,8 @@ namespace DRAVOLIA.Vision.Vissig
 			SignalStatePair item = originalInterstages_[itemIndex_];
 			SignalStatePair previous = originalInterstages_[(itemIndex_ + count - 1) % count];
 			SignalStatePair next = originalInterstages_[(itemIndex_ + 1) % count];
-			int gapBefore = Modulo(item.Time - previous.Time - GetLength(previous, style), cycleTime);
-			int gapAfter = Modulo(next.Time - item.Time - GetLength(item, style), cycleTime);
+			int gapBefore = Modulo(item.Time - previous.Time - GetInterstageLength(previous, style), cycleTime);
+			int gapAfter = Modulo(next.Time - item.Time - GetInterstageLength(item, style), cycleTime);
 			int step = style.SignalControl.MinimalDuration;
 			return step - gapBefore <= msecs && msecs <= gapAfter - step;
 		}
@@ -167,7 +170,7 @@ namespace DRAVOLIA.Vision.Vissig
 		/// </summary>
 		public string GetStatusMessage(EditMode mode, BaseSignalGroupProgram signalGroupProgram, int msecs, SignalProgramStyle style)
 		{
-			string format = "N" + style.Configuration.GetFractionalDigits().ToString();
+			string format = style.Configuration.GetTimeFormat();
 			if (signalGroupProgram == program_ && originalInterstages_ != null)
 			{
 				return string.Format(Translator.Translate("Change: {0} sec."), (change_ * 0.001).ToString(format));
@@ -198,10 +201,10 @@ namespace DRAVOLIA.Vision.Vissig
 				{
 					int begin = pair.Time;
 					int length = interstage.CycleTime;
-					if (length < shortInterstageMargin_)
+					if (length < ShortInterstageMargin)
 					{
-						begin -= shortInterstageMargin_;
-						length = 2 * shortInterstageMargin_;
+						begin -= ShortInterstageMargin;
+						length = 2 * ShortInterstageMargin;
 					}
 					if (Modulo(msec - begin, stageProgram.CycleTime) <= length)
 					{
@@ -213,13 +216,19 @@ namespace DRAVOLIA.Vision.Vissig
 			return -1;
 		}
 
-		private static int GetLength(SignalStatePair pair, SignalProgramStyle style)
+		/// <summary>
+		/// Gets the length of the interstage of a stage program entry (0 if the signal control has no such interstage).
+		/// </summary>
+		internal static int GetInterstageLength(SignalStatePair pair, SignalProgramStyle style)
 		{
 			InterstageProgram interstage = style.SignalControl.GetInterstageProgram(pair.State);
 			return (interstage == null) ? 0 : interstage.CycleTime;
 		}
 
-		private static List<SignalStatePair> CopyInterstages(ICollection<SignalStatePair> interstages)
+		/// <summary>
+		/// Copies the interstage entries of a stage program.
+		/// </summary>
+		internal static List<SignalStatePair> CopyInterstages(ICollection<SignalStatePair> interstages)
 		{
 			List<SignalStatePair> copy = new List<SignalStatePair>();
 			foreach (SignalStatePair pair in interstages)
@@ -240,7 +249,10 @@ namespace DRAVOLIA.Vision.Vissig
 			return new List<SignalStatePair>(stageProgram_.Interstages)[index];
 		}
 
-		private static int Modulo(int time, int cycleTime)
+		/// <summary>
+		/// Gets a time within the cycle [0, cycleTime).
+		/// </summary>
+		internal static int Modulo(int time, int cycleTime)
 		{
 			return ((time % cycleTime) + cycleTime) % cycleTime;
 		}
