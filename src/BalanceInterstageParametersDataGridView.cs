@@ -17,11 +17,6 @@ namespace DRAVOLIA.Vision.Vissig
         private const string resetFromFixedTimeMenuId = "ResetTableFromFixedTime";
 
         /// <summary>
-        /// The context menu of the grid has been opened (sender: the <see cref="ContextMenuStrip"/>).
-        /// </summary>
-        public event EventHandler ContextMenuOpened;
-
-        /// <summary>
         /// Creates the grid with the context menu entry that resets all entries and takes the interstages
         /// from the fixed-time program.
         /// </summary>
@@ -29,7 +24,6 @@ namespace DRAVOLIA.Vision.Vissig
         {
             AddContextMenu(resetFromFixedTimeMenuId, "Reset all to default values, interstages from the fixed-time program",
                 ContextMenuResetFromFixedTime_Click, false, false);
-            ContextMenuStrip.Opened += ContextMenuStrip_Opened;
         }
 
         /// <summary>
@@ -116,14 +110,6 @@ namespace DRAVOLIA.Vision.Vissig
         private void ContextMenuResetFromFixedTime_Click(object sender, ObjectIndexEventArgs e)
         {
             OnResetTable(-2);
-        }
-
-        private void ContextMenuStrip_Opened(object sender, EventArgs e)
-        {
-            if (ContextMenuOpened != null)
-            {
-                ContextMenuOpened(sender, e);
-            }
         }
     }
 }

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.ComponentModel;
 using System.Data;
 using System.Windows.Forms;
 
@@ -49,7 +48,8 @@ namespace DRAVOLIA.Vision.Vissig
             AddContextMenu(deleteLogInColumnMenuId, "Delete log-in point column", ContextMenuDeleteLogInColumn_Click, false, false);
             AddContextMenu(deleteLogOffColumnMenuId, "Delete log-off point column", ContextMenuDeleteLogOffColumn_Click, false, false);
             ContextMenuStrip.Opened += ContextMenuStrip_Opened;
-            Data.Columns.CollectionChanged += DataColumns_CollectionChanged;
+            // the log point columns are removed from the table when the view redraws the grid
+            RemoveGridColumnsWithDataColumns(numberFixColumns);
         }
 
         /// <summary>
@@ -143,13 +143,7 @@ namespace DRAVOLIA.Vision.Vissig
                 }
                 dataRow.RowError = errorText;
             }
-
-            // Mono shows no DataRow.RowError by itself
-            foreach (DataGridViewRow row in Rows)
-            {
-                DataRowView dataRowView = row.DataBoundItem as DataRowView;
-                row.ErrorText = (dataRowView == null) ? null : dataRowView.Row.RowError;
-            }
+            ShowRowErrors();
 
             return isValid;
         }
@@ -283,23 +277,6 @@ namespace DRAVOLIA.Vision.Vissig
             if (DeleteLogOffColumn != null && CanDeleteLastColumn<DataGridViewLogOffColumn>())
             {
                 DeleteLogOffColumn(this, EventArgs.Empty);
-            }
-        }
-
-        private void DataColumns_CollectionChanged(object sender, CollectionChangeEventArgs e)
-        {
-            // the log point columns are removed from the table when the view redraws the grid:
-            // the grid columns bound to them go too (Mono keeps them)
-            DataColumn column = e.Element as DataColumn;
-            if ((e.Action == CollectionChangeAction.Remove) && (column != null))
-            {
-                for (int i = Columns.Count - 1; i >= numberFixColumns; i--)
-                {
-                    if (Columns[i].DataPropertyName == column.ColumnName)
-                    {
-                        Columns.RemoveAt(i);
-                    }
-                }
             }
         }
     }

@@ -23,6 +23,7 @@ namespace DRAVOLIA.Vision.Vissig
                     dataRow.RowError = errorMessage;
                 }
             }
+            ShowRowErrors(); // Mono shows no DataRow.RowError by itself
 
             return isValid;
         }

@@ -61,12 +61,7 @@ namespace DRAVOLIA.Vision.Vissig
             {
                 Data.Rows[0].RowError = programErrorText + Data.Rows[0].RowError;
             }
-
-            foreach (DataGridViewRow row in Rows)
-            {
-                DataRowView dataRowView = row.DataBoundItem as DataRowView;
-                row.ErrorText = (dataRowView == null) ? null : dataRowView.Row.RowError;
-            }
+            ShowRowErrors();
 
             return isValid;
         }

@@ -123,18 +123,6 @@ namespace DRAVOLIA.Vision.Vissig
         }
 
         /// <summary>
-        /// Shows the error text of the data rows on the grid rows (Mono shows no DataRow.RowError by itself).
-        /// </summary>
-        private void ShowRowErrors()
-        {
-            foreach (DataGridViewRow row in Rows)
-            {
-                DataRowView dataRowView = row.DataBoundItem as DataRowView;
-                row.ErrorText = (dataRowView == null) ? null : dataRowView.Row.RowError;
-            }
-        }
-
-        /// <summary>
         /// Refuses a text that is no number in a column of integers or numbers.
         /// </summary>
         protected override void OnCellValidating(DataGridViewCellValidatingEventArgs e)

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.ComponentModel;
 using System.Data;
 using System.Windows.Forms;
 
@@ -27,11 +26,6 @@ namespace DRAVOLIA.Vision.Vissig
 		public event EventHandler DeleteCountingColumn;
 
 		/// <summary>
-		/// The context menu of the grid has been opened (sender: the <see cref="ContextMenuStrip"/>).
-		/// </summary>
-		public event EventHandler ContextMenuOpened;
-
-		/// <summary>
 		/// Creates the grid with the context menu entries for the counting detector columns.
 		/// </summary>
 		public EpicsITDetectionPointsDataGridView()
@@ -39,7 +33,8 @@ namespace DRAVOLIA.Vision.Vissig
 			AddContextMenu(addCountingColumnMenuId, "Add counting detector column", ContextMenuAddCountingColumn_Click, false, false);
 			AddContextMenu(deleteCountingColumnMenuId, "Delete counting detector column", ContextMenuDeleteCountingColumn_Click, false, false);
 			ContextMenuStrip.Opened += ContextMenuStrip_Opened;
-			Data.Columns.CollectionChanged += DataColumns_CollectionChanged;
+			// the counting detector columns are removed from the table when the view redraws the grid
+			RemoveGridColumnsWithDataColumns(numberFixColumns);
 		}
 
 		/// <summary>
@@ -122,18 +117,6 @@ namespace DRAVOLIA.Vision.Vissig
 			return isValid;
 		}
 
-		/// <summary>
-		/// Shows the error text of the data rows on the grid rows (Mono shows no DataRow.RowError by itself).
-		/// </summary>
-		private void ShowRowErrors()
-		{
-			foreach (DataGridViewRow row in Rows)
-			{
-				DataRowView dataRowView = row.DataBoundItem as DataRowView;
-				row.ErrorText = (dataRowView == null) ? null : dataRowView.Row.RowError;
-			}
-		}
-
 		private ToolStripSplitButton CreateSplitButton(ToolStripButton button, string detectionPointText)
 		{
 			MenuItemTag tag = (MenuItemTag)button.Tag;
@@ -166,23 +149,6 @@ namespace DRAVOLIA.Vision.Vissig
 			}
 		}
 
-		private void DataColumns_CollectionChanged(object sender, CollectionChangeEventArgs e)
-		{
-			// the counting detector columns are removed from the table when the view redraws the grid:
-			// the grid columns bound to them go too (Mono keeps them)
-			DataColumn column = e.Element as DataColumn;
-			if ((e.Action == CollectionChangeAction.Remove) && (column != null))
-			{
-				for (int i = Columns.Count - 1; i >= numberFixColumns; i--)
-				{
-					if (Columns[i].DataPropertyName == column.ColumnName)
-					{
-						Columns.RemoveAt(i);
-					}
-				}
-			}
-		}
-
 		private void ContextMenuStrip_Opened(object sender, EventArgs e)
 		{
 			// only an empty last counting detector column may be deleted, and one column stays
@@ -196,11 +162,6 @@ namespace DRAVOLIA.Vision.Vissig
 				}
 			}
 			ContextMenuStrip.Items["user" + deleteCountingColumnMenuId].Enabled = lastColumnEmpty;
-
-			if (ContextMenuOpened != null)
-			{
-				ContextMenuOpened(sender, e);
-			}
 		}
 	}
 }

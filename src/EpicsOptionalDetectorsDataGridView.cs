@@ -133,18 +133,6 @@ namespace DRAVOLIA.Vision.Vissig
 			}
 		}
 
-		/// <summary>
-		/// Shows the error text of the data rows on the grid rows (Mono shows no DataRow.RowError by itself).
-		/// </summary>
-		protected void ShowRowErrors()
-		{
-			foreach (DataGridViewRow row in Rows)
-			{
-				DataRowView dataRowView = row.DataBoundItem as DataRowView;
-				row.ErrorText = (dataRowView == null) ? null : dataRowView.Row.RowError;
-			}
-		}
-
 		private void ContextMenuDeleteDetector_Click(object sender, ObjectIndexEventArgs e)
 		{
 			object detector = Rows[e.Id].Cells[detectorColumn].Value;

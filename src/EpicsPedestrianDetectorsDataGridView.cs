@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Windows.Forms;
@@ -10,19 +9,6 @@ namespace DRAVOLIA.Vision.Vissig
 	/// </summary>
 	public class EpicsPedestrianDetectorsDataGridView : EpicsOptionalDetectorsDataGridView
 	{
-		/// <summary>
-		/// The context menu of the grid has been opened (sender: the <see cref="ContextMenuStrip"/>).
-		/// </summary>
-		public event EventHandler ContextMenuOpened;
-
-		/// <summary>
-		/// Creates the grid.
-		/// </summary>
-		public EpicsPedestrianDetectorsDataGridView()
-		{
-			ContextMenuStrip.Opened += ContextMenuStrip_Opened;
-		}
-
 		/// <summary>
 		/// Adds the combo-box column of the pedestrian detectors.
 		/// </summary>
@@ -63,14 +49,6 @@ namespace DRAVOLIA.Vision.Vissig
 			}
 
 			return isValid;
-		}
-
-		private void ContextMenuStrip_Opened(object sender, EventArgs e)
-		{
-			if (ContextMenuOpened != null)
-			{
-				ContextMenuOpened(sender, e);
-			}
 		}
 	}
 }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.ComponentModel;
 using System.Data;
 using System.Drawing;
 using System.Windows.Forms;
@@ -98,6 +99,8 @@ namespace DRAVOLIA.Vision.Vissig
             contextMenu.Opened += ContextMenu_Opened;
             ContextMenuStrip = contextMenu;
             InitializeCustomContextMenuEntries();
+            // after the base's handler, which enables the entries
+            contextMenu.Opened += ContextMenu_OpenedRaise;
 
             var imageAdd = EmilIcons.GetIcon(EmilIconType.Add);
             var itemAdd = new ToolStripMenuItem(
@@ -202,6 +205,14 @@ namespace DRAVOLIA.Vision.Vissig
             ContextMenuStrip.Items["ctxMenuCopy"].Visible = AllowDuplicatingObjects;
             ContextMenuStrip.Items["ctxMenuEdit"].Visible = AllowEditingObjects;
             ContextMenuStrip.Items["ctxMenuDelete"].Visible = AllowRemovingObjects;
+        }
+
+        private void ContextMenu_OpenedRaise(Object sender, EventArgs e)
+        {
+            if (ContextMenuOpened != null)
+            {
+                ContextMenuOpened(sender, e);
+            }
         }
 
         #endregion
@@ -614,6 +625,40 @@ namespace DRAVOLIA.Vision.Vissig
             return value ? StageActivation.On : StageActivation.Off;
         }
 
+        /// <summary>
+        /// Shows the error text of the data rows on the grid rows (Mono shows no DataRow.RowError by itself).
+        /// </summary>
+        protected void ShowRowErrors()
+        {
+            foreach (DataGridViewRow row in Rows)
+            {
+                DataRowView dataRowView = row.DataBoundItem as DataRowView;
+                row.ErrorText = (dataRowView == null) ? null : dataRowView.Row.RowError;
+            }
+        }
+
+        /// <summary>
+        /// From now on, removing a data column from <see cref="Data"/> removes the grid columns bound to it (Mono keeps them).
+        /// </summary>
+        /// <param name="firstColumn">The index of the first grid column that may be removed.</param>
+        protected void RemoveGridColumnsWithDataColumns(int firstColumn)
+        {
+            table_.Columns.CollectionChanged += delegate(object sender, CollectionChangeEventArgs e)
+            {
+                DataColumn column = e.Element as DataColumn;
+                if ((e.Action == CollectionChangeAction.Remove) && (column != null))
+                {
+                    for (int i = Columns.Count - 1; i >= firstColumn; i--)
+                    {
+                        if (Columns[i].DataPropertyName == column.ColumnName)
+                        {
+                            Columns.RemoveAt(i);
+                        }
+                    }
+                }
+            };
+        }
+
         #endregion
 
         #region properties
@@ -881,6 +926,11 @@ namespace DRAVOLIA.Vision.Vissig
         public CreateObjectEventHandler<T> CopyObject;
         public ObjectEventHandler<T> GotoObject;
         public ObjectColEventHandler<T> BoolValueHasChanged;
+
+        /// <summary>
+        /// The context menu of the grid has been opened (sender: the <see cref="ContextMenuStrip"/>).
+        /// </summary>
+        public event EventHandler ContextMenuOpened;
 
         #endregion
     }

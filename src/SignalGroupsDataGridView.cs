@@ -56,6 +56,7 @@ namespace DRAVOLIA.Vision.Vissig
                     dataRow.RowError = errorMessage;
                 }
             }
+            ShowRowErrors(); // Mono shows no DataRow.RowError by itself
 
             return isValid;
         }
