@@ -267,7 +267,7 @@ namespace DRAVOLIA.Vision.Vissig
             }
             DataGridViewRow row = Rows[e.Id];
             DailySignalProgramListItem item = row.Cells[0].Value as DailySignalProgramListItem;
-            Rows.Remove(row);
+            RemoveRow(row);
             if (item != null)
             {
                 OnDailySignalProgramItemRemoved(new DailySignalProgramItemRowEventArgs(item, -1));

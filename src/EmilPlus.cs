@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Data;
 using System.Drawing;
 using System.Windows.Forms;
 
@@ -383,6 +384,24 @@ namespace DRAVOLIA.Vision.Vissig
 			if (cell != null && cell.IsInEditMode && cell.RowIndex == e.RowIndex && cell.ColumnIndex == e.ColumnIndex)
 			{
 				cell.Value = cell.ParseFormattedValue(cell.EditedFormattedValue, cell.InheritedStyle, null, null);
+			}
+		}
+
+		/// <summary>
+		/// Removes a row; in a grid bound to a DataTable, the bound data row, as .NET's Rows.Remove does
+		/// (Mono's drops only the grid row, and the grid then maps the table's rows to other grid rows).
+		/// </summary>
+		/// <param name="row">The row to remove.</param>
+		protected void RemoveRow(DataGridViewRow row)
+		{
+			DataRowView bound = row.DataBoundItem as DataRowView;
+			if (bound != null)
+			{
+				bound.Row.Table.Rows.Remove(bound.Row);
+			}
+			else
+			{
+				Rows.Remove(row);
 			}
 		}
 

@@ -268,6 +268,7 @@ namespace DRAVOLIA.Vision.Vissig
 
 			signalControl_ = new SignalControl(1);
 			configuration_ = new Configuration();
+			signalControl_.Frequency = configuration_.Frequency;
 			commandProcessor_ = new CommandProcessor();
 			viewProcessor_ = new ViewProcessor();
 
@@ -407,7 +408,7 @@ namespace DRAVOLIA.Vision.Vissig
 
 			ClientSize = new Size(1000, 700);
 			StartPosition = FormStartPosition.CenterScreen;
-			Text = string.IsNullOrEmpty(userConfiguration_.DisplayName) ? "Vissig" : "Vissig - " + userConfiguration_.DisplayName;
+			Text = string.IsNullOrEmpty(userConfiguration_.DisplayName) ? "Vissig" : userConfiguration_.DisplayName;
 
 			ResumeLayout(true);
 		}

@@ -402,7 +402,7 @@ namespace DRAVOLIA.Vision.Vissig
 
             DataGridViewRow current = Rows[e.Id];
             T obj = (T) current.Cells[0].Value;
-            Rows.Remove(current);
+            RemoveRow(current);
             OnObjectRemoved(new ObjectRowEventArgs<T>(obj, -1));
             isInitializing_ = false;
         }
@@ -783,7 +783,7 @@ namespace DRAVOLIA.Vision.Vissig
                     if (!rows.Contains(row))
                     {
                         var obj = (row.Cells[0].Value as T);
-                        Rows.Remove(row);
+                        RemoveRow(row);
                         rows.Add(row);
                         OnObjectRemoved(new ObjectRowEventArgs<T>(obj, -1));
                     }

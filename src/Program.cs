@@ -21,6 +21,7 @@ namespace DRAVOLIA.Vision.Vissig
 			License license = new License();
 			UserConfiguration userConfiguration = new UserConfiguration(license, "Vissig");
 			userConfiguration.ReadConfiguration();
+			userConfiguration.DisplayName = "Vissig";
 
 			Application.Run(new MainForm(userConfiguration));
 		}

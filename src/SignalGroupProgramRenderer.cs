@@ -77,7 +77,8 @@ namespace DRAVOLIA.Vision.Vissig
 				intergreens.CheckReserves(other.Id, program.Id, otherSequence, otherStates, cycleTime, isCycle, reserves);
 
 				// Conflicts: own green times within the other's green times widened by the intergreen times.
-				IntervalList overlaps = intergreens.CheckIntergreens(program, sequence, other, otherSequence, cycleTime);
+				IntervalList overlaps = isCycle ? intergreens.CheckIntergreens(program, sequence, other, otherSequence, cycleTime)
+					: GetWidenedGreenTimesWithin(other, otherSequence, intergreens.GetItem(program.Id, other.Id), intergreens.GetItem(other.Id, program.Id), cycleTime);
 				if (overlaps != null)
 				{
 					foreach (IntervalItem item in overlaps.Intersect(greenTimes))
@@ -86,6 +87,31 @@ namespace DRAVOLIA.Vision.Vissig
 					}
 				}
 			}
+		}
+
+		/// <summary>
+		/// Gets the green times of a signal group program that is no cycle (an interstage), widened by the intergreen
+		/// times in front and in back, within the program's begin and end: IntergreenMatrix.CheckIntergreens would wrap
+		/// them around its end, where an interstage has no next green.
+		/// </summary>
+		/// <param name="program">The signal group program.</param>
+		/// <param name="sequence">Its signal state sequence.</param>
+		/// <param name="inFront">The intergreen time before its greens (null if none).</param>
+		/// <param name="inBack">The intergreen time after its greens (null if none).</param>
+		/// <param name="cycleTime">The length of the program.</param>
+		/// <returns>The widened green times; null if neither intergreen time is set.</returns>
+		private static IntervalList GetWidenedGreenTimesWithin(BaseSignalGroupProgram program, SignalStateSequence sequence, IntergreenItem inFront, IntergreenItem inBack, int cycleTime)
+		{
+			if (inFront == null && inBack == null)
+			{
+				return null;
+			}
+			IntervalList greenTimes = new IntervalList();
+			foreach (IntervalItem green in program.GetGreenTimes(sequence, 0, 0))
+			{
+				greenTimes.Add(new IntervalItem(Math.Max(0, green.Begin - (inFront == null ? 0 : inFront.Time)), Math.Min(cycleTime, green.End + (inBack == null ? 0 : inBack.Time))));
+			}
+			return greenTimes;
 		}
 
 		/// <summary>

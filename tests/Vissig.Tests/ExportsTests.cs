@@ -42,6 +42,7 @@ namespace DRAVOLIA.Vision.Vissig.Tests
 			Dictionary<string, List<string[]>> sheets = ReadWorkbook(file);
 			Assert.Equal(new[] { "Signal control", "Signal groups", "Signal group 1", "Signal group 2", "Signal group 3", "Signal group 4",
 				"Intergreen matrix 1", "Stages", "1-2", "2-1", "Morning" }, sheets.Keys);
+			Assert.Contains(sheets["Signal control"], row => row.Contains("Controller Frequency: 1"));
 			Assert.Contains(sheets["Signal groups"], row => row.Take(2).SequenceEqual(new[] { "3", "K3" }));
 			Assert.Contains(sheets["Intergreen matrix 1"], row => row.SequenceEqual(new[] { "2", "", "", "6", "3" }));
 			Assert.Contains(sheets["Stages"], row => row.SequenceEqual(new[] { "1", "K1", "+", "-" }));

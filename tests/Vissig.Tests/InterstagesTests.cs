@@ -91,6 +91,50 @@ namespace DRAVOLIA.Vision.Vissig.Tests
 		}
 
 		[Fact]
+		public void InterstageShowsNoViolationFromIntergreensWrappingAroundItsEnd()
+		{
+			// the reverse intergreens 3 -> 1 and 3 -> 2 widen the entering green of 3 beyond the interstage's end
+			using (TestFrame frame = TestFrame.CreateWithTwoStages(PackageType.Full, false, new[] { 1, 3, 6 }, new[] { 2, 3, 3 }, new[] { 3, 1, 4 }, new[] { 3, 2, 4 }))
+			{
+				InterstageProgramDataGridView grid = TestFrame.Field<InterstageProgramDataGridView>(frame.Open<EditInterstageView>(1), "dataInterstage_");
+				Assert.Equal(6000, GreenStart(frame, frame.SignalControl.GetInterstageProgram(1), 3));
+				foreach (DataGridViewRow row in grid.Rows)
+				{
+					Assert.DoesNotContain(Translator.Translate("Intergreen violated."), row.ErrorText);
+				}
+				Assert.NotEqual(System.Drawing.Color.Red, frame.FindNode<EditInterstageView>(1).ForeColor);
+			}
+		}
+
+		[Fact]
+		public void SignalProgramShowsAConflictAcrossTheCycleEnd()
+		{
+			using (TestFrame frame = TestFrame.CreateWithTwoStages(PackageType.Full, false, new[] { 1, 3, 5 }, new[] { 3, 1, 5 }))
+			{
+				SignalControl signalControl = frame.SignalControl;
+				SignalProgram signalProgram = signalControl.AddSignalProgram(1);
+				signalProgram.CycleTime = 60000;
+				signalProgram.Intergreens = 1;
+				// 3 green from 35 s up to 58 s (red from 1 s), 1 green from 2 s: 4 s after 3 across the cycle end, not 5 s
+				for (int id = 1; id <= 4; id++)
+				{
+					int[] greens = id <= 2 ? new[] { 2000, 30000 } : new[] { 35000, 1000 };
+					BaseSignalGroupProgram signalGroupProgram = signalProgram.AddSignalGroupProgram(id, signalControl, frame.Form.Configuration);
+					signalGroupProgram.SignalSequence = SignalStateSequence.GERMANY_CAR;
+					signalGroupProgram.AddFixedState(new SignalStatePair((int)SignalStateType.RedAmber, 1000));
+					signalGroupProgram.AddFixedState(new SignalStatePair(SignalState.AMBER, 3000));
+					signalGroupProgram.AddCommand(new SignalStatePair(SignalState.GREEN, greens[0]));
+					signalGroupProgram.AddCommand(new SignalStatePair(SignalState.RED, greens[1]));
+				}
+				frame.RefreshTree();
+
+				SignalProgramDataGridView grid = TestFrame.Field<SignalProgramDataGridView>(frame.Open<EditSignalProgramView>(1), "dataSignalProgram_");
+				Assert.Contains(Translator.Translate("Intergreen violated."), grid.Rows[0].ErrorText);
+				Assert.Equal(System.Drawing.Color.Red, frame.FindNode<EditSignalProgramView>(1).ForeColor);
+			}
+		}
+
+		[Fact]
 		public void ActivationsAreSetWhereTheInterstageLeadsToNoStage()
 		{
 			using (TestFrame frame = CreateFrame())

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Windows.Forms;
 using Xunit;
 
@@ -47,16 +48,40 @@ namespace DRAVOLIA.Vision.Vissig.Tests
 		}
 
 		[Fact]
+		public void DeletingAMiddleRowLeavesTheGridShowingTheRemainingSignalGroups()
+		{
+			using (TestFrame frame = FrameWithSignalGroups(PackageType.Full, 5))
+			{
+				ObjectsDataGridView<SignalGroup> grid = TestFrame.FindControl<ObjectsDataGridView<SignalGroup>>(frame.Open<SignalGroupsView>());
+				grid.CurrentCell = grid.Rows[1].Cells[1];
+				frame.ToolbarButton("Delete").PerformClick();
+				grid.CurrentCell = grid.Rows[2].Cells[1];
+				TestFrame.Invoke(grid, "OnKeyDown", new KeyEventArgs(Keys.Delete));
+				Assert.Equal(new[] { 1, 3, 5 }, TestFrame.Ids(frame.SignalControl.SignalGroups));
+				Assert.Equal(new object[] { 1, 3, 5 }, GridIds(grid));
+
+				grid.CurrentCell = grid.Rows[2].Cells[1];
+				frame.ToolbarButton("Duplicate").PerformClick();
+				Assert.Equal(new object[] { 1, 3, 5, 2 }, GridIds(grid));
+				frame.Undo();
+				frame.Undo();
+				Assert.Equal(new object[] { 1, 3, 4, 5 }, GridIds(grid));
+			}
+		}
+
+		[Fact]
 		public void SignalControlViewChangesThePropertiesUndoably()
 		{
 			using (TestFrame frame = new TestFrame(PackageType.Full | PackageType.Epics))
 			{
 				SignalControlView view = frame.Open<SignalControlView>();
 				SignalControl signalControl = frame.SignalControl;
+				NumericUpDown frequency = TestFrame.Field<NumericUpDown>(view, "numFrequency_");
+				TestFrame.Invoke(frequency, "OnLeave", EventArgs.Empty);
+				Assert.False(frame.Form.CommandProcessor.CanUndo());
 				TextBox name = TestFrame.Field<TextBox>(view, "txtName_");
 				name.Text = "Junction 7";
 				TestFrame.Invoke(name, "OnLeave", EventArgs.Empty);
-				NumericUpDown frequency = TestFrame.Field<NumericUpDown>(view, "numFrequency_");
 				frequency.Value = 4;
 				TestFrame.Invoke(frequency, "OnLeave", EventArgs.Empty);
 				TestFrame.Field<ComboBox>(view, "cmbEpicsLogLevel_").SelectedIndex = 3;
@@ -76,6 +101,7 @@ namespace DRAVOLIA.Vision.Vissig.Tests
 				}
 				Assert.Equal(string.Empty, name.Text);
 				Assert.Equal(1, frame.Form.Configuration.Frequency);
+				Assert.Equal(1, signalControl.Frequency);
 				Assert.Equal(0, signalControl.EpicsLogLevel);
 				Assert.Equal(100000, signalControl.EpicsTimeHorizon);
 				Assert.False(signalControl.InterstagesUsingMinDurations);
@@ -210,6 +236,11 @@ namespace DRAVOLIA.Vision.Vissig.Tests
 				Assert.Null(frame.SignalControl.GetDetector(7));
 				Assert.Equal(2, frame.SignalControl.Detectors.Count);
 			}
+		}
+
+		private static object[] GridIds(DataGridView grid)
+		{
+			return grid.Rows.Cast<DataGridViewRow>().Where(row => !row.IsNewRow).Select(row => row.Cells[1].Value).ToArray();
 		}
 
 		private static TestFrame FrameWithSignalGroups(PackageType packages, int count)
