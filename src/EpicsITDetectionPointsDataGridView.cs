@@ -117,6 +117,30 @@ namespace DRAVOLIA.Vision.Vissig
 			return isValid;
 		}
 
+		/// <summary>
+		/// Raises CellValidated for a counting detector cell once its edit has ended: the view fills the rows anew in
+		/// travel-time order, and Mono would then store the edited value in the cell of another detection point.
+		/// </summary>
+		protected override void OnCellValidated(DataGridViewCellEventArgs e)
+		{
+			DataGridViewCell cell = CurrentCell;
+			if (cell is DataGridViewComboBoxCell && cell.IsInEditMode && cell.RowIndex == e.RowIndex && cell.ColumnIndex == e.ColumnIndex
+				&& IsHandleCreated)
+			{
+				BeginInvoke((MethodInvoker)delegate { RaiseCellValidated(e); });
+				return;
+			}
+			base.OnCellValidated(e);
+		}
+
+		private void RaiseCellValidated(DataGridViewCellEventArgs e)
+		{
+			if (e.RowIndex < Rows.Count && e.ColumnIndex < Columns.Count)
+			{
+				base.OnCellValidated(e);
+			}
+		}
+
 		private ToolStripSplitButton CreateSplitButton(ToolStripButton button, string detectionPointText)
 		{
 			MenuItemTag tag = (MenuItemTag)button.Tag;

@@ -36,6 +36,33 @@ namespace DRAVOLIA.Vision.Vissig.Tests
 		}
 
 		[Fact]
+		public void DetectorsPickedInRowsOutOfTravelTimeOrderStayWithTheirDetectionPoints()
+		{
+			using (TestFrame frame = FrameWithDetectors(4))
+			{
+				EpicsITDemand demand = AddDemand<EpicsITDemand>(frame, "Add individual traffic demand");
+				DataGridView grid = TestFrame.Field<DataGridView>(frame.Open<EpicsITDemandView>(demand.Id), "dataITDetectionPoints_");
+				grid.ContextMenuStrip.Items["userAddCountingColumn"].PerformClick();
+				Split(frame, "Add").DropDownItems[0].PerformClick();
+				TestFrame.EditCell(grid, 1, 1, "7", 3);
+				TestFrame.Choose(grid, 1, 3, 3);
+				Split(frame, "Add").DropDownItems[0].PerformClick();
+				Assert.Equal(new object[] { 1, 7, 2 }, new[] { grid.Rows[0].Cells[1].Value, grid.Rows[1].Cells[1].Value, grid.Rows[2].Cells[1].Value });
+
+				// the row of the 2 s or 7 s point: refilling the grid puts the rows in travel-time order
+				Func<int, DataGridViewRow> row = travelTime => grid.Rows[grid.Rows[1].Cells[1].Value.Equals(travelTime) ? 1 : 2];
+				TestFrame.Choose(grid, 2, 3, 4);
+				Assert.Equal(new object[] { 4, 3 }, new[] { row(2).Cells[3].Value, row(7).Cells[3].Value });
+				TestFrame.Choose(grid, row(7).Index, 4, 1);
+				Assert.Equal(new[] { 4 }, Point(demand, 2000).CountingDetectors.ToArray());
+				Assert.Equal(new[] { 3, 1 }, Point(demand, 7000).CountingDetectors.ToArray());
+
+				grid = TestFrame.Field<DataGridView>(frame.Open<EpicsITDemandView>(demand.Id), "dataITDetectionPoints_");
+				Assert.Equal(new object[] { 4, 0, 3, 1 }, new[] { row(2).Cells[3].Value, row(2).Cells[4].Value, row(7).Cells[3].Value, row(7).Cells[4].Value });
+			}
+		}
+
+		[Fact]
 		public void ADetectionPointWithoutCountingDetectorIsFlaggedInvalid()
 		{
 			using (TestFrame frame = FrameWithDetectors(1))
