@@ -388,6 +388,30 @@ namespace DRAVOLIA.Vision.Vissig
 		}
 
 		/// <summary>
+		/// Raises CellValidated of a combo-box cell again once its edit has ended, for a grid whose view fills it anew
+		/// when a value changes: Mono raises CellValidated within EndEdit, before it stores the edited value into the
+		/// cell at that position, which after the refill may belong to another object.
+		/// </summary>
+		/// <param name="e">The arguments of CellValidated.</param>
+		/// <returns>True if CellValidated is raised later; false if no combo-box cell is being edited.</returns>
+		protected bool RaiseCellValidatedAfterEdit(DataGridViewCellEventArgs e)
+		{
+			DataGridViewCell cell = CurrentCell;
+			if (!(cell is DataGridViewComboBoxCell) || !cell.IsInEditMode || cell.RowIndex != e.RowIndex || cell.ColumnIndex != e.ColumnIndex || !IsHandleCreated)
+			{
+				return false;
+			}
+			BeginInvoke((MethodInvoker)delegate
+			{
+				if (e.RowIndex < Rows.Count && e.ColumnIndex < Columns.Count)
+				{
+					OnCellValidated(e);
+				}
+			});
+			return true;
+		}
+
+		/// <summary>
 		/// Removes a row; in a grid bound to a DataTable, the bound data row, as .NET's Rows.Remove does
 		/// (Mono's drops only the grid row, and the grid then maps the table's rows to other grid rows).
 		/// </summary>

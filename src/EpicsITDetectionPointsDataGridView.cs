@@ -123,19 +123,7 @@ namespace DRAVOLIA.Vision.Vissig
 		/// </summary>
 		protected override void OnCellValidated(DataGridViewCellEventArgs e)
 		{
-			DataGridViewCell cell = CurrentCell;
-			if (cell is DataGridViewComboBoxCell && cell.IsInEditMode && cell.RowIndex == e.RowIndex && cell.ColumnIndex == e.ColumnIndex
-				&& IsHandleCreated)
-			{
-				BeginInvoke((MethodInvoker)delegate { RaiseCellValidated(e); });
-				return;
-			}
-			base.OnCellValidated(e);
-		}
-
-		private void RaiseCellValidated(DataGridViewCellEventArgs e)
-		{
-			if (e.RowIndex < Rows.Count && e.ColumnIndex < Columns.Count)
+			if (!RaiseCellValidatedAfterEdit(e))
 			{
 				base.OnCellValidated(e);
 			}
