@@ -130,6 +130,8 @@ namespace DRAVOLIA.Vision.Vissig
       dataSignalProgram_.LogicHasChanged -= DataSignalProgram_LogicHasChanged;
       dataSignalProgram_.SecondHasChanged -= DataSignalProgram_SecondHasChanged;
       dataSignalProgram_.ScaleChanged -= DataSignalProgram_ScaleChanged;
+      dataSignalProgram_.AddSecondGreenTime -= DataSignalProgram_AddSecondGreenTime;
+      dataSignalProgram_.RemoveSecondGreenTime -= DataSignalProgram_RemoveSecondGreenTime;
       currentProgram_ = null;
       Enabled = false;
       isInitializing_ = false;
@@ -227,6 +229,8 @@ namespace DRAVOLIA.Vision.Vissig
       dataSignalProgram_.LogicHasChanged += DataSignalProgram_LogicHasChanged;
       dataSignalProgram_.SecondHasChanged += DataSignalProgram_SecondHasChanged;
       dataSignalProgram_.ScaleChanged += DataSignalProgram_ScaleChanged;
+      dataSignalProgram_.AddSecondGreenTime += DataSignalProgram_AddSecondGreenTime;
+      dataSignalProgram_.RemoveSecondGreenTime += DataSignalProgram_RemoveSecondGreenTime;
 
       foreach (DataGridViewColumn column in dataSignalProgram_.Columns)
       {
@@ -294,6 +298,41 @@ namespace DRAVOLIA.Vision.Vissig
         dataSignalProgram_.UpdateSignalStates(row);
       }
       SetValidityOfItem(typeof(SignalProgram), currentProgram_.Id, dataSignalProgram_.ValidateSignalProgramGrid());
+    }
+
+    private void DataSignalProgram_AddSecondGreenTime(object sender, PositionEventArgs e)
+    {
+      ChangeSecondGreenTime(e.Point, true);
+    }
+
+    private void DataSignalProgram_RemoveSecondGreenTime(object sender, PositionEventArgs e)
+    {
+      ChangeSecondGreenTime(e.Point, false);
+    }
+
+    /// <summary>
+    /// Adds a second green time to the signal group at a position of the grid, at that time of its red, or removes the
+    /// green time there (or nearest to it), and applies it as the signal states edited in the grid.
+    /// </summary>
+    private void ChangeSecondGreenTime(Point position, bool add)
+    {
+      SignalGroupProgramCell cell = dataSignalProgram_.GetCellAtPosition(position) as SignalGroupProgramCell;
+      SignalGroupSignalProgram program = (cell == null) ? null : cell.Value as SignalGroupSignalProgram;
+      SignalStateSequence sequence = (program == null) ? null : Configuration.GetSignalStateSequence(program.SignalSequence);
+      if (sequence == null || !sequence.SecondGreenTimeAllowed())
+      {
+        return;
+      }
+
+      int left = dataSignalProgram_.GetCellDisplayRectangle(cell.ColumnIndex, cell.RowIndex, false).Left;
+      int time = cell.PositionToMilliSecond(position.X - left, currentProgram_.CycleTime, true);
+      SignalGroupSignalProgram changed = (SignalGroupSignalProgram)program.Clone();
+      if (add ? changed.AddSecondGreenTime(SignalControl, sequence, time) : changed.RemoveSecondGreenTime(sequence, time))
+      {
+        List<EditItem> items = new List<EditItem>();
+        items.Add(new EditItem(program.Id, program.ComputeStatesFromCommands(sequence), changed.SignalStates));
+        DataSignalProgram_SignalProgramHasChanged(this, new SignalProgramChangeEventArgs(EditMode.Undefined, currentProgram_.CycleTime, currentProgram_.CycleTime, false, items, null));
+      }
     }
 
     /// <summary>

@@ -104,6 +104,73 @@ namespace DRAVOLIA.Vision.Vissig {
         }
 
         /// <summary>
+        /// Adds a second green time at a time of the red state: the green state begins there (after the open fixed states) and
+        /// lasts its default duration, the red state begins again after the closed fixed states; the states are computed anew.
+        /// </summary>
+        /// <param name="time">The time within the cycle.</param>
+        /// <returns>False if the time is not in the red state or the green time with its fixed states does not fit into it (the commands
+        /// are changed all the same).</returns>
+        public bool AddSecondGreenTime(SignalControl signalControl, SignalStateSequence sequence, int time) {
+            SignalStateList states = ComputeStatesFromCommands(sequence);
+            if (states == null || time < 0 || time >= parent_.CycleTime || states[time] != sequence.GetRedState().Display) {
+                return false;
+            }
+            SignalGroup signalGroup = signalControl.GetSignalGroup(id_);
+            int openAfterGreen, closedAfterGreen, openAfterRed, closedAfterRed;
+            SumFixedStatesAfter(sequence, sequence.GetGreenState(), signalGroup, out openAfterGreen, out closedAfterGreen);
+            SumFixedStatesAfter(sequence, sequence.GetRedState(), signalGroup, out openAfterRed, out closedAfterRed);
+            int begin = time + openAfterRed;
+            AddCommand(new SignalStatePair(sequence.GetGreenState().Display, Modulo(begin, parent_.CycleTime)));
+            AddCommand(new SignalStatePair(sequence.GetRedState().Display, Modulo(begin + GetDefaultDuration(sequence.GetGreenState(), sequence, signalGroup) + closedAfterGreen, parent_.CycleTime)));
+            // commands out of their order give no states, a red state too short for the fixed states one of 0 ms or less
+            states = ComputeStatesFromCommands(sequence);
+            if (states == null) {
+                return false;
+            }
+            foreach (SignalStatePair pair in states) {
+                if (pair.Time <= 0) {
+                    return false;
+                }
+            }
+            return true;
+        }
+
+        /// <summary>
+        /// Removes the green time at a time or, at none, the one nearest to it (each from its green state to its red state) with
+        /// its commands; the states are computed anew.
+        /// </summary>
+        /// <param name="time">The time within the cycle.</param>
+        /// <returns>False if the signal group has no second green time.</returns>
+        public bool RemoveSecondGreenTime(SignalStateSequence sequence, int time) {
+            if (!HasSecondGreenTime(sequence)) {
+                return false;
+            }
+            SortCommands();
+            List<SignalStatePair> removed = null;
+            int distance = int.MaxValue;
+            for (int i = 0; i < commands_.Count; i++) {
+                if (commands_[i].State == sequence.GetGreenState().Display) {
+                    List<SignalStatePair> run = new List<SignalStatePair>();
+                    for (int j = i; run.Count == 0 || run[run.Count - 1].State != sequence.GetRedState().Display; j = (j + 1) % commands_.Count) {
+                        run.Add(commands_[j]);
+                    }
+                    int begin = commands_[i].Time, end = run[run.Count - 1].Time;
+                    int runDistance = Modulo(time - begin, parent_.CycleTime) < Modulo(end - begin, parent_.CycleTime)
+                        ? 0 : Math.Min(Modulo(begin - time, parent_.CycleTime), Modulo(time - end, parent_.CycleTime));
+                    if (runDistance < distance) {
+                        distance = runDistance;
+                        removed = run;
+                    }
+                }
+            }
+            foreach (SignalStatePair pair in removed) {
+                commands_.Remove(pair);
+            }
+            hasChangedCommands_ = true;
+            return ComputeStatesFromCommands(sequence) != null;
+        }
+
+        /// <summary>
         /// Sets the commands for one open interval [begin, end] (modulo the cycle time): the green state begins after the open
         /// fixed states that precede it, the red state begins after the closed fixed states that follow the open interval.
         /// </summary>

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Drawing;
 using System.Windows.Forms;
 using Xunit;
 
@@ -205,6 +206,67 @@ namespace DRAVOLIA.Vision.Vissig.Tests
 				items.Add(new EditItem(1, row.SignalStates, row.SignalStates));
 				Assert.False(frame.Do(new ChangeSignalGroupProgramsCommand(frame.Form.Configuration, frame.SignalControl, 2, 61000, items)));
 			}
+		}
+
+		[Fact]
+		public void SecondGreenTimeIsAddedInTheRedAtTheClickAndRemoved()
+		{
+			using (TestFrame frame = CreateFrame())
+			{
+				frame.CreateStageProgram();
+				EditStageProgramView stageView = frame.Open<EditStageProgramView>(1);
+				TestFrame.Field<StageProgramDataGridView>(stageView, "dataStageProgram_").ContextMenuStrip.Items["createSignalProgramMenu"].PerformClick();
+				Application.DoEvents();
+				EditSignalProgramView view = (EditSignalProgramView)frame.Form.CurrentView;
+				TestFrame.Field<NumericUpDown>(view, "numCycleTime_").Value = 70;
+				SignalProgram program = (SignalProgram)frame.SignalControl.GetSignalProgram(2);
+				SignalProgramDataGridView grid = TestFrame.Field<SignalProgramDataGridView>(view, "dataSignalProgram_");
+				ToolStripMenuItem entry = (ToolStripMenuItem)grid.ContextMenuStrip.Items["secondGreenTimeMenu"];
+
+				// K2: green 58 s to 24 s, red 27 s to 57 s; K3 and K4 green until 54 s
+				int[] single = { 2, 36000, 3, 3000, 1, 30000, 4, 1000 };
+				int[] twice = { 2, 36000, 3, 3000, 1, 12000, 4, 1000, 2, 5000, 3, 3000, 1, 9000, 4, 1000 };
+				Assert.Equal(single, States(frame, program, 2));
+				Assert.Equal(string.Empty, grid.Rows[1].ErrorText);
+
+				// right-clicked at 40 s of its red and ticked: green 40 s to 45 s, against the intergreens to K3 and K4
+				RightClick(grid, 1, 40000);
+				entry.PerformClick();
+				Assert.Equal(twice, States(frame, program, 2));
+				Assert.True(entry.Checked);
+				Assert.Equal(45000, grid.Rows[1].Cells["colSignalState1_"].Value);
+				Assert.Equal("Intergreen violated.", grid.Rows[1].ErrorText);
+
+				frame.Undo();
+				Assert.Equal(single, States(frame, program, 2));
+				frame.Redo();
+				Assert.Equal(twice, States(frame, program, 2));
+
+				// the menu opens on K2 with the entry ticked; unticked in the red at 50 s, the green nearest to it goes
+				grid = TestFrame.Field<SignalProgramDataGridView>(frame.Form.CurrentView, "dataSignalProgram_");
+				RightClick(grid, 1, 50000);
+				entry.Checked = true;
+				entry.PerformClick();
+				Assert.Equal(single, States(frame, program, 2));
+				Assert.False(entry.Checked);
+				Assert.Equal(string.Empty, grid.Rows[1].ErrorText);
+			}
+		}
+
+		/// <summary>
+		/// Presses the right mouse button in the program cell of a row at a time of the program.
+		/// </summary>
+		private static void RightClick(SignalProgramDataGridView grid, int row, int time)
+		{
+			DataGridViewColumn column = grid.Columns[3];
+			Rectangle bounds = grid.GetCellDisplayRectangle(column.Index, row, false);
+			SignalGroupProgramCell cell = (SignalGroupProgramCell)grid.Rows[row].Cells[column.Index];
+			int x = 0;
+			while (cell.PositionToMilliSecond(x, grid.Style.SignalProgram.CycleTime, true) < time)
+			{
+				x++;
+			}
+			TestFrame.Invoke(grid, "OnMouseDown", new MouseEventArgs(MouseButtons.Right, 1, bounds.Left + x, bounds.Top + bounds.Height / 2, 0));
 		}
 
 		private static int[] States(TestFrame frame, SignalGroupBasedSignalProgram program, int signalGroup)
