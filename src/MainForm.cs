@@ -41,7 +41,8 @@ namespace DRAVOLIA.Vision.Vissig
 		//   SignalProgram -> EditSignalProgramView.
 		// Under an object node:
 		//   SignalGroup:  one ActivationDescriptorNode per EPICS demand of the group that a view edits
-		//                 (EpicsITDemand -> EpicsITDemandView, EpicsPedDemand -> EpicsPedDemandView), EnterView(demand id)
+		//                 (EpicsITDemand -> EpicsITDemandView, EpicsPTDemand -> EpicsPTDemandView,
+		//                 EpicsPedDemand -> EpicsPedDemandView), EnterView(demand id)
 		//   StageProgram: EpicsStageParameter -> EpicsStageParametersView, EpicsBalanceParameter -> BalanceParametersView,
 		//                 EnterView(stage program id)
 		//
@@ -154,7 +155,7 @@ namespace DRAVOLIA.Vision.Vissig
 		{
 			typeof(SignalGroup), typeof(IntergreenMatrix), typeof(InterstageProgram), typeof(SignalGroupBasedSignalProgram),
 			typeof(DailySignalProgramList),
-			typeof(EpicsITDemand), typeof(EpicsPedDemand), typeof(EpicsStageParameter), typeof(EpicsBalanceParameter),
+			typeof(EpicsITDemand), typeof(EpicsPTDemand), typeof(EpicsPedDemand), typeof(EpicsStageParameter), typeof(EpicsBalanceParameter),
 		};
 
 		/// <summary>

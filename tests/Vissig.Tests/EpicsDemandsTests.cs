@@ -265,5 +265,53 @@ namespace DRAVOLIA.Vision.Vissig.Tests
 		{
 			return (ToolStripSplitButton)frame.ToolbarButton(text);
 		}
+
+		[Fact]
+		public void PTDemandGetsTwoDetectionPointsOverCallingPointPairsAndLosesARemovedPairUndoably()
+		{
+			using (TestFrame frame = FrameWithDetectors(0))
+			{
+				frame.Open<CallingPointsView>();
+				frame.ToolbarButton("Add").PerformClick();
+				frame.ToolbarButton("Add").PerformClick();
+				frame.Open<CallingPointPairsView>();
+				frame.ToolbarButton("Add").PerformClick();
+				frame.ToolbarButton("Add").PerformClick();
+				EpicsPTDemand demand = AddDemand<EpicsPTDemand>(frame, "Add public transport demand");
+				DataGridView grid = TestFrame.Field<DataGridView>(frame.Open<EpicsPTDemandView>(demand.Id), "dataPTDetectionPoints_");
+				frame.ToolbarButton("Add").PerformClick();
+				TestFrame.Choose(grid, 0, 3, 1);
+				TestFrame.Choose(grid, 1, 3, 2);
+				Assert.Contains("Slow travel time must be >= the travel time.", grid.Rows[0].ErrorText);
+				Assert.Equal(Color.Red, frame.FindNode<EpicsPTDemandView>(demand.Id).ForeColor);
+
+				// a new travel time brings its default travel times
+				TestFrame.EditCell(grid, 0, 1, "12", 3);
+				Assert.Equal(new[] { "2000: 2 1000 3000 4000", "12000: 1 11000 16000 17000" }, PTPoints(demand));
+				Assert.NotEqual(Color.Red, frame.FindNode<EpicsPTDemandView>(demand.Id).ForeColor);
+
+				DataGridView pairs = TestFrame.Field<DataGridView>(frame.Open<CallingPointPairsView>(), "dataCallingPointPairs_");
+				pairs.CurrentCell = pairs.Rows[0].Cells[1];
+				frame.ToolbarButton("Delete").PerformClick();
+				grid = TestFrame.Field<DataGridView>(frame.Open<EpicsPTDemandView>(demand.Id), "dataPTDetectionPoints_");
+				Assert.Equal("12000: 0 11000 16000 17000", PTPoints(demand)[1]);
+				Assert.Contains("must have a calling-point pair", grid.Rows[1].ErrorText);
+				Assert.Equal(Color.Red, frame.FindNode<EpicsPTDemandView>(demand.Id).ForeColor);
+
+				frame.Undo();
+				Assert.Equal("12000: 1 11000 16000 17000", PTPoints(demand)[1]);
+				Assert.Equal(1, grid.Rows[1].Cells[3].Value);
+			}
+		}
+
+		private static string[] PTPoints(EpicsPTDemand demand)
+		{
+			List<string> points = new List<string>();
+			foreach (EpicsPTDetectionPoint point in demand.EpicsDetectionPoints)
+			{
+				points.Add(string.Format("{0}: {1} {2} {3} {4}", point.TravelTime, point.CallingPointPair, point.FastestTravelTime, point.SlowTravelTime, point.SlowestTravelTime));
+			}
+			return points.ToArray();
+		}
 	}
 }
