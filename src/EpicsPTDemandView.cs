@@ -249,8 +249,6 @@ namespace DRAVOLIA.Vision.Vissig
 		private void dataPTDetectionPoints_ObjectRemoved(object sender, ObjectRowEventArgs<EpicsDetectionPoint> e)
 		{
 			dataDetectionPoints_ObjectRemoved(sender, e);
-			// Mono's Rows.Remove drops only the grid row of a bound grid, not its data row: fill the grid anew
-			RedrawAndFillDetectionPointsDataGrid();
 			SetValidityOfDemand();
 		}
 
