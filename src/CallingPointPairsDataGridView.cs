@@ -50,6 +50,8 @@ namespace DRAVOLIA.Vision.Vissig
             ContextMenuStrip.Opened += ContextMenuStrip_Opened;
             // the log point columns are removed from the table when the view redraws the grid
             RemoveGridColumnsWithDataColumns(numberFixColumns);
+            // a forced log-off time that is no integer is refused
+            RefuseNonIntegers();
         }
 
         /// <summary>
@@ -149,32 +151,6 @@ namespace DRAVOLIA.Vision.Vissig
         }
 
         /// <summary>
-        /// Refuses a forced log-off time that is no integer.
-        /// </summary>
-        protected override void OnCellValidating(DataGridViewCellValidatingEventArgs e)
-        {
-            base.OnCellValidating(e);
-
-            int value;
-            if (!e.Cancel && Rows[e.RowIndex].Cells[e.ColumnIndex].IsInEditMode && IsIntegerTextColumn(e.ColumnIndex)
-                && !Int32.TryParse(Convert.ToString(e.FormattedValue), out value))
-            {
-                e.Cancel = true;
-                Rows[e.RowIndex].ErrorText = GetNotAnIntegerErrorText(e.ColumnIndex);
-            }
-        }
-
-        // Mono parses an edited value before CellValidating and reports a text that is no integer as a data error: give the validation's message
-        protected override void OnDataError(bool displayErrorDialogIfNoHandler, DataGridViewDataErrorEventArgs e)
-        {
-            if (e.RowIndex >= 0 && (e.Context & DataGridViewDataErrorContexts.Commit) != 0 && IsIntegerTextColumn(e.ColumnIndex))
-            {
-                Rows[e.RowIndex].ErrorText = GetNotAnIntegerErrorText(e.ColumnIndex);
-            }
-            base.OnDataError(displayErrorDialogIfNoHandler, e);
-        }
-
-        /// <summary>
         /// Raises CellValidated for a log point cell once its edit has ended: the view fills the grid anew when the
         /// log points change, which would take the cell out of the grid while it is still being edited (Mono raises
         /// CellValidated within EndEdit, before the combo box is detached from the cell).
@@ -185,18 +161,6 @@ namespace DRAVOLIA.Vision.Vissig
             {
                 base.OnCellValidated(e);
             }
-        }
-
-        private bool IsIntegerTextColumn(int columnIndex)
-        {
-            DataGridViewColumn column = Columns[columnIndex];
-            return column is DataGridViewTextBoxColumn && Data.Columns.Contains(column.DataPropertyName)
-                && Data.Columns[column.DataPropertyName].DataType == typeof(int);
-        }
-
-        private string GetNotAnIntegerErrorText(int columnIndex)
-        {
-            return string.Format(Translator.Translate("{0} must be an integer."), Columns[columnIndex].HeaderText);
         }
 
         /// <summary>

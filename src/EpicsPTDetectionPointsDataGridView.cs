@@ -12,8 +12,15 @@ namespace DRAVOLIA.Vision.Vissig
 	/// </summary>
 	public class EpicsPTDetectionPointsDataGridView : ObjectsDataGridView<EpicsDetectionPoint>
 	{
-		private const int numberFixColumns = 3;
 		private const int columnWidth = 70;
+
+		/// <summary>
+		/// Creates the grid; a travel time that is no integer is refused.
+		/// </summary>
+		public EpicsPTDetectionPointsDataGridView()
+		{
+			RefuseNonIntegers();
+		}
 
 		/// <summary>
 		/// Adds the columns of the calling-point pair, the own lane and the three travel times.
@@ -70,42 +77,6 @@ namespace DRAVOLIA.Vision.Vissig
 			ShowRowErrors();
 
 			return isValid;
-		}
-
-		/// <summary>
-		/// Refuses a travel time of the fastest, slow or slowest column that is no integer.
-		/// </summary>
-		protected override void OnCellValidating(DataGridViewCellValidatingEventArgs e)
-		{
-			base.OnCellValidating(e);
-
-			int value;
-			if (!e.Cancel && Rows[e.RowIndex].Cells[e.ColumnIndex].IsInEditMode && IsTravelTimeColumn(e.ColumnIndex)
-				&& !Int32.TryParse(Convert.ToString(e.FormattedValue), out value))
-			{
-				e.Cancel = true;
-				Rows[e.RowIndex].ErrorText = GetNotAnIntegerErrorText(e.ColumnIndex);
-			}
-		}
-
-		// Mono parses an edited value before CellValidating and reports a text that is no integer as a data error: give the validation's message
-		protected override void OnDataError(bool displayErrorDialogIfNoHandler, DataGridViewDataErrorEventArgs e)
-		{
-			if (e.RowIndex >= 0 && (e.Context & DataGridViewDataErrorContexts.Commit) != 0 && IsTravelTimeColumn(e.ColumnIndex))
-			{
-				Rows[e.RowIndex].ErrorText = GetNotAnIntegerErrorText(e.ColumnIndex);
-			}
-			base.OnDataError(displayErrorDialogIfNoHandler, e);
-		}
-
-		private bool IsTravelTimeColumn(int columnIndex)
-		{
-			return columnIndex > numberFixColumns + 1;
-		}
-
-		private string GetNotAnIntegerErrorText(int columnIndex)
-		{
-			return string.Format(Translator.Translate("{0} must be an integer."), Columns[columnIndex].HeaderText);
 		}
 	}
 }

@@ -41,6 +41,8 @@ namespace DRAVOLIA.Vision.Vissig
 
         private string errorMessage_ = "The id should be unique.";
 
+        private bool refusesNonIntegers_;
+
         #endregion
 
         #region constructor
@@ -659,6 +661,26 @@ namespace DRAVOLIA.Vision.Vissig
             };
         }
 
+        /// <summary>
+        /// From now on, a text that is no integer in a text column of integers (besides the id) is refused with the column's name.
+        /// </summary>
+        protected void RefuseNonIntegers()
+        {
+            refusesNonIntegers_ = true;
+        }
+
+        private bool IsIntegerTextColumn(int columnIndex)
+        {
+            DataGridViewColumn column = Columns[columnIndex];
+            return refusesNonIntegers_ && columnIndex != 1 && column is DataGridViewTextBoxColumn && table_.Columns.Contains(column.DataPropertyName)
+                && table_.Columns[column.DataPropertyName].DataType == typeof(int);
+        }
+
+        private string GetNotAnIntegerErrorText(int columnIndex)
+        {
+            return string.Format(Translator.Translate("{0} must be an integer."), Columns[columnIndex].HeaderText);
+        }
+
         #endregion
 
         #region properties
@@ -716,14 +738,26 @@ namespace DRAVOLIA.Vision.Vissig
                 }
             }
             base.OnCellValidating(e);
+
+            int value;
+            if (!e.Cancel && row.Cells[e.ColumnIndex].IsInEditMode && IsIntegerTextColumn(e.ColumnIndex)
+                && !Int32.TryParse(Convert.ToString(e.FormattedValue), out value))
+            {
+                e.Cancel = true;
+                row.ErrorText = GetNotAnIntegerErrorText(e.ColumnIndex);
+            }
         }
 
-        // Mono parses an edited id before CellValidating and reports a non-number as a data error: give the validation's message
+        // Mono parses an edited value before CellValidating and reports a non-number as a data error: give the validation's message
         protected override void OnDataError(bool displayErrorDialogIfNoHandler, DataGridViewDataErrorEventArgs e)
         {
             if (e.ColumnIndex == 1 && e.RowIndex >= 0 && (e.Context & DataGridViewDataErrorContexts.Commit) != 0)
             {
                 Rows[e.RowIndex].ErrorText = Translator.Translate("The id should be a number.");
+            }
+            else if (e.RowIndex >= 0 && (e.Context & DataGridViewDataErrorContexts.Commit) != 0 && IsIntegerTextColumn(e.ColumnIndex))
+            {
+                Rows[e.RowIndex].ErrorText = GetNotAnIntegerErrorText(e.ColumnIndex);
             }
             base.OnDataError(displayErrorDialogIfNoHandler, e);
         }
