@@ -157,7 +157,7 @@ namespace DRAVOLIA.Vision.Vissig
         /// </summary>
         protected override void OnCellValidated(DataGridViewCellEventArgs e)
         {
-            if (!RaiseCellValidatedAfterEdit(e))
+            if (!(CurrentCell is DataGridViewComboBoxCell) || !RaiseCellValidatedAfterEdit(e))
             {
                 base.OnCellValidated(e);
             }

@@ -388,16 +388,16 @@ namespace DRAVOLIA.Vision.Vissig
 		}
 
 		/// <summary>
-		/// Raises CellValidated of a combo-box cell again once its edit has ended, for a grid whose view fills it anew
+		/// Raises CellValidated of an edited cell again once its edit has ended, for a grid whose view fills it anew
 		/// when a value changes: Mono raises CellValidated within EndEdit, before it stores the edited value into the
 		/// cell at that position, which after the refill may belong to another object.
 		/// </summary>
 		/// <param name="e">The arguments of CellValidated.</param>
-		/// <returns>True if CellValidated is raised later; false if no combo-box cell is being edited.</returns>
+		/// <returns>True if CellValidated is raised later; false if the cell is not being edited.</returns>
 		protected bool RaiseCellValidatedAfterEdit(DataGridViewCellEventArgs e)
 		{
 			DataGridViewCell cell = CurrentCell;
-			if (!(cell is DataGridViewComboBoxCell) || !cell.IsInEditMode || cell.RowIndex != e.RowIndex || cell.ColumnIndex != e.ColumnIndex || !IsHandleCreated)
+			if (cell == null || !cell.IsInEditMode || cell.RowIndex != e.RowIndex || cell.ColumnIndex != e.ColumnIndex || !IsHandleCreated)
 			{
 				return false;
 			}

@@ -118,8 +118,8 @@ namespace DRAVOLIA.Vision.Vissig
 		}
 
 		/// <summary>
-		/// Raises CellValidated for a counting detector cell once its edit has ended: the view fills the rows anew in
-		/// travel-time order, and Mono would then store the edited value in the cell of another detection point.
+		/// Raises CellValidated for an edited cell (travel time, counting detector) once its edit has ended: the view fills
+		/// the rows anew in travel-time order, and Mono would then store the edited value in the cell of another detection point.
 		/// </summary>
 		protected override void OnCellValidated(DataGridViewCellEventArgs e)
 		{

@@ -78,5 +78,17 @@ namespace DRAVOLIA.Vision.Vissig
 
 			return isValid;
 		}
+
+		/// <summary>
+		/// Raises CellValidated for an edited cell once its edit has ended: the view fills the rows anew in travel-time
+		/// order, and Mono would then store the edited value in the cell of another detection point.
+		/// </summary>
+		protected override void OnCellValidated(DataGridViewCellEventArgs e)
+		{
+			if (!RaiseCellValidatedAfterEdit(e))
+			{
+				base.OnCellValidated(e);
+			}
+		}
 	}
 }

@@ -57,8 +57,17 @@ namespace DRAVOLIA.Vision.Vissig.Tests
 				Assert.Equal(new[] { 4 }, Point(demand, 2000).CountingDetectors.ToArray());
 				Assert.Equal(new[] { 3, 1 }, Point(demand, 7000).CountingDetectors.ToArray());
 
+				// the 2 s point moved behind the 7 s point by its travel time, the cell left for another row
+				grid.CurrentCell = row(2).Cells[1];
+				grid.BeginEdit(true);
+				grid.EditingControl.Text = "8";
+				grid.NotifyCurrentCellDirty(true);
+				grid.CurrentCell = grid.Rows[0].Cells[1];
+				Application.DoEvents();
+				Assert.Equal(new object[] { 7, 8 }, new[] { grid.Rows[1].Cells[1].Value, grid.Rows[2].Cells[1].Value });
+
 				grid = TestFrame.Field<DataGridView>(frame.Open<EpicsITDemandView>(demand.Id), "dataITDetectionPoints_");
-				Assert.Equal(new object[] { 4, 0, 3, 1 }, new[] { row(2).Cells[3].Value, row(2).Cells[4].Value, row(7).Cells[3].Value, row(7).Cells[4].Value });
+				Assert.Equal(new object[] { 4, 0, 3, 1 }, new[] { row(8).Cells[3].Value, row(8).Cells[4].Value, row(7).Cells[3].Value, row(7).Cells[4].Value });
 			}
 		}
 
