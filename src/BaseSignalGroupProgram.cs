@@ -322,6 +322,10 @@ namespace DRAVOLIA.Vision.Vissig {
                             prevCmd = commandIter.Current;
                         } else {
                             // Wrap to first command.
+                            if (prevCmd.Time > parent_.CycleTime) {
+                                states_ = null;
+                                return null;
+                            }
                             prevState = new SignalStatePair(sig.Display, (parent_.CycleTime - prevCmd.Time + cmd.Time));
                             states_.Add(prevState);
                             if (!parent_.IsCycle) {
