@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 
 namespace DRAVOLIA.Vision.Vissig
 {
@@ -14,6 +15,7 @@ namespace DRAVOLIA.Vision.Vissig
         private string description_;
         private string notes_;
         private int defaultIntergreenMatrix_;
+        private List<Action> restoreIntergreens_ = new List<Action>();
 
         #endregion private stuff
 
@@ -60,15 +62,22 @@ namespace DRAVOLIA.Vision.Vissig
             int tmpInt = signalControl_.DefaultIntergreenMatrix;
             signalControl_.DefaultIntergreenMatrix = defaultIntergreenMatrix_;
             defaultIntergreenMatrix_ = tmpInt;
+            restoreIntergreens_.Clear();
             foreach (BaseSignalProgram signalProgram in signalControl_.SignalPrograms)
             {
                 if (signalProgram is StageProgram)
                 {
+                    BaseSignalProgram program = signalProgram;
+                    var previous = program.Intergreens;
+                    restoreIntergreens_.Add(() => program.Intergreens = previous);
                     signalProgram.Intergreens = signalControl_.DefaultIntergreenMatrix;
                 }
             }
             foreach (InterstageProgram interstageProgram in signalControl_.InterstagePrograms)
             {
+                InterstageProgram program = interstageProgram;
+                var previous = program.Intergreens;
+                restoreIntergreens_.Add(() => program.Intergreens = previous);
                 interstageProgram.Intergreens = signalControl_.DefaultIntergreenMatrix;
             }
         }
@@ -100,6 +109,10 @@ namespace DRAVOLIA.Vision.Vissig
             foreach (InterstageProgram interstageProgram in signalControl_.InterstagePrograms)
             {
                 interstageProgram.Intergreens = signalControl_.DefaultIntergreenMatrix;
+            }
+            foreach (Action restore in restoreIntergreens_)
+            {
+                restore();
             }
         }
 
