@@ -93,7 +93,7 @@ namespace DRAVOLIA.Vision.Vissig
                         int subCycle = (item.Time - previousTime - result) % previousSignalProgram.CycleTime;
                         result = previousSignalProgram.SwitchPoint - subCycle;
 						if (result < 0)
-							result = previousSignalProgram.CycleTime - result;
+							result = previousSignalProgram.CycleTime + result;
                     }
                     previousSignalProgram = signalControl.GetSignalProgram(item.SignalProgramID);
                     if (previousSignalProgram != null)
