@@ -126,6 +126,7 @@ namespace DRAVOLIA.Vision.Vissig
 		private bool isValid_;
 		public ValidationDescriptorItem(string name, T id, bool isValid):base(name, id)
 		{
+			isValid_ = isValid;
 		}
 
 		public bool IsValid{
