@@ -53,6 +53,7 @@ namespace DRAVOLIA.Vision.Vissig
 			{
 				// Intergreen matrix was deleted
 				Enabled = false;
+				isInitializing_ = oldInitializingValue;
 				return;
 			}
 			Enabled = true;
