@@ -257,6 +257,7 @@ namespace DRAVOLIA.Vision.Vissig
 					MessageBoxButtons.OK,
 					MessageBoxIcon.Hand);
 
+				e.Cancel = true;
 				return;
 			}
 
@@ -268,6 +269,10 @@ namespace DRAVOLIA.Vision.Vissig
 				e.Activation);
 
 			e.Cancel = !this.CommandProcessor.AddCommand(this, command);
+			if (e.Cancel)
+			{
+				return;
+			}
 
 			if (sender == dataAssignments_)
 			{
