@@ -53,6 +53,7 @@ namespace DRAVOLIA.Vision.Vissig
                 else if (program.BalanceToBeRespected && program.GetBalanceInterstageParameter(interstageProgram.Id) != null)
                 {
                     interstageProgram.AddErrorLine(Translator.DoBalanceTranslation("A BALANCE interstage must be active while BALANCE is respected."), ref errorText);
+                    isValid = false;
                 }
                 dataRow.RowError = errorText;
             }
