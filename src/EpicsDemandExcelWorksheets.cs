@@ -67,7 +67,7 @@ namespace DRAVOLIA.Vision.Vissig
             WriteSheetDataBegin();
 
             DataTable table = new DataTable();
-            table.Columns.Add(new DataColumn(Translator.DoBalanceTranslation("Travel time"), typeof(Int32)));
+            table.Columns.Add(new DataColumn(Translator.DoBalanceTranslation("Travel time"), typeof(decimal)));
             for (int i = 1; i <= nrOfCountingDetectors; i++)
             {
                 table.Columns.Add(new DataColumn(Translator.DoBalanceTranslation("Counting detector") + " " + i.ToString(), typeof(Int32)));
@@ -130,11 +130,11 @@ namespace DRAVOLIA.Vision.Vissig
             WriteSheetDataBegin();
 
             DataTable table = new DataTable();
-            table.Columns.Add(new DataColumn(Translator.DoBalanceTranslation("Travel time"), typeof(Int32)));
+            table.Columns.Add(new DataColumn(Translator.DoBalanceTranslation("Travel time"), typeof(decimal)));
             table.Columns.Add(new DataColumn(Translator.DoBalanceTranslation("Calling-point pair"), typeof(Int32)));
-            table.Columns.Add(new DataColumn(Translator.DoBalanceTranslation("Fastest travel time"), typeof(Int32)));
-            table.Columns.Add(new DataColumn(Translator.DoBalanceTranslation("Slow travel time"), typeof(Int32)));
-            table.Columns.Add(new DataColumn(Translator.DoBalanceTranslation("Slowest travel time"), typeof(Int32)));
+            table.Columns.Add(new DataColumn(Translator.DoBalanceTranslation("Fastest travel time"), typeof(decimal)));
+            table.Columns.Add(new DataColumn(Translator.DoBalanceTranslation("Slow travel time"), typeof(decimal)));
+            table.Columns.Add(new DataColumn(Translator.DoBalanceTranslation("Slowest travel time"), typeof(decimal)));
             table.Columns.Add(new DataColumn(Translator.DoBalanceTranslation("Has own lane"), typeof(string)));
             foreach (EpicsPTDetectionPoint epicsDetectionPoint in epicsPTDemand.EpicsDetectionPoints)
             {
