@@ -142,7 +142,8 @@ namespace DRAVOLIA.Vision.Vissig
             var sec1 = expected_ + normSecs * 0.5F;
             if (sec0 <= 0.0F)
             {
-                sec1 += (expected_ - sec0);
+                sec1 -= sec0;
+                sec0 = 0.0F;
                 secWidths_.Add(0, normWidth);
             }
             else if (seconds < sec1)
