@@ -31,7 +31,7 @@ namespace DRAVOLIA.Vision.Vissig
             {
                 result &= ( itemEnum.Current.Equals(otherEnum.Current) );
             }
-            return result && !itemEnum.MoveNext() && !otherEnum.MoveNext();
+            return result && items_.Count == other.items_.Count;
         }
 
         public override int GetHashCode()
