@@ -204,6 +204,17 @@ namespace DRAVOLIA.Vision.Vissig
                             toStageActivations.Add( signalGroupProgram.Id, signalGroupProgram.GetToStageActivation(defaultSequence) );
                         }
                     }
+                    else
+                    {
+                        if ( fromStage == null )
+                        {
+                            fromStageActivations.Add( signalGroupProgram.Id, StageActivation.Unknown );
+                        }
+                        if ( toStage == null )
+                        {
+                            toStageActivations.Add( signalGroupProgram.Id, StageActivation.Unknown );
+                        }
+                    }
                 }
             }
             
