@@ -115,7 +115,7 @@ namespace DRAVOLIA.Vision.Vissig
 				if (clipboardContent != null)
 				{
 					string inhalt = (string)clipboardContent.GetData(DataFormats.StringFormat, true);
-					if(IsNumber(inhalt))
+					if(inhalt != null && !IsNumber(inhalt))
 					 return true;
 				}
 			}
