@@ -432,6 +432,13 @@ namespace DRAVOLIA.Vision.Vissig
 
             var args = new CopyObjectRowEventArgs<T>(obj, newId, rowIndex);
             OnObjectCopied(args);
+            if (args.CopiedObject == null)
+            {
+                BeginUpdate();
+                table_.Rows.Remove(copiedRow);
+                EndUpdate();
+                return;
+            }
             copiedRow[0] = args.CopiedObject;
 
             DataGridViewRow copiedGridRow = GetRowForObject(args.CopiedObject.Id); // args.RowIndex might be invalid because receiver might have changed the row order
