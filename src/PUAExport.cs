@@ -72,7 +72,7 @@ namespace DRAVOLIA.Vision.Vissig
 
                             foreach (SignalGroup signalGroup2 in signalControl_.SignalGroups)
                             {
-                                if (signalGroup2.Name.Equals(signalGroup.Name) && signalGroup.Id != signalGroup2.Id)
+                                if (signalGroup.Name.Equals(signalGroup2.Name) && signalGroup.Id != signalGroup2.Id)
                                 {
                                    
                                    WriteLogMessage(MessagePriority.Error,String.Format(Translator.Translate("The  signal groups {0} and {1} should have different names."), signalGroup.Id, signalGroup2.Id));
