@@ -224,8 +224,8 @@ namespace DRAVOLIA.Vision.Vissig
 			{
 				writer_.WriteAttributeString("font-size", ScaleY(font.Size));
 			}
-			writer_.WriteAttributeString("font-weight", ((font.Style == FontStyle.Bold) ? "bold" : "normal"));
-			writer_.WriteAttributeString("font-style", ((font.Style == FontStyle.Italic) ? "italic" : "normal"));
+			writer_.WriteAttributeString("font-weight", (((font.Style & FontStyle.Bold) != 0) ? "bold" : "normal"));
+			writer_.WriteAttributeString("font-style", (((font.Style & FontStyle.Italic) != 0) ? "italic" : "normal"));
 		}
 
 		/// <summary>
