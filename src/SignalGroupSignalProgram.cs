@@ -121,7 +121,7 @@ namespace DRAVOLIA.Vision.Vissig {
             SumFixedStatesAfter(sequence, sequence.GetRedState(), signalGroup, out openAfterRed, out closedAfterRed);
             int begin = time + openAfterRed;
             AddCommand(new SignalStatePair(sequence.GetGreenState().Display, Modulo(begin, parent_.CycleTime)));
-            AddCommand(new SignalStatePair(sequence.GetRedState().Display, Modulo(begin + GetDefaultDuration(sequence.GetGreenState(), sequence, signalGroup) + closedAfterGreen, parent_.CycleTime)));
+            AddCommand(new SignalStatePair(sequence.GetRedState().Display, Modulo(begin + GetDefaultDuration(sequence.GetGreenState(), sequence, signalGroup) + openAfterGreen + closedAfterGreen, parent_.CycleTime)));
             // commands out of their order give no states, a red state too short for the fixed states one of 0 ms or less
             states = ComputeStatesFromCommands(sequence);
             if (states == null) {
