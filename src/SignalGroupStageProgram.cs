@@ -104,7 +104,8 @@ namespace DRAVOLIA.Vision.Vissig {
                         }
                         AppendState(cycle, pair.State, time);
                         used += time;
-                        holdState = pair.State;
+                        if (time > 0 || time == pair.Time) { holdState = pair.State; }
+                        if (time < pair.Time) { break; }
                     }
                     available -= used;
                 }
