@@ -44,8 +44,8 @@ namespace DRAVOLIA.Vision.Vissig
                 foreach (StageProgram stageProgram in signalControl.StagePrograms())
                 {
                     table.Columns.Add(new DataColumn(Translator.DoBalanceTranslation("Cyclical in P") + stageProgram.Id.ToString(), typeof(string)));
-                    table.Columns.Add(new DataColumn(Translator.DoBalanceTranslation("Minimum Red in P") + stageProgram.Id.ToString(), typeof(int)));
-                    table.Columns.Add(new DataColumn(Translator.DoBalanceTranslation("Maximum Red in P") + stageProgram.Id.ToString(), typeof(int)));
+                    table.Columns.Add(new DataColumn(Translator.DoBalanceTranslation("Minimum Red in P") + stageProgram.Id.ToString(), typeof(decimal)));
+                    table.Columns.Add(new DataColumn(Translator.DoBalanceTranslation("Maximum Red in P") + stageProgram.Id.ToString(), typeof(decimal)));
                 }
             }
 
