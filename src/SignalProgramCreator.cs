@@ -72,7 +72,10 @@ namespace DRAVOLIA.Vision.Vissig
                 "Converts a stage based signal program {0} to a signal group based signal program {1}"), stageProgram.Id, id)))
             {
                 retVal = ConvertToSignalProgramInternal(transaction, caller, stageProgram, id);
-                transaction.Commit();
+                if (retVal != null)
+                {
+                    transaction.Commit();
+                }
             }
             return retVal;
         }
@@ -125,8 +128,12 @@ namespace DRAVOLIA.Vision.Vissig
             while (lenEnum.MoveNext() && interstageEnum.MoveNext())
             {
                 start += configuration_.RoundToFrequency(lenEnum.Current);
-                start += (int)1000 * Math.Sign(error);
-                error -= (int)1000 * Math.Sign(error);
+                int step = configuration_.MinimalDuration;
+                if (Math.Abs(error) >= step)
+                {
+                    start += step * Math.Sign(error);
+                    error -= step * Math.Sign(error);
+                }
                 InterstageProgram interstage = interstageEnum.Current;
                 stageSwitches.Add(new SignalStatePair(interstage.Id, start));
                 start += interstage.CycleTime;
@@ -164,7 +171,10 @@ namespace DRAVOLIA.Vision.Vissig
             using (Transaction transaction = new Transaction(commandProcessor_, String.Format(Translator.Translate("Create a new stage based signal program {0}."), id)))
             {
                 retVal = ComputeStageProgramInternal(transaction, caller, stages, interstages, id, name, cycleTime, saveInterstages);
-                transaction.Commit();
+                if (retVal != null)
+                {
+                    transaction.Commit();
+                }
             }
             return retVal;
         }
@@ -196,6 +206,10 @@ namespace DRAVOLIA.Vision.Vissig
                     return null;
                 }
                 retVal = ConvertToSignalProgramInternal(transaction, caller, stageProgram, id);
+                if (retVal == null)
+                {
+                    return null;
+                }
                 ICommand command = new RemoveSignalProgramCommand(signalControl_, 0);
                 if (!commandProcessor_.AddCommand(caller, command))
                 {
@@ -321,6 +335,10 @@ namespace DRAVOLIA.Vision.Vissig
             else
             {
                 lastInterstage = CreateInterstageProgram(caller, prevStage, firstStage, saveInterstages);
+                if (lastInterstage == null)
+                {
+                    return null;
+                }
             }
             newInterstages.Add(lastInterstage);
             return newInterstages;
