@@ -197,7 +197,7 @@ namespace DRAVOLIA.Vision.Vissig
                 row.Add(configuration_.GetSignalStateSequence(signalGroupProgram.SignalSequence));
             }
             row.Add(signalGroupProgram);
-            for(int column = 0; column < Columns.Count - 4; column ++)
+            for(int column = 0; column < Columns.Count - FirstStateColumn; column ++)
             {
                 row.Add(-1);
             }
