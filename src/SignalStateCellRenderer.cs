@@ -28,7 +28,7 @@ namespace DRAVOLIA.Vision.Vissig
 				case ContentAlignment.BottomLeft:
 				case ContentAlignment.BottomCenter:
 				case ContentAlignment.BottomRight:
-					top += Math.Max(cellBounds.Top, cellBounds.Height - size - 5);
+					top += Math.Max(0f, cellBounds.Height - size - 5);
 					left += cellBounds.Width * 0.5f - size * 0.5f;
 					break;
 			}
