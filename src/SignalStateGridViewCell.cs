@@ -129,7 +129,8 @@ namespace DRAVOLIA.Vision.Vissig
 			base.InitializeEditingControl(rowIndex, initialFormattedValue, dataGridViewCellStyle);
 			SignalProgramStyle style = ((SignalProgramStyleDataGridView) DataGridView).Style;
 			// Mono's text box cell puts its own text box in (not EditType): set the text the editing control's Value sets
-			DataGridView.EditingControl.Text = ((decimal) (float) FormattedValue).ToString();
+			object formattedValue = FormattedValue;
+			DataGridView.EditingControl.Text = formattedValue == null ? string.Empty : ((decimal) (float) formattedValue).ToString();
 		}
 
 		protected override object GetFormattedValue(object value, int rowIndex, ref DataGridViewCellStyle cellStyle, TypeConverter valueTypeConverter, TypeConverter formattedValueTypeConverter, DataGridViewDataErrorContexts context)
