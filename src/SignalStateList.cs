@@ -842,7 +842,7 @@ namespace DRAVOLIA.Vision.Vissig
 			// Reassign starting point in case we would remove the same.
 			if (item == items_)
 			{
-				items_ = item.Previous;
+				items_ = (count_ == 0) ? null : item.Previous;
 			}
 			return true;
 		}
@@ -870,7 +870,7 @@ namespace DRAVOLIA.Vision.Vissig
 
 					if (current == items_)
 					{
-						items_ = current.Previous;
+						items_ = (count_ == 0) ? null : current.Previous;
 					}
 					return true;
 				}
