@@ -12,6 +12,8 @@ namespace DRAVOLIA.Vision.Vissig
 		private string intersectionId_ = "";
 		private List<int> BRP = new List<int>();
 		private int[] countStagesInBarriers = new int[2];
+		// Added to a plan's id for its program without pedestrian stages: 10, or the first power of ten not below the number of plans.
+		private int regularProgramIdOffset_ = 10;
 
 		bool IsPhaseTimesHeaderLine(string line)
 		{
@@ -734,7 +736,7 @@ namespace DRAVOLIA.Vision.Vissig
 			}
 
 			// Regular signal program without pedestrian stages
-			StageProgram regularStagePrg = AddSignalProgram(10+id, name + " without pedestrians", stages, splits, cycleLength, offset);
+			StageProgram regularStagePrg = AddSignalProgram(regularProgramIdOffset_+id, name + " without pedestrians", stages, splits, cycleLength, offset);
 
 			// Now variants with pedestrian stages and odd pedestrian stage duration(s) (max of those signal groups)
 			List<int> stages2 = new List<int>();
@@ -880,6 +882,9 @@ namespace DRAVOLIA.Vision.Vissig
 
 		bool ImportTimingPlansFile()
 		{
+            int lineCount = File.ReadAllLines(timingPlansFile_).Length;
+            while (regularProgramIdOffset_ < lineCount - 1)
+                regularProgramIdOffset_ *= 10;
             using (var streamReader = new StreamReader(timingPlansFile_))
 			{
 				int countValuesExpected = 0;
