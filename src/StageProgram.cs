@@ -198,10 +198,10 @@ namespace DRAVOLIA.Vision.Vissig {
                                 b.Time -= minimalDuration;
                             }
 
-                            // get the interstage of the item
-                            InterstageProgram interstage = signalControl.GetInterstageProgram(b.State);
-                            // and check whether its cycle time gets overlapped by the previous item : itemBeginTime - cycleTime(interstage) - minimalDuration
-                            item = avoidOverlapping && (b.Time - previousItem.Time <= interstage.CycleTime) ? previousItem : null;
+                            // get the interstage of the previous item
+                            InterstageProgram interstage = signalControl.GetInterstageProgram(previousItem.State);
+                            // and check whether the item gets overlapped by the cycle time of the previous item : itemBeginTime - cycleTime(interstage) - minimalDuration
+                            item = avoidOverlapping && ((b.Time - previousItem.Time + CycleTime) % CycleTime <= interstage.CycleTime) ? previousItem : null;
                             break;
                         } else {
                             previousItem = b;
@@ -937,7 +937,7 @@ namespace DRAVOLIA.Vision.Vissig {
                 Initialize(signalControl, configuration, userConfiguration);
             }
 
-            if (leftShift[0].Time == 0) {
+            if (leftShift.Count == 0 || leftShift[0].Time == 0) {
                 return true; // guenstige base gruenzeiten gefundne -> fertig
             }
 
