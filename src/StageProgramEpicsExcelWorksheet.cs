@@ -50,12 +50,12 @@ namespace DRAVOLIA.Vision.Vissig
 		DataTable stageParameters = GetStandardTable(string.Empty);
             stageParameters.Columns[0].ColumnName = Translator.DoBalanceTranslation("Stage nr");
             stageParameters.Columns[1].ColumnName = Translator.DoBalanceTranslation("Stage name");
-            stageParameters.Columns.Add(new DataColumn(Translator.DoBalanceTranslation("Earliest start"), typeof(int)));
-            stageParameters.Columns.Add(new DataColumn(Translator.DoBalanceTranslation("Latest end"), typeof(int)));
-            stageParameters.Columns.Add(new DataColumn(Translator.DoBalanceTranslation("Minimum length"), typeof(int)));
-            stageParameters.Columns.Add(new DataColumn(Translator.DoBalanceTranslation("Maximum length"), typeof(int)));
-            stageParameters.Columns.Add(new DataColumn(Translator.DoBalanceTranslation("Preferred start"), typeof(int)));
-            stageParameters.Columns.Add(new DataColumn(Translator.DoBalanceTranslation("Preferred end"), typeof(int)));
+            stageParameters.Columns.Add(new DataColumn(Translator.DoBalanceTranslation("Earliest start"), typeof(decimal)));
+            stageParameters.Columns.Add(new DataColumn(Translator.DoBalanceTranslation("Latest end"), typeof(decimal)));
+            stageParameters.Columns.Add(new DataColumn(Translator.DoBalanceTranslation("Minimum length"), typeof(decimal)));
+            stageParameters.Columns.Add(new DataColumn(Translator.DoBalanceTranslation("Maximum length"), typeof(decimal)));
+            stageParameters.Columns.Add(new DataColumn(Translator.DoBalanceTranslation("Preferred start"), typeof(decimal)));
+            stageParameters.Columns.Add(new DataColumn(Translator.DoBalanceTranslation("Preferred end"), typeof(decimal)));
             stageParameters.Columns.Add(new DataColumn(Translator.DoBalanceTranslation("Cost/sec preferred"), typeof(int)));
             stageParameters.Columns.Add(new DataColumn(Translator.DoBalanceTranslation("Cost/sec non-preferred"), typeof(int)));
 
