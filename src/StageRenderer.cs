@@ -246,7 +246,7 @@ namespace DRAVOLIA.Vision.Vissig
 
                     px = xleft + widthPerSignalGroup * 0.5f;
 
-                    if (sg.IsForPedestrians)
+                    if (sg.IsForPedestrians && crossing1 != null)
                     {
                         CrosswalkType crossings = sg.TargetsPedestrian;
 
