@@ -318,7 +318,7 @@ namespace DRAVOLIA.Vision.Vissig
 					}
 				}
 			}
-			return language_;
+			return language_ == Languages.Default ? Languages.English : language_;
 		}
 
 		// ===================================
@@ -354,7 +354,7 @@ namespace DRAVOLIA.Vision.Vissig
 			UserConfigurationFlags.InterstageOptimizationInBack |
 			UserConfigurationFlags.InterstageIncludeMinVariableTimes |
 			UserConfigurationFlags.StageProgramViewShowFullInterstageName;
-		private Languages language_ = Languages.English;
+		private Languages language_ = Languages.Default;
 		private int defaultSignalStateSequence_ = 1;
 		private SignalGroupProgramLook visualizationMode_ = SignalGroupProgramLook.Tube3d;
 		private Dictionary<int, SignalStateDisplayTypeFlags> signalStateDisplayConfigurations_ =
