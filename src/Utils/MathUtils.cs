@@ -42,7 +42,7 @@ namespace DRAVOLIA.Vision.Vissig.Utils
             if (onlySegment)
             {
                 x0 = x4 - x1;
-                double v = x0.Length;
+                double v = (x2 * x0) / x2.Length;
                 if (v < 0 || x2.Length < v) return double.NaN;
             }
 
