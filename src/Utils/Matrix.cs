@@ -30,9 +30,16 @@ namespace DRAVOLIA.Vision.Vissig.Utils
 
         public void AddRow()
         {
+            int oldRows = rows_;
             rows_++;
             double[] newValues = new double[rows_ * columns_];
-            values_.CopyTo(newValues, 0);
+            for (int y = 0; y < columns_; ++y)
+            {
+                for (int x = 0; x < oldRows; ++x)
+                {
+                    newValues[rows_ * y + x] = values_[oldRows * y + x];
+                }
+            }
             values_ = newValues;
         }
 
@@ -45,7 +52,7 @@ namespace DRAVOLIA.Vision.Vissig.Utils
             {
                 for (int x = 0; x < rows_; ++x)
                 {
-                    newValues[rows_ * x + y] = values_[rows_ * x + y];
+                    newValues[rows_ * y + x] = values_[rows_ * y + x];
                 }
             }
             values_ = newValues;
@@ -67,8 +74,8 @@ namespace DRAVOLIA.Vision.Vissig.Utils
                     int heightChange = average;
                     if (extra != 0)
                     {
-                        heightChange++;
-                        extra--;
+                        heightChange += Math.Sign(extra);
+                        extra -= Math.Sign(extra);
                     }
                     lengths[i] += heightChange;
                 }
