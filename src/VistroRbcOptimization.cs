@@ -318,7 +318,7 @@ namespace DRAVOLIA.Vision.Vissig {
     /// <param name='barrier'>the position of the barrier</param>
     /// <returns>the resulting barrier greenduration</returns>
     public double GetGreenForBarrier(int barrier) {
-      return simplex_.Results[signalGroupGreenCount_ + barrier];
+      return simplex_.Results[signalGroupGreenCount_ + barrier + 1];
     }
 
     /// <summary>
