@@ -683,6 +683,15 @@ namespace DRAVOLIA.Vision.Vissig
             base.ResetSignalControlOptimizationData();
             signalgroupData_.Clear();
             overlapData_.Clear();
+            signalgroupRelations_.Clear();
+            for (int i = 0; i <= maxPos_; i++)
+            {
+                ring1_[i] = 0;
+                ring2_[i] = 0;
+                ring3_[i] = 0;
+                ring4_[i] = 0;
+                barrier_[i] = false;
+            }
         }
 
         /// <summary>
