@@ -4,7 +4,7 @@ using Xunit;
 namespace DRAVOLIA.Vision.Vissig.Tests
 {
 	/// <summary>
-	/// Issue 9: the daily signal program lists from MainForm's tree (DailySignalProgramListView, EditDailySignalProgramListView).
+	/// The daily signal program lists from MainForm's tree (DailySignalProgramListView, EditDailySignalProgramListView).
 	/// </summary>
 	public class DailyListsTests
 	{

@@ -7,7 +7,7 @@ using Xunit;
 namespace DRAVOLIA.Vision.Vissig.Tests
 {
 	/// <summary>
-	/// Issue 10: the EPICS demand views (individual traffic, pedestrians) from MainForm's tree.
+	/// The EPICS demand views (individual traffic, pedestrians) from MainForm's tree.
 	/// </summary>
 	public class EpicsDemandsTests
 	{

@@ -7,7 +7,7 @@ using Xunit;
 namespace DRAVOLIA.Vision.Vissig.Tests
 {
 	/// <summary>
-	/// Issue 11: the public-transport calling points and calling-point pairs, and the EPICS stage and BALANCE
+	/// The public-transport calling points and calling-point pairs, and the EPICS stage and BALANCE
 	/// parameters of a stage program, from MainForm's tree.
 	/// </summary>
 	public class EpicsParametersTests

@@ -10,7 +10,7 @@ using Xunit;
 namespace DRAVOLIA.Vision.Vissig.Tests
 {
 	/// <summary>
-	/// Issue 12: the Excel and PUA exports from MainForm's File menu and the graphic export of a stage program
+	/// The Excel and PUA exports from MainForm's File menu and the graphic export of a stage program
 	/// from its grid's context menu, each answering the file dialog as a user does.
 	/// </summary>
 	public class ExportsTests : IDisposable

@@ -4,7 +4,7 @@ using Xunit;
 namespace DRAVOLIA.Vision.Vissig.Tests
 {
 	/// <summary>
-	/// Issue 5: the intergreen matrices from MainForm's tree (IntergreenMatricesView, EditIntergreenMatrixView).
+	/// The intergreen matrices from MainForm's tree (IntergreenMatricesView, EditIntergreenMatrixView).
 	/// </summary>
 	public class IntergreenTests
 	{

@@ -6,7 +6,7 @@ using Xunit;
 namespace DRAVOLIA.Vision.Vissig.Tests
 {
 	/// <summary>
-	/// Issue 7: the interstages from MainForm's tree (EditInterstageView with InterstageProgramDataGridView),
+	/// The interstages from MainForm's tree (EditInterstageView with InterstageProgramDataGridView),
 	/// the interstage computation (InterstageCalculation) and the extraction from a signal program (InterstageExtractor).
 	/// </summary>
 	public class InterstagesTests

@@ -7,7 +7,7 @@ using Xunit;
 namespace DRAVOLIA.Vision.Vissig.Tests
 {
 	/// <summary>
-	/// Issue 13: the optimization calls for a simulation host (SignalControlOptimizationComputation) and the
+	/// The optimization calls for a simulation host (SignalControlOptimizationComputation) and the
 	/// linear programs (VistroRbcOptimization, StageProgramOptimization). The first three tests run the README's examples.
 	/// </summary>
 	public class OptimizationTests : IDisposable

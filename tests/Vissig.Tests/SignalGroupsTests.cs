@@ -6,7 +6,7 @@ using Xunit;
 namespace DRAVOLIA.Vision.Vissig.Tests
 {
 	/// <summary>
-	/// Issue 4: the signal control, signal groups and detectors views from MainForm's tree.
+	/// The signal control, signal groups and detectors views from MainForm's tree.
 	/// </summary>
 	public class SignalGroupsTests
 	{

@@ -6,7 +6,7 @@ using Xunit;
 namespace DRAVOLIA.Vision.Vissig.Tests
 {
 	/// <summary>
-	/// Issue 8: signal programs and stage programs from MainForm's tree (SignalProgramView, EditStageProgramView,
+	/// Signal programs and stage programs from MainForm's tree (SignalProgramView, EditStageProgramView,
 	/// EditSignalProgramView), their commands and the editing logics of their grids.
 	/// </summary>
 	public class SignalProgramsTests

@@ -7,7 +7,7 @@ using Xunit;
 namespace DRAVOLIA.Vision.Vissig.Tests
 {
 	/// <summary>
-	/// Issue 13: the Spinnaker import (SpinnakerImporter) from MainForm's File menu.
+	/// The Spinnaker import (SpinnakerImporter) from MainForm's File menu.
 	/// </summary>
 	public class SpinnakerImportTests : IDisposable
 	{

@@ -8,7 +8,7 @@ using Xunit;
 namespace DRAVOLIA.Vision.Vissig.Tests
 {
 	/// <summary>
-	/// Issue 6: the stages (EditStageAssignmentView with its activation grid and stage pictures) and the stage
+	/// The stages (EditStageAssignmentView with its activation grid and stage pictures) and the stage
 	/// sequence (EditStageSequenceView: dragging stages into a sequence, creating its interstages, exporting it).
 	/// </summary>
 	public class StagesTests
