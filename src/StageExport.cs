@@ -50,7 +50,7 @@ namespace DRAVOLIA.Vision.Vissig
 			}
 
 			RunExportDlg dlg = new RunExportDlg(this);
-			dlg.ShowDialog((IWin32Window)Parent);
+			dlg.ShowDialog(Parent);
 		}
 
 		/// <summary>

@@ -56,9 +56,9 @@ namespace DRAVOLIA.Vision.Vissig.Tests
 				Assert.Equal("Intersection_17", sc.Name);
 				Assert.Equal(new[] { 1, 2, 3, 4, 5, 6, 7, 8, 102, 104, 106, 108 }, sc.SignalGroups.Select(g => g.Id).OrderBy(id => id));
 				SignalGroup d2 = sc.GetSignalGroup(2);
-				Assert.Equal(new[] { 10000, 4000, 2000 }, new[] { SignalState.GREEN, SignalState.AMBER, SignalState.RED }.Select(s => d2.GetDefaultSignalStateLength((int)s, 0)));
+				Assert.Equal(new[] { 10000, 4000, 2000 }, new[] { SignalState.GREEN, SignalState.AMBER, SignalState.RED }.Select(s => d2.GetDefaultSignalStateLength(s, 0)));
 				Assert.Equal("D2 Ped", sc.GetSignalGroup(102).Name);
-				Assert.Equal(12000, sc.GetSignalGroup(102).GetDefaultSignalStateLength((int)SignalState.AMBER, 0));
+				Assert.Equal(12000, sc.GetSignalGroup(102).GetDefaultSignalStateLength(SignalState.AMBER, 0));
 
 				// stages: one per pair of the two rings in a barrier, plus the pedestrian variants
 				Assert.Equal(new[] { 2, 6 }, GreenIn(sc, 4));

@@ -159,7 +159,7 @@ namespace DRAVOLIA.Vision.Vissig.Tests
 			IntergreenMatrix matrix = signalControl.AddIntergreenMatrix(1);
 			foreach (int[] item in intergreens)
 			{
-				matrix.AddItem(new IntergreenItem(item[0], item[1], item[2] * 1000));
+				matrix.AddItem(new IntergreenItem(item[0], item[1], item[2] * Configuration.MillisecondsPerSecond));
 			}
 			signalControl.DefaultIntergreenMatrix = 1;
 			Stage stage1 = signalControl.AddStage(1);
