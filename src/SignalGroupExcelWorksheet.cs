@@ -40,7 +40,7 @@ namespace DRAVOLIA.Vision.Vissig
                 SignalStateDefinition signalStateDefinition = configuration.GetSignalStateDefinition(signalState.Display);
                 object[] rowEntries = new object[nCols];
                 rowEntries[0] = Translator.Translate(signalStateDefinition.Name);
-                rowEntries[1] = signalGroup.GetDefaultSignalStateLength(signalState.Display, signalStateSequence) / 1000 + " (";
+                rowEntries[1] = (signalGroup.GetDefaultSignalStateLength(signalState.Display, signalStateSequence) * 0.001).ToString(Workbook.NumberFormat) + " (";
                 rowEntries[1] += signalState.IsFixedDuration ? Translator.Translate("duration") : Translator.Translate("minimum duration");
                 rowEntries[1] += ")";
                 table.Rows.Add(rowEntries);
