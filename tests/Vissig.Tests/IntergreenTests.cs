@@ -36,6 +36,18 @@ namespace DRAVOLIA.Vision.Vissig.Tests
 				Assert.Null(frame.SignalControl.GetIntergreenMatrix(1));
 				Assert.Null(frame.FindNode<EditIntergreenMatrixView>(1));
 				Assert.Equal(2, frame.SignalControl.Intergreens.Count);
+
+				// back to the view of a removed matrix: a matrix opened afterwards is still renamed
+				frame.Open<EditIntergreenMatrixView>(3);
+				frame.Open<IntergreenMatricesView>();
+				grid.CurrentCell = grid.Rows[1].Cells[1];
+				frame.ToolbarButton("Delete").PerformClick();
+				Assert.Null(frame.SignalControl.GetIntergreenMatrix(3));
+				frame.Form.ViewProcessor.Undo();
+				Application.DoEvents();
+				Assert.False(frame.Form.CurrentView.Enabled);
+				TestFrame.Rename(frame.Open<EditIntergreenMatrixView>(2), "Evening");
+				Assert.Equal("Evening", frame.SignalControl.GetIntergreenMatrix(2).Name);
 			}
 		}
 
@@ -57,6 +69,16 @@ namespace DRAVOLIA.Vision.Vissig.Tests
 				frame.Undo();
 				Assert.Equal(2, frame.SignalControl.DefaultIntergreenMatrix);
 				Assert.NotNull(frame.SignalControl.GetIntergreenMatrix(2));
+
+				// a stage program with its own matrix gets the new default, and its own matrix back on undo
+				StageProgram program = frame.SignalControl.AddStageProgram(5);
+				Assert.True(frame.Do(new ChangeIntergreenMatrixInSignalProgramCommand(frame.SignalControl, 5, 1)));
+				frame.Do(new AddIntergreenMatrixCommand(frame.SignalControl, frame.Form.Configuration, 3, "C"));
+				frame.Do(new ChangeSignalControlCommand(frame.SignalControl, frame.SignalControl.Name, 3, frame.SignalControl.Notes));
+				Assert.Equal(3, program.Intergreens);
+				frame.Undo();
+				Assert.Equal(2, frame.SignalControl.DefaultIntergreenMatrix);
+				Assert.Equal(1, program.Intergreens);
 			}
 		}
 

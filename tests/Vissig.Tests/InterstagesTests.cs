@@ -164,6 +164,11 @@ namespace DRAVOLIA.Vision.Vissig.Tests
 				frame.Undo();
 				Assert.Equal(2, program.ToStage);
 				Assert.Equal(StageActivation.On, ((SignalGroupInterstageProgram)program.GetSignalGroupProgram(4)).GetToStageActivation(sequence));
+
+				// K2 permanently red by default: the interstage still leads to no stage
+				Assert.True(frame.Do(new ChangeDefaultSignalStateSequenceInSignalGroupCommand(frame.SignalControl, frame.Form.Configuration, frame.Form.UserConfiguration, 2, 3, new List<int> { 1 })));
+				TestFrame.Field<ComboBox>(view, "cmbToStage_").SelectedIndex = 0;
+				Assert.Equal(0, program.ToStage);
 			}
 		}
 

@@ -71,6 +71,12 @@ namespace DRAVOLIA.Vision.Vissig.Tests
 				Assert.Equal(0, program.Offset);
 				Assert.Equal(60000, program.CycleTime);
 				Assert.Equal(new[] { 24000, 54000 }, InterstageTimes(program));
+
+				// computed at 2 Hz for 61.5 s: the stages' rounding error is made up tick by tick, the last interstage ends with the cycle
+				Assert.True(frame.Do(new ChangeFrequencyOfSignalControlCommand(frame.SignalControl, frame.Form.Configuration, 2)));
+				SignalProgramCreator creator = new SignalProgramCreator(frame.Form.CommandProcessor, frame.SignalControl, frame.Form.Configuration, frame.Form.UserConfiguration);
+				StageProgram halfSeconds = creator.ComputeStageProgram(frame.Open<SignalProgramView>(), new List<Stage>(frame.SignalControl.Stages), null, 3, "1, 2", 61500, true);
+				Assert.Equal(new[] { 24500, 55500 }, InterstageTimes(halfSeconds));
 			}
 		}
 

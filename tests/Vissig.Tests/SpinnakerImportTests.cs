@@ -90,6 +90,20 @@ namespace DRAVOLIA.Vision.Vissig.Tests
 				TreeNode programs = frame.Form.NavigationTree.Nodes.Cast<TreeNode>().Single(n => n.Text == "Signal programs");
 				Assert.Equal(2, programs.Nodes.Count);
 			}
+
+			// eleven plans: the programs without pedestrian stages follow at 100 + n, none is lost
+			string elevenPlans = Write("plans11.csv", new[] { timingPlans_[0] }.Concat(Enumerable.Range(1, 11).Select(n => timingPlans_[1].Replace("AM peak", "Plan " + n))).ToArray());
+			SignalControl sc11 = new SignalControl(1);
+			using (DialogDriver driver = new DialogDriver(null))
+			{
+				SpinnakerImporter importer = new SpinnakerImporter();
+				Assert.True(importer.CheckFiles(new[] { phase, elevenPlans }));
+				importer.DoImport(sc11, new Configuration(), new UserConfiguration(new License(PackageType.Full), "Vissig"));
+				Assert.Empty(driver.MessageBoxTexts);
+			}
+			Assert.Equal(22, sc11.SignalPrograms.Count);
+			Assert.Equal("Plan 1 without pedestrians", sc11.GetSignalProgram(101).Name);
+			Assert.Equal("Plan 11", sc11.GetSignalProgram(11).Name);
 		}
 
 		[Fact]
