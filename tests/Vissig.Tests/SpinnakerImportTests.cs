@@ -7,7 +7,7 @@ using Xunit;
 namespace DRAVOLIA.Vision.Vissig.Tests
 {
 	/// <summary>
-	/// Issue 13: the Spinnaker import (SpinnakerImporter) from MainForm's File menu.
+	/// The Spinnaker import (SpinnakerImporter) from MainForm's File menu.
 	/// </summary>
 	public class SpinnakerImportTests : IDisposable
 	{
@@ -56,9 +56,9 @@ namespace DRAVOLIA.Vision.Vissig.Tests
 				Assert.Equal("Intersection_17", sc.Name);
 				Assert.Equal(new[] { 1, 2, 3, 4, 5, 6, 7, 8, 102, 104, 106, 108 }, sc.SignalGroups.Select(g => g.Id).OrderBy(id => id));
 				SignalGroup d2 = sc.GetSignalGroup(2);
-				Assert.Equal(new[] { 10000, 4000, 2000 }, new[] { SignalState.GREEN, SignalState.AMBER, SignalState.RED }.Select(s => d2.GetDefaultSignalStateLength((int)s, 0)));
+				Assert.Equal(new[] { 10000, 4000, 2000 }, new[] { SignalState.GREEN, SignalState.AMBER, SignalState.RED }.Select(s => d2.GetDefaultSignalStateLength(s, 0)));
 				Assert.Equal("D2 Ped", sc.GetSignalGroup(102).Name);
-				Assert.Equal(12000, sc.GetSignalGroup(102).GetDefaultSignalStateLength((int)SignalState.AMBER, 0));
+				Assert.Equal(12000, sc.GetSignalGroup(102).GetDefaultSignalStateLength(SignalState.AMBER, 0));
 
 				// stages: one per pair of the two rings in a barrier, plus the pedestrian variants
 				Assert.Equal(new[] { 2, 6 }, GreenIn(sc, 4));
@@ -90,6 +90,20 @@ namespace DRAVOLIA.Vision.Vissig.Tests
 				TreeNode programs = frame.Form.NavigationTree.Nodes.Cast<TreeNode>().Single(n => n.Text == "Signal programs");
 				Assert.Equal(2, programs.Nodes.Count);
 			}
+
+			// eleven plans: the programs without pedestrian stages follow at 100 + n, none is lost
+			string elevenPlans = Write("plans11.csv", new[] { timingPlans_[0] }.Concat(Enumerable.Range(1, 11).Select(n => timingPlans_[1].Replace("AM peak", "Plan " + n))).ToArray());
+			SignalControl sc11 = new SignalControl(1);
+			using (DialogDriver driver = new DialogDriver(null))
+			{
+				SpinnakerImporter importer = new SpinnakerImporter();
+				Assert.True(importer.CheckFiles(new[] { phase, elevenPlans }));
+				importer.DoImport(sc11, new Configuration(), new UserConfiguration(new License(PackageType.Full), "Vissig"));
+				Assert.Empty(driver.MessageBoxTexts);
+			}
+			Assert.Equal(22, sc11.SignalPrograms.Count);
+			Assert.Equal("Plan 1 without pedestrians", sc11.GetSignalProgram(101).Name);
+			Assert.Equal("Plan 11", sc11.GetSignalProgram(11).Name);
 		}
 
 		[Fact]
