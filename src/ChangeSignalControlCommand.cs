@@ -67,17 +67,15 @@ namespace DRAVOLIA.Vision.Vissig
             {
                 if (signalProgram is StageProgram)
                 {
-                    BaseSignalProgram program = signalProgram;
-                    var previous = program.Intergreens;
-                    restoreIntergreens_.Add(() => program.Intergreens = previous);
+                    var previous = signalProgram.Intergreens;
+                    restoreIntergreens_.Add(() => signalProgram.Intergreens = previous);
                     signalProgram.Intergreens = signalControl_.DefaultIntergreenMatrix;
                 }
             }
             foreach (InterstageProgram interstageProgram in signalControl_.InterstagePrograms)
             {
-                InterstageProgram program = interstageProgram;
-                var previous = program.Intergreens;
-                restoreIntergreens_.Add(() => program.Intergreens = previous);
+                var previous = interstageProgram.Intergreens;
+                restoreIntergreens_.Add(() => interstageProgram.Intergreens = previous);
                 interstageProgram.Intergreens = signalControl_.DefaultIntergreenMatrix;
             }
         }
