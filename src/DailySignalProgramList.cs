@@ -293,6 +293,10 @@ namespace DRAVOLIA.Vision.Vissig
 
 			BaseSignalGroupProgram previousSignalGroupProgram = previousProgram.GetSignalGroupProgram(signalGroupId);
 			BaseSignalGroupProgram currentSignalGroupProgram = currentProgram.GetSignalGroupProgram(signalGroupId);
+			if (previousSignalGroupProgram == null || currentSignalGroupProgram == null)
+			{
+				return result;
+			}
 			
 			SignalStateSequence previousSignalStateSequence = configuration.GetSignalStateSequence(previousSignalGroupProgram.SignalSequence);
 			SignalStateSequence currentSignalStateSequence = configuration.GetSignalStateSequence(currentSignalGroupProgram.SignalSequence);

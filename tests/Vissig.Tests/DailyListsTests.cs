@@ -50,6 +50,7 @@ namespace DRAVOLIA.Vision.Vissig.Tests
 			{
 				DailySignalProgramDataGridView grid = OpenList(frame);
 				DailySignalProgramList list = frame.SignalControl.GetDailySignalProgramList(3);
+				frame.SignalControl.AddSignalGroup(1);   // neither program has a program for it yet
 
 				AddItem(frame, grid, "06:00", 1);
 				AddItem(frame, grid, "22:00", 2);
@@ -57,6 +58,8 @@ namespace DRAVOLIA.Vision.Vissig.Tests
 				Assert.Equal(new[] { 6 * Hour, 22 * Hour }, Times(list));
 				Assert.Equal(1, list.GetSignalProgramOfDayTime(12 * Hour));
 				Assert.Equal(2, list.GetSignalProgramOfDayTime(23 * Hour));
+				frame.Open<DailySignalProgramListView>();
+				Assert.Empty(OpenList(frame).Rows[1].ErrorText);
 			}
 		}
 
