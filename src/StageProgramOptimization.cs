@@ -119,7 +119,7 @@ namespace DRAVOLIA.Vision.Vissig
         public void CapacityAndSaturation(int sg, List<int> stages, double saturation, double additionalCapacity)
         {
             int index = simplex_.AddEquation();
-            simplex_.SetElement(signalGroupGreenCount_ + sgIndex_[sg], index, 1);
+            simplex_.SetElement(sgIndex_[sg], index, 1);
             foreach (int stage in stages)
             {
                 simplex_.SetElement(signalGroupGreenCount_ + stageIndex_[stage], index, - saturation);
@@ -130,7 +130,7 @@ namespace DRAVOLIA.Vision.Vissig
         public int CapacityAndSaturationStart(int sg)
         {
             int index = simplex_.AddEquation();
-            simplex_.SetElement(signalGroupGreenCount_ + sgIndex_[sg], index, 1);
+            simplex_.SetElement(sgIndex_[sg], index, 1);
             return index;
         }
 

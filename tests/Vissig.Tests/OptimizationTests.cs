@@ -180,6 +180,30 @@ namespace DRAVOLIA.Vision.Vissig.Tests
 		}
 
 		[Fact]
+		public void CapacityEquationsTieASignalGroupsGreenToItsStages()
+		{
+			SignalControl signalControl = new SignalControl(1);
+			signalControl.AddSignalGroup(1);
+			signalControl.AddSignalGroup(2);
+			StageProgramOptimization lp = new StageProgramOptimization(signalControl.SignalGroups,
+				new List<SignalStatePair> { new SignalStatePair(1, 0), new SignalStatePair(2, 0) });
+			lp.SetTargetFunction();
+			lp.RestrictMinStageDuration(new Dictionary<int, int> { { 1, 5000 }, { 2, 5000 } });
+			lp.RestrictSaturation(new List<int> { 1 }, 0.5);
+			lp.RestrictSaturation(new List<int> { 2 }, 0.25);
+			lp.RestrictStageDuration(50000);
+			lp.CapacityAndSaturation(2, new List<int> { 2 }, 0.5, 1);   // green 2 = half of stage 2 + 1 s
+			int index = lp.CapacityAndSaturationStart(1);
+			lp.CapacityAndSaturationStage(index, new List<int> { 1 }, 0.0005);   // green 1 = half of stage 1 (in ms) + 2 s
+			lp.CapacityAndSaturationFinish(index, 2);
+			Assert.True(lp.Compute(false));
+
+			Assert.Equal(100000.0 / 3, lp.GetGreenForStage(1), 3);
+			Assert.Equal(lp.GetGreenForStage(2) / 2000 + 1, lp.GetGreenForSG(2), 6);
+			Assert.Equal(lp.GetGreenForStage(1) / 2000 + 2, lp.GetGreenForSG(1), 6);
+		}
+
+		[Fact]
 		public void ConstraintsThatCannotHoldOrDoNotBoundTheTargetAreReported()
 		{
 			// min greens of 2 x 20 s in a ring of a 30 s cycle: no solution
