@@ -121,7 +121,9 @@ namespace DRAVOLIA.Vision.Vissig.Utils
             double radius = (long)Math.Sqrt(Math.Pow(center.X - handle.X, 2.0)
                                 + Math.Pow(center.Y - handle.Y, 2.0));
 
-            Vector isect = GetIntersection(fromLine, toLine).Value;
+            // parallel lines (driving straight through) meet nowhere: take the middle between them
+            Vector isect = GetIntersection(fromLine, toLine) ?? new Vector((fromLine.End.X + toLine.Begin.X) / 2,
+                                                                       (fromLine.End.Y + toLine.Begin.Y) / 2);
             Vector from = fromLine.End;
             Vector to = toLine.Begin;
             radius = Math.Max(MathUtils.Distance(new Line(from, isect),

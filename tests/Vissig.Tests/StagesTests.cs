@@ -200,6 +200,18 @@ namespace DRAVOLIA.Vision.Vissig.Tests
 			}
 		}
 
+		[Fact]
+		public void CurvedArrowAlsoRunsStraightThroughTheIntersection()
+		{
+			// from the north leg straight on to the south leg: the two lines are parallel
+			List<Utils.Vector> polyline = Utils.MathUtils.GetCirclePolyline(5, new Utils.Line(0, 0, 0, 10), new Utils.Line(0, 20, 0, 30),
+				new Utils.Vector(0, 15), new Utils.Vector(5, 15));
+			Assert.Equal(5, polyline.Count);
+			Assert.Equal(new Utils.Vector(0, 10), polyline[0]);
+			Assert.Equal(new Utils.Vector(0, 20), polyline[4]);
+			Assert.All(polyline, point => Assert.Equal(0, point.X, 6));
+		}
+
 		/// <summary>
 		/// Four signal groups K1..K4 with the German car sequence; K1 comes from the north leg; K1 and K2 have
 		/// intergreen times with K3 and K4 in the default intergreen matrix.
